@@ -1,0 +1,19 @@
+using ZenraDor.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using ZenraDor.DataAccess;
+using ZenraDor.Pages.Controls;
+using ZenraDor.Pages.Behaviors;
+
+namespace ZenraDor.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class StoredListItem : ViewModelContentPage<StoredListItemViewModel>
+    {
+        public StoredListItem(StoredListItemViewModel viewModel) : base(viewModel)
+        {
+            this.InitializeComponent();
+            ViewModel.ManualInputEntry = inputItemEntry;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ZenraDor.Effects
+{
+    public class NoUnderlineEffect : RoutingEffect
+    {
+        public NoUnderlineEffect() : base("EntryEffects.NoUnderlineEffect")
+        {
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using ZenraDor.Entities.SizeItmPack.Message;
+
+namespace ZenraDor.Platform.Common.MessageFactory
+{
+    public class SizeItmPackMessageFactory : MessageFactory<SizeItmPackPostMessage, SizeItmPackGetMessage>
+    {
+        public SizeItmPackGetMessage GetData(string sCode)
+        {
+            SizeItmPackPostMessage _PostMessageObject = BuildMessageParameter(sCode, "GetSize");
+
+            return base.SendMessage(_PostMessageObject);
+        }
+
+        private SizeItmPackPostMessage BuildMessageParameter(
+                                                                string sCode,
+                                                                string msgAction
+                                                              )
+        {
+            SizeItmPackPostMessage postMessageObj = new SizeItmPackPostMessage()
+            {
+                ActionName = msgAction,
+                CodeItm = sCode
+            };
+
+            return postMessageObj;
+        }
+    }
+}

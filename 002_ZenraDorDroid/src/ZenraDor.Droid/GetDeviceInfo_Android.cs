@@ -1,0 +1,17 @@
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Provider;
+using ZenraDor.Interfaces;
+
+namespace ZenraDor.Droid
+{
+    public class GetDeviceInfo_Android : IGetDeviceInfo
+    {
+        string IGetDeviceInfo.GetDeviceID()
+        {
+            return Settings.Secure.GetString(Application.Context.ContentResolver, Settings.Secure.AndroidId);
+        }
+    }
+}
