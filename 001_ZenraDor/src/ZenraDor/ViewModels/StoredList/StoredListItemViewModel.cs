@@ -479,7 +479,7 @@ namespace ZenraDor.ViewModels
       }
       else
       {
-        this.DisplayWarningToaster("Action impossible : le nombre total ne peut être inférieur à 1");
+        DisplayWarningToaster("Action impossible : le nombre total ne peut être inférieur à 1");
       }
     }
 
@@ -503,7 +503,7 @@ namespace ZenraDor.ViewModels
       }
       else
       {
-        this.DisplayWarningToaster("Impossible, pour un article de loc, d'avoir un total supérieur à 1");
+        DisplayWarningToaster("Impossible, pour un article de loc, d'avoir un total supérieur à 1");
       }
     }
 
@@ -530,16 +530,16 @@ namespace ZenraDor.ViewModels
         if (listMsgFactory.SendProcessOk)
         {
           this.UpdateItemsAfterSynchro(colGetMsg.ListCollection.First(), colGetMsg.ItemCollection);
-          this.DisplayInfoToaster("Synchronisation avec ellevik effectuée");
+          DisplayInfoToaster("Synchronisation avec ellevik effectuée");
         }
         else
         {
-          this.DisplayErrorToaster(listMsgFactory.ErrorMessage);
+          DisplayErrorToaster(listMsgFactory.ErrorMessage);
         }
       }
       else
       {
-        this.DisplayWarningToaster("Aucun élèment à synchroniser");
+        DisplayWarningToaster("Aucun élèment à synchroniser");
       }
 
       UserDialogs.Instance.HideLoading();
@@ -581,18 +581,18 @@ namespace ZenraDor.ViewModels
         }
         catch (OverflowException)
         {
-          this.DisplayErrorToaster("Le total d'éléments ajoutés est trop grand pour être affiché");
+          DisplayErrorToaster("Le total d'éléments ajoutés est trop grand pour être affiché");
           iSumOfAddedItm = -1;
         }
         catch (Exception)
         {
-          this.DisplayErrorToaster("Une erreur s'est produite lors de la récupération du total d'éléments ajoutés");
+          DisplayErrorToaster("Une erreur s'est produite lors de la récupération du total d'éléments ajoutés");
           iSumOfAddedItm = -1;
         }
       }
       else
       {
-        this.DisplayErrorToaster("Gestionnaire de base de données pour inventaire itms non instancié");
+        DisplayErrorToaster("Gestionnaire de base de données pour inventaire itms non instancié");
         iSumOfAddedItm = -1;
       }
 
@@ -615,18 +615,18 @@ namespace ZenraDor.ViewModels
         }
         catch (OverflowException)
         {
-          this.DisplayErrorToaster("Le nbr d'éléments ajoutés est trop grand pour être affiché");
+          DisplayErrorToaster("Le nbr d'éléments ajoutés est trop grand pour être affiché");
           iNbrItm = -1;
         }
         catch (Exception)
         {
-          this.DisplayErrorToaster("Une erreur s'est produite lors de la récupération du nbr d'éléments ajoutés");
+          DisplayErrorToaster("Une erreur s'est produite lors de la récupération du nbr d'éléments ajoutés");
           iNbrItm = -1;
         }
       }
       else
       {
-        this.DisplayErrorToaster("Gestionnaire de base de données pour inventaire itms non instancié");
+        DisplayErrorToaster("Gestionnaire de base de données pour inventaire itms non instancié");
         iNbrItm = -1;
       }
 
