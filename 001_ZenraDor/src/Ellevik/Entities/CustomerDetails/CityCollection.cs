@@ -20,7 +20,7 @@ namespace ZenraDor.Entities.CustomerDetails
 
         public bool HasError
         {
-            get { return ReturnedError != null && string.IsNullOrEmpty(ReturnedError.Code); }
+            get { return ReturnedError != null && !string.IsNullOrEmpty(ReturnedError.Code); }
         }
     }
 

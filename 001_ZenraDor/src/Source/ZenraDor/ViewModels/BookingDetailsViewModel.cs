@@ -635,6 +635,7 @@ namespace ZenraDor.ViewModels
                     if (factory.SendProcessOk)
                     {
                         DisplayInfoToaster($"Article {returnedMess.ItemCode} associé à l'élèment {SelectedItem.ItemCategory}");
+                        BookingDetails.SkimanSheetCode = returnedMess.SkimanSheetCode ?? BookingDetails.SkimanSheetCode;
 
                         bool showLoading = false;
                         if (returnedMess.IsSettingRequired.HasValue)
