@@ -152,6 +152,11 @@ namespace ZenraDor.Controllers
                                     mainMenuSenderVM.LastScannedString = string.Empty;
                                 }
                             }
+                            else if (sender is MainMenu1ViewModel mainMenu1SenderVM && !string.IsNullOrEmpty(mainMenu1SenderVM.LastScannedString))
+                            {
+                                cpWelcomeCustomerPage.ViewModel.InputItemCodeComittedCmd.Execute(mainMenu1SenderVM.LastScannedString);
+                                mainMenu1SenderVM.LastScannedString = string.Empty;
+                            }
                         }
                     }
                     break;
@@ -182,6 +187,11 @@ namespace ZenraDor.Controllers
                                     cpOutputControlPage.ViewModel.ControlItemCmd.Execute(senderVM.LastScannedString);
                                     senderVM.LastScannedString = string.Empty;
                                 }
+                            }
+                            else if (sender is MainMenu1ViewModel mainMenu1SenderVM && !string.IsNullOrEmpty(mainMenu1SenderVM.LastScannedString))
+                            {
+                                cpOutputControlPage.ViewModel.ControlItemCmd.Execute(mainMenu1SenderVM.LastScannedString);
+                                mainMenu1SenderVM.LastScannedString = string.Empty;
                             }
                         }
                     }
