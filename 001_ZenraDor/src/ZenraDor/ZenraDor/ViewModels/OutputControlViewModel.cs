@@ -1,16 +1,11 @@
 using Acr.UserDialogs;
 using ZenraDor.Controllers;
-using ZenraDor.Entities.Activities;
 using ZenraDor.Entities.Common;
 using ZenraDor.Entities.OutputControl;
-using ZenraDor.Entities.TemporaryData;
 using ZenraDor.Helpers;
-using ZenraDor.Models;
 using ZenraDor.Platform.Common;
 using ZenraDor.Platform.Common.Connection;
 using ZenraDor.Platform.Common.MessageFactory;
-using ZenraDor.Platform.Common.TemporaryData;
-using ZenraDor.Platform.TemporaryData;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

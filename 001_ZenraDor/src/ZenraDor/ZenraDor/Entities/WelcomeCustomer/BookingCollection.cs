@@ -1,6 +1,5 @@
 using ZenraDor.Entities.Common;
 using ZenraDor.Entities.CustomerDetails;
-using ZenraDor.PageModels;
 using ZenraDor.Services;
 using System;
 using System.Collections.Generic;

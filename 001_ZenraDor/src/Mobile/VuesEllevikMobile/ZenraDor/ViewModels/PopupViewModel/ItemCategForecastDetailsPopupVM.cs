@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using ZenraDor.ApiUtilities;
 using ZenraDor.Entities.ItmCategForecast.Entity;
 using ZenraDor.Entities.ItmCategForecast.Model;
 using ZenraDor.Helpers;

@@ -3,7 +3,6 @@ using ZenraDor.Classes;
 using ZenraDor.Controllers;
 using ZenraDor.Entities.Common;
 using ZenraDor.Entities.OutputControl;
-using ZenraDor.Entities.Tasks;
 using ZenraDor.Helpers;
 using ZenraDor.ViewModels;
 using Sockets.Plugin;
