@@ -334,7 +334,6 @@ namespace Xamarin.Forms
     public abstract class BindingBase
     {
         public BindingMode Mode { get; set; }
-        public string StringFormat { get; set; }
     }
 
     /// <summary>
@@ -482,10 +481,16 @@ namespace Xamarin.Forms
                 return;
             }
 
+            object value = bResolved ? current : _property.DefaultValue;
+            if (!Internals.TypeConversion.TryConvert(value, _property.ReturnType, out value))
+            {
+                Console.Error.WriteLine("Binding: '" + current + "' can not be converted to type '" + _property.ReturnType + "' (" + Binding.Path + ")");
+                return;
+            }
             _applying = true;
             try
             {
-                _target.SetValueCore(_property, bResolved ? current : _property.DefaultValue, false, true);
+                _target.SetValueCore(_property, value, false, true);
             }
             finally
             {
