@@ -7,6 +7,7 @@ using Android.Views;
 using Android.Widget;
 using ZenraDor.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenraDor.Droid.AppVersion_Android))]
 namespace ZenraDor.Droid
 {
     public class AppVersion_Android : IAppVersion

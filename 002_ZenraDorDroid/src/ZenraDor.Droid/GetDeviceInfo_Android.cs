@@ -5,6 +5,7 @@ using Android.OS;
 using Android.Provider;
 using ZenraDor.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenraDor.Droid.GetDeviceInfo_Android))]
 namespace ZenraDor.Droid
 {
     public class GetDeviceInfo_Android : IGetDeviceInfo

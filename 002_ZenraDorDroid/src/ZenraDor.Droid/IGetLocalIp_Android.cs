@@ -5,6 +5,7 @@ using Android.Content;
 using Android.OS;
 using ZenraDor.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZenraDor.Droid.IGetLocalIp_Android))]
 namespace ZenraDor.Droid
 {
     public class IGetLocalIp_Android : IGetLocalIp

@@ -287,7 +287,7 @@ namespace ZenraDor.Platform.Common
 
         #region server connection
 
-        public async Task<(bool isChangeable, bool succes ,string sMesReturned)> IsConnectionChangeableAsync()
+        public async Task<(bool isCallEllevikOK, bool isChanged, string message)> IsConnectionChangeableAsync()
         {
             NetworkMessageFactory msgFactory = new NetworkMessageFactory(this.GetLastAddr());
             ConnectionGetMessage msgConnection = await Task.Run(msgFactory.IsMagChangeable);
@@ -648,7 +648,7 @@ namespace ZenraDor.Platform.Common
         /// </summary>
         /// <returns>Un tuple (vrai/faux + message d'erreur) : vrai si la connexion est faite, faux sinon ; 
         /// le message d'erreru est le message de l'erreur que le serveur renvoie</returns>
-        public async Task<(bool isConnectionOk, string sMsgReturned)> TryConnectionToPreviousAsync()
+        public async Task<(bool isConnected, string message)> TryConnectionToPreviousAsync()
         {
             (bool isConnectionOk, string sMsgReturned) TupleRet = (false, string.Empty);
 

@@ -2,7 +2,6 @@ using ZenraDor.Helpers.Const;
 using ZenraDor.Helpers.Device.PlaySoundHelp;
 using ZenraDor.Helpers.DTO;
 using ZenraDor.Helpers.Map;
-using ZenraDor.Helpers.Settings;
 using ZenraDor.Helpers.Tools;
 using ZenraDor.Models;
 using ZenraDor.Models.DataLayer.Service;

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 
 using ZenraDor.Entities.Common;
 using ZenraDor.Controllers;
-using ZenraDor.Storage;
 using ZenraDor.Platform.Common.Connection;
 
 

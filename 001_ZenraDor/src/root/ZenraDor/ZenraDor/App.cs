@@ -2,7 +2,6 @@ using System;
 
 using Xamarin.Forms;
 
-using ZenraDor.Data;
 using ZenraDor.Controllers;
 
 namespace ZenraDor

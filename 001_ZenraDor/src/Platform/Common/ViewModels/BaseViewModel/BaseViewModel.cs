@@ -326,7 +326,7 @@ namespace ZenraDor.ViewModels
         /// Method used in the set property to notify observer that a property has been modified
         /// </summary>
         /// <param name="propertyName">the property that has been modified</param>
-        public void OnPropertyChanged(string propertyName)
+        public void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }

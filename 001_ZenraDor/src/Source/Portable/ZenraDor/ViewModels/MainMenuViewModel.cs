@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using ZenraDor.Entities.Common;
 using ZenraDor.Helpers;
 using ZenraDor.Platform.Common.Connection;
-using ZenraDor.Resource.Localization;
 
 namespace ZenraDor.ViewModels
 {

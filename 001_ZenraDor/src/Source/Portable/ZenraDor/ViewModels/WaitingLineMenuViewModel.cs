@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using ZenraDor.Entities.Common;
 using ZenraDor.Controllers;
 using Xamarin.Forms;
-using ZenraDor.Resource.Localization;
 using ZenraDor.Platform.Common.Connection;
 
 namespace ZenraDor.ViewModels

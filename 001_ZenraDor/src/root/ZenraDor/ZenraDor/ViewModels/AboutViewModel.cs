@@ -4,7 +4,6 @@ using System.Windows.Input;
 
 using Xamarin.Forms;
 
-using ZenraDor.Data;
 using ZenraDor.Helpers;
 using ZenraDor.Controllers;
 using ZenraDor.Interfaces;

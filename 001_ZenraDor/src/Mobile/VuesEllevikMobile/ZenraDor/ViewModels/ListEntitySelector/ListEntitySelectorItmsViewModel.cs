@@ -1,6 +1,6 @@
 using ZenraDor.Controllers;
 using ZenraDor.Entities.Common;
-using ZenraDor.Entities.ListEntitySelector;
+using ZenraDor.Entities.ListeEntitySelector.Model;
 using ZenraDor.Platform.Common.Connection;
 using Xamarin.Forms;
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 
-using ZenraDor.Platform.Logging;
 using ZenraDor.Classes;
 using ZenraDor.Entities.Common;
 
