@@ -1,5 +1,4 @@
 using Plugin.Settings;
-using ZenraDor.Messages;
 using ZenraDor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -457,7 +457,7 @@ namespace ZenraDor.ViewModels
 
             if (factory.SendProcessOk)
             {
-                if (returnedItem != null && returnedItem.Item != null)
+                if (returnedItem != null && (returnedItem.Item != null || returnedItem.HasError))
                 {
                     if (returnedItem.HasError)
                     {
@@ -504,7 +504,7 @@ namespace ZenraDor.ViewModels
             // Traitement couleur ligne
             if (returnEntity.RentedItemCount != returnEntity.ReturnedItemCount)
             {
-                returnEntity.BackgroundColor = Color.White;
+                returnEntity.StartGradientColor = returnEntity.EndGradientColor = Color.White;
             }
             else
             {
@@ -536,7 +536,7 @@ namespace ZenraDor.ViewModels
                         }
                     default:
                         {
-                            returnEntity.BackgroundColor = Color.White;
+                            returnEntity.StartGradientColor = returnEntity.EndGradientColor = Color.White;
                             break;
                         }
                 }

@@ -438,6 +438,10 @@ namespace ZenraDor.ViewModels
                     }
                 }
             }
+            else
+            {
+                tResult = (true, "Vérification FL ouverte : " + messFactory.ErrorMessage);
+            }
 
             UserDialogs.Instance.HideLoading();
 

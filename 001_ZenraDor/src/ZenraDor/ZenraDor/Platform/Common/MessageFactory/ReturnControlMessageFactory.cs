@@ -52,7 +52,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
                 Code = sCode
             };
 
-            if(prevItmReturned != null)
+            if(prevItmReturned?.RentSheet != null)
             {
                 blMsg.PreviousItemReturned = new ReturnControlItmEntity()
                 {
