@@ -1,7 +1,6 @@
 using ZenraDor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ZenraDor.DataAccess;
 using ZenraDor.Pages.Controls;
 using ZenraDor.Pages.Behaviors;
 

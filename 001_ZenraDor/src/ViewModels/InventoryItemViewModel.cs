@@ -17,7 +17,6 @@ using ZenraDor.Platform.Common.Database;
 using ZenraDor.Platform.Common.Connection;
 using ZenraDor.Platform.Common.MessageFactory;
 using ZenraDor.Helpers;
-using ZenraDor.Views;
 
 namespace ZenraDor.ViewModels
 {

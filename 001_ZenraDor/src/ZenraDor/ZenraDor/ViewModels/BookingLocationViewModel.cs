@@ -13,7 +13,6 @@ using ZenraDor.Entities.BookingLocation;
 using ZenraDor.Entities.BookingLocation.Entity;
 using ZenraDor.Entities.Common;
 using ZenraDor.Helpers;
-using ZenraDor.Storage;
 using ZenraDor.Platform.Common.MessageFactory;
 using ZenraDor.Platform.Common.Connection;
 

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 
 using ZenraDor.Controllers;
-using ZenraDor.Storage;
 using ZenraDor.Entities.Caretaking.Model;
 using ZenraDor.Entities.Caretaking.Message;
 using ZenraDor.Entities.Common;

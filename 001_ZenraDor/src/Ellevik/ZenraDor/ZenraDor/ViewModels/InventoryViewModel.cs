@@ -4,7 +4,6 @@ using ZenraDor.Entities.Common;
 using ZenraDor.Entities.Inventory.Message;
 using ZenraDor.Entities.Inventory.Model;
 using ZenraDor.Entities.Inventory.Enum;
-using ZenraDor.Entities.User.Model;
 using ZenraDor.Controllers;
 using ZenraDor.Entities.Inventory;
 using ZenraDor.Platform.Common.MessageFactory;

@@ -10,13 +10,9 @@ using Xamarin.Forms;
 using ZenraDor.Entities.WaitingLine;
 using ZenraDor.Controllers;
 using ZenraDor.Platform.Common.MessageFactory;
-using ZenraDor.Platform.Common.Message;
 
 using ZenraDor.Entities.Common;
-using ZenraDor.Resource.Localization;
-using ZenraDor.Entities.Booking;
 using ZenraDor.Platform.Common.Connection;
-using ZenraDor.Platform.Common.Bluetooth;
 using System.Threading.Tasks;
 using ZenraDor.Helpers;
 

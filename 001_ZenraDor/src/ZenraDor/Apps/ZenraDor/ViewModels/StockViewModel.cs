@@ -6,7 +6,6 @@ using ZenraDor.Controllers;
 using Xamarin.Forms;
 using ZenraDor.Entities.Common;
 using ZenraDor.Entities.Stock.Entity;
-using ZenraDor.Entities.Stock.Message;
 using ZenraDor.Entities.Stock.Model;
 using ZenraDor.Entities.Magasin;
 using ZenraDor.Entities.Inventory.Model;

@@ -2,8 +2,6 @@ namespace ZenraDor.Pages
 {
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
-	using ZenraDor.Utilities;
-	using ZenraDor.Models;
 	using ZenraDor.ViewModels;
     /// <summary>
     /// La page du modèle d'affichage « Inventaire »

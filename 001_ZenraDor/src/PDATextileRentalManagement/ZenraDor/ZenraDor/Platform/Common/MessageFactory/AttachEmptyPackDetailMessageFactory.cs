@@ -1,4 +1,3 @@
-using ZenraDor.Platform.Logging;
 using ZenraDor.Entities.Common.Message;
 using ZenraDor.Entities.AttachEmptyPackDetail.Message;
 using ZenraDor.Classes;
