@@ -54,7 +54,7 @@ namespace ZenraDor.ViewModels
                             if (iResCode == 10)
                             {
                                 CaretakingModel ctModel = new CaretakingModel(resLoad.receivedMessage.CaretakingEntity);
-                                if (ctModel != null)
+                                if (ctModel.CtEntity != null && ctModel.CtEntity.Rentsheet != null)
                                 {
                                     if (!string.IsNullOrEmpty(ctModel.CtEntity.Rentsheet.InDateTimeStr))
                                     {
@@ -138,7 +138,7 @@ namespace ZenraDor.ViewModels
             ItemSelectedCmd = new Command<BaseModel>(async (SelectedModel) =>
             {
                 CaretakingModel caretakingItem = SelectedModel as CaretakingModel;
-                if (caretakingItem != null && caretakingItem.CtEntity != null
+                if (caretakingItem != null && !caretakingItem.IsHeader && caretakingItem.CtEntity != null
                     && caretakingItem.CtEntity.Item != null && caretakingItem.CtEntity.Customer != null && caretakingItem.CtEntity.Rentsheet != null)
                 {
                     string smessage = "Sortie : " +

@@ -39,7 +39,7 @@ namespace ZenraDor.Entities.WaitingLine
         {
             get
             {
-                string strName = Name.Trim();
+                string strName = (Name ?? string.Empty).Trim();
                 if(strName.Length > 10)
                 {
                     strName = Name.Remove(10) + ".";

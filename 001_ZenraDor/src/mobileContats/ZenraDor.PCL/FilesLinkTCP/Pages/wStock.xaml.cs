@@ -307,6 +307,7 @@ namespace ZenraDor.Pages
 
 						pausingEvent.WaitOne();
 						ResetPausingEvent();
+						bMsgFinaly = false;
 					}
 				}
 				else // Management de l'erreur retournée
@@ -620,7 +621,7 @@ namespace ZenraDor.Pages
 						oInfosProduct.SetBinding(TapGestureRecognizer.CommandProperty, "TapOnStckCmd");
 						oInfosProduct.SetBinding(TapGestureRecognizer.CommandParameterProperty, "produitInfos");
 						slContainer.GestureRecognizers.Add(oInfosProduct);
-						isReteLiv = false;
+						isReteLiv = isPxVente = false;
 
 					}
 
