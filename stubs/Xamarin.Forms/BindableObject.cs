@@ -260,14 +260,15 @@ namespace Xamarin.Forms
                 }
                 BindingContextHasChanged();
             }
-            OnPropertyChanged(property.PropertyName);
-            property.PropertyChanged?.Invoke(this, oldValue, value);
-
+            // As Xamarin.Forms: a two-way binding updates its source before the change is notified
             BindingExpression binding;
             if (!fromBinding && _bindings.TryGetValue(property, out binding))
             {
                 binding.WriteBack(value);
             }
+
+            OnPropertyChanged(property.PropertyName);
+            property.PropertyChanged?.Invoke(this, oldValue, value);
         }
 
         #endregion
