@@ -8,14 +8,14 @@ namespace ZenraDor.Droid.Renderers
     /// </summary>
     public class CustomPopupRenderer
     {
-        public CustomPopupRenderer(Context context)
-        {
-            Context = context;
-        }
-
         /// <summary>
         /// Le contexte (l'activité) d'affichage
         /// </summary>
-        public Context Context { get; }
+        private readonly Context context;
+
+        public CustomPopupRenderer(Context context)
+        {
+            this.context = context;
+        }
     }
 }

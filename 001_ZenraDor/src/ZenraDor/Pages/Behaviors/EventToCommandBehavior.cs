@@ -24,17 +24,13 @@ namespace ZenraDor.Pages.Behaviors
 
         #region Attributes
 
+        private View associatedObject;
         private EventInfo eventInfo;
         private Delegate eventHandler;
 
         #endregion
 
         #region Properties
-
-        /// <summary>
-        /// L'élément auquel le comportement est attaché
-        /// </summary>
-        public View AssociatedObject { get; private set; }
 
         /// <summary>
         /// Nom de l'événement écouté
@@ -71,7 +67,7 @@ namespace ZenraDor.Pages.Behaviors
         {
             base.OnAttachedTo(bindable);
 
-            AssociatedObject = bindable;
+            associatedObject = bindable;
 
             // Le comportement se lie au même contexte que son élément
             BindingContext = bindable.BindingContext;
@@ -96,7 +92,7 @@ namespace ZenraDor.Pages.Behaviors
             }
 
             bindable.BindingContextChanged -= OnAssociatedBindingContextChanged;
-            AssociatedObject = null;
+            associatedObject = null;
 
             base.OnDetachingFrom(bindable);
         }
@@ -107,7 +103,7 @@ namespace ZenraDor.Pages.Behaviors
 
         private void OnAssociatedBindingContextChanged(object sender, EventArgs e)
         {
-            BindingContext = AssociatedObject.BindingContext;
+            BindingContext = associatedObject.BindingContext;
         }
 
         private void OnEvent(object sender, object eventArgs)

@@ -74,7 +74,6 @@ namespace ZenraDor.Helpers
         public static string NomDernierPoste
         {
             get { return CrossSettings.Current.GetValueOrDefault(NomDernierPosteKey, string.Empty); }
-            set { CrossSettings.Current.AddOrUpdateValue(NomDernierPosteKey, value); }
         }
 
         /// <summary>
