@@ -70,7 +70,7 @@ namespace EllevikServer.Handlers
                         rows.Add(Data(Accueil.Int(xCreneau, "num"), (string)xCreneau.Attribute("libelle"), Accueil.Field(xRequest, "Date"), iBooked, iDispo));
                     }
 
-                    return Reply.Ok(ReplyRoot, 10, null, new XElement("ForecastDetails", new XElement("Lst", rows)));
+                    return Reply.Ok(ReplyRoot, 10, "Planning " + sCode + " " + sSize + " du " + Accueil.Field(xRequest, "Date"), new XElement("ForecastDetails", new XElement("Lst", rows)));
 
                 default:
                     return Reply.Error(ReplyRoot, -1, "Action " + (string)xRequest.Attribute("action") + " inconnue");
