@@ -2,7 +2,7 @@
 # Stand-in for the shop's Wi-Fi LAN: a network namespace "pocket" with a veth pair inside it, the device end
 # wlan0 (10.210.0.2/24) and the Ellevik server end ellevik0 (10.210.0.1/24). The host name resolves to the
 # device's address there (ip netns exec lays /etc/netns/pocket/hosts over /etc/hosts). Nothing leaves it.
-# Usage: stubs/Network/pocket.sh   (then: ip netns exec pocket <command>)
+# Usage: stubs/Network/pocket.sh [command...]   (makes the namespace if needed, then runs the command in it)
 set -e
 if ! ip netns list | grep -qw pocket; then
     ip netns add pocket
@@ -15,3 +15,4 @@ if ! ip netns list | grep -qw pocket; then
 fi
 mkdir -p /etc/netns/pocket
 printf '127.0.0.1 localhost\n10.210.0.2 %s\n' "$(hostname)" > /etc/netns/pocket/hosts
+if [ $# -gt 0 ]; then exec ip netns exec pocket "$@"; fi
