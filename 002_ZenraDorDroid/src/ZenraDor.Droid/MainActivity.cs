@@ -89,7 +89,7 @@ namespace ZenraDor.Droid
                 {
                     bSpec = false;
                     inputStack.Append((char)keyEvent.UnicodeChar);
-                    iArrayStr = 0;
+                    iArrayStr = inputStack.Length - 1;
                 }
 
                 result = true;

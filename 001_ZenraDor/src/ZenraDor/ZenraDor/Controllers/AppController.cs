@@ -239,7 +239,7 @@ namespace ZenraDor.Controllers
                 // Display the about pafe
                 case NavigationCommand.About:
                     var cpAboutPage = await DisplayPage<About, AboutViewModel>();
-                    cpAboutPage.ViewModel.InitializeData(connManager.GetServerDeviceCode());
+                    cpAboutPage?.ViewModel.InitializeData(connManager.GetServerDeviceCode());
                     break;
 
                 // Displayt the Queue In / Out page
@@ -425,7 +425,7 @@ namespace ZenraDor.Controllers
                     if (connManager.IsConnected())
                     {
                         var cpSizeItmPackPage = await DisplayPage<SizeItmPack, SizeItmPackViewModel> ();
-                        cpSizeItmPackPage.ViewModel.ResetData();
+                        cpSizeItmPackPage?.ViewModel.ResetData();
                     }
                     break;
 
