@@ -24,8 +24,10 @@
 //                                            its current page, then pops); false: nobody handled it
 // Elsewhere, for the platform: Application.SendStart/SendSleep/SendResume, Page.SendAppearing/SendDisappearing,
 // Button/ImageButton.SendClicked, Entry.SendCompleted, TapGestureRecognizer.SendTapped(view),
-// ListView.NotifyRowTapped(index), ItemsView/ListView.TemplatedItems, ScrollView.SendScrollFinished,
-// VisualElement.Focus/Unfocus, DependencyService.Initialize(assemblies).
+// ListView.NotifyRowTapped(index), ItemsView/ListView.TemplatedItems (the rows), CollectionView.SelectedItem,
+// Picker.SelectedIndex, CheckBox.IsChecked, Entry.Text (two-way), ScrollView.SendScrollFinished,
+// VisualElement.Focus/Unfocus, DependencyService.Initialize(assemblies). Element.StyleId holds the x:Name.
+// Call MainThread.WaitIdle/Invoke from another thread than the main one.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

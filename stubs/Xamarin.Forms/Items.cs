@@ -146,6 +146,8 @@ namespace Xamarin.Forms
         {
             foreach (var row in Rows)
             {
+                // The old rows stop following their items
+                row.BindingContext = null;
                 row.Parent = null;
             }
             var rows = new List<TRow>();
