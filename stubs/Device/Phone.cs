@@ -185,7 +185,7 @@ namespace ZenraDor.Device
 
                 var rows = ScreenText.Rows(lstLists[0]);
                 int iIndex;
-                if (!int.TryParse(sRow, out iIndex))
+                if (!int.TryParse(sRow, out iIndex) || iIndex >= rows.Count)
                 {
                     iIndex = rows.FindIndex(r => ScreenText.RowText(r) == sRow);
                     if (iIndex < 0)
@@ -340,7 +340,7 @@ namespace ZenraDor.Device
                 action();
                 return Task.CompletedTask;
             });
-            if (!task.Wait(iMainThreadTimeoutMs))
+            if (Task.WhenAny(task, Task.Delay(iMainThreadTimeoutMs)).GetAwaiter().GetResult() != task)
                 throw new TimeoutException("The app's main thread does not respond");
             task.GetAwaiter().GetResult();
         }

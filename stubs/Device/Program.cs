@@ -5,7 +5,7 @@
 //   camera <code> [format]          the camera reads the code (ZXing format, EAN_13 by default)
 //   tap <name or text>              a button, image button or tappable element
 //   type <entry name> <text>        types the text into the entry, then Completed
-//   select [<list name>] <row>      a list row, by index (from 0) or text
+//   select [<list name>] <row>      a list row, by index (from 0) or by text
 //   back                            the back button
 //   answer <answer>                 the open dialog: ok, cancel, a button, a choice, a text, or "login password"
 //   (empty line)                    shows the screen again
