@@ -1,7 +1,7 @@
 // Stand-in for the Ellevik back-end server (not available here): listens on TCP 7391 of the given address (request =
 // UTF-8 text ended by one 0 byte; reply = UTF-8 text, then the connection is closed) and answers the UDP discovery
-// (datagram received on port 7306, the same bytes sent back to the sender's address on port 7307 from the listen
-// address). Each request goes to the IHandler of its root element.
+// (datagram received on port 7306, which the other servers of the LAN share; the same bytes sent back to the sender's
+// address on port 7307 from the listen address). Each request goes to the IHandler of its root element.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,7 +53,10 @@ namespace EllevikServer
             this.bStopped = false;
             this.tcpListener = new TcpListener(ipAddress, TcpPort);
             this.tcpListener.Start();
-            this.udpReceiver = new UdpClient(new IPEndPoint(IPAddress.Any, DiscoveryPort));
+            // Several servers of the LAN each answer the discovery broadcast
+            this.udpReceiver = new UdpClient();
+            this.udpReceiver.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            this.udpReceiver.Client.Bind(new IPEndPoint(IPAddress.Any, DiscoveryPort));
             this.udpReceiver.EnableBroadcast = true;
             this.udpSender = new UdpClient(new IPEndPoint(ipAddress, 0));
 
