@@ -211,17 +211,6 @@ namespace Xamarin.Forms
             SetValueCore(property, value, false, false);
         }
 
-        public void ClearValue(BindableProperty property)
-        {
-            SetValueCore(property, property.DefaultValue, false, false);
-            _values.Remove(property);
-        }
-
-        public bool IsSet(BindableProperty targetProperty)
-        {
-            return _values.ContainsKey(targetProperty);
-        }
-
         internal void SetValueCore(BindableProperty property, object value, bool isInherited, bool fromBinding)
         {
             if (value != null && !property.ReturnType.IsInstanceOfType(value))

@@ -63,13 +63,11 @@ namespace Xamarin.Forms
         public static readonly BindableProperty KeyboardProperty = BindableProperty.Create("Keyboard", typeof(Keyboard), typeof(InputView), Keyboard.Default);
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create("Placeholder", typeof(string), typeof(InputView), null);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(InputView), Color.Default);
-        public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create("MaxLength", typeof(int), typeof(InputView), int.MaxValue);
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
         public Keyboard Keyboard { get { return (Keyboard)GetValue(KeyboardProperty); } set { SetValue(KeyboardProperty, value); } }
         public string Placeholder { get { return (string)GetValue(PlaceholderProperty); } set { SetValue(PlaceholderProperty, value); } }
         public Color TextColor { get { return (Color)GetValue(TextColorProperty); } set { SetValue(TextColorProperty, value); } }
-        public int MaxLength { get { return (int)GetValue(MaxLengthProperty); } set { SetValue(MaxLengthProperty, value); } }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
     }
@@ -81,8 +79,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty IsPasswordProperty = BindableProperty.Create("IsPassword", typeof(bool), typeof(Entry), false);
         public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create("ReturnType", typeof(ReturnType), typeof(Entry), ReturnType.Default);
-        public static readonly BindableProperty ReturnCommandProperty = BindableProperty.Create("ReturnCommand", typeof(ICommand), typeof(Entry), null);
-        public static readonly BindableProperty ReturnCommandParameterProperty = BindableProperty.Create("ReturnCommandParameter", typeof(object), typeof(Entry), null);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(Entry), 14d);
         public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create("FontAttributes", typeof(FontAttributes), typeof(Entry), FontAttributes.None);
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create("HorizontalTextAlignment", typeof(TextAlignment), typeof(Entry), TextAlignment.Start);
@@ -90,8 +86,6 @@ namespace Xamarin.Forms
 
         public bool IsPassword { get { return (bool)GetValue(IsPasswordProperty); } set { SetValue(IsPasswordProperty, value); } }
         public ReturnType ReturnType { get { return (ReturnType)GetValue(ReturnTypeProperty); } set { SetValue(ReturnTypeProperty, value); } }
-        public ICommand ReturnCommand { get { return (ICommand)GetValue(ReturnCommandProperty); } set { SetValue(ReturnCommandProperty, value); } }
-        public object ReturnCommandParameter { get { return GetValue(ReturnCommandParameterProperty); } set { SetValue(ReturnCommandParameterProperty, value); } }
         public double FontSize { get { return (double)GetValue(FontSizeProperty); } set { SetValue(FontSizeProperty, value); } }
         public FontAttributes FontAttributes { get { return (FontAttributes)GetValue(FontAttributesProperty); } set { SetValue(FontAttributesProperty, value); } }
         public TextAlignment HorizontalTextAlignment { get { return (TextAlignment)GetValue(HorizontalTextAlignmentProperty); } set { SetValue(HorizontalTextAlignmentProperty, value); } }
@@ -109,11 +103,6 @@ namespace Xamarin.Forms
                 return;
             }
             Completed?.Invoke(this, EventArgs.Empty);
-            var command = ReturnCommand;
-            if (command != null && command.CanExecute(ReturnCommandParameter))
-            {
-                command.Execute(ReturnCommandParameter);
-            }
         }
     }
 
@@ -137,7 +126,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create("ImageSource", typeof(ImageSource), typeof(Button), null);
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create("CornerRadius", typeof(int), typeof(Button), -1);
         public static readonly BindableProperty BorderColorProperty = BindableProperty.Create("BorderColor", typeof(Color), typeof(Button), Color.Default);
-        public static readonly BindableProperty BorderWidthProperty = BindableProperty.Create("BorderWidth", typeof(double), typeof(Button), -1d);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create("Padding", typeof(Thickness), typeof(Button), default(Thickness));
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
@@ -150,7 +138,6 @@ namespace Xamarin.Forms
         public ImageSource ImageSource { get { return (ImageSource)GetValue(ImageSourceProperty); } set { SetValue(ImageSourceProperty, value); } }
         public int CornerRadius { get { return (int)GetValue(CornerRadiusProperty); } set { SetValue(CornerRadiusProperty, value); } }
         public Color BorderColor { get { return (Color)GetValue(BorderColorProperty); } set { SetValue(BorderColorProperty, value); } }
-        public double BorderWidth { get { return (double)GetValue(BorderWidthProperty); } set { SetValue(BorderWidthProperty, value); } }
         public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
 
         /// <summary>
@@ -163,8 +150,6 @@ namespace Xamarin.Forms
         }
 
         public event EventHandler Clicked;
-        public event EventHandler Pressed;
-        public event EventHandler Released;
 
         protected override bool IsEnabledCore
         {
@@ -180,8 +165,6 @@ namespace Xamarin.Forms
             {
                 return;
             }
-            Pressed?.Invoke(this, EventArgs.Empty);
-            Released?.Invoke(this, EventArgs.Empty);
             Clicked?.Invoke(this, EventArgs.Empty);
             var command = Command;
             if (command != null && command.CanExecute(CommandParameter))
@@ -431,12 +414,6 @@ namespace Xamarin.Forms
     public class UrlWebViewSource : WebViewSource
     {
         public string Url { get; set; }
-    }
-
-    public class HtmlWebViewSource : WebViewSource
-    {
-        public string Html { get; set; }
-        public string BaseUrl { get; set; }
     }
 
     public class WebView : View

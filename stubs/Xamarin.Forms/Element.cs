@@ -36,7 +36,6 @@ namespace Xamarin.Forms
                 _parent?.RemoveContextChild(this);
                 _parent = value;
                 _parent?.AddContextChild(this);
-                OnParentSet();
                 OnPropertyChanged("Parent");
             }
         }
@@ -50,18 +49,12 @@ namespace Xamarin.Forms
         }
 
         public string StyleId { get; set; }
-        public string AutomationId { get; set; }
-        public string ClassId { get; set; }
 
         public IList<Effect> Effects { get; } = new List<Effect>();
 
         #endregion
 
         #region Methods
-
-        protected virtual void OnParentSet()
-        {
-        }
 
         /// <summary>
         /// The element registered under this name in the nearest name scope (x:Name), or null.
@@ -201,11 +194,9 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create("BackgroundColor", typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create("HeightRequest", typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create("WidthRequest", typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty OpacityProperty = BindableProperty.Create("Opacity", typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty ScaleProperty = BindableProperty.Create("Scale", typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty ScaleXProperty = BindableProperty.Create("ScaleX", typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty ScaleYProperty = BindableProperty.Create("ScaleY", typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty InputTransparentProperty = BindableProperty.Create("InputTransparent", typeof(bool), typeof(VisualElement), false);
         public static readonly BindableProperty StyleProperty = BindableProperty.Create("Style", typeof(Style), typeof(VisualElement), null);
 
         #endregion
@@ -266,12 +257,6 @@ namespace Xamarin.Forms
             set { SetValue(WidthRequestProperty, value); }
         }
 
-        public double Opacity
-        {
-            get { return (double)GetValue(OpacityProperty); }
-            set { SetValue(OpacityProperty, value); }
-        }
-
         public double Scale
         {
             get { return (double)GetValue(ScaleProperty); }
@@ -288,12 +273,6 @@ namespace Xamarin.Forms
         {
             get { return (double)GetValue(ScaleYProperty); }
             set { SetValue(ScaleYProperty, value); }
-        }
-
-        public bool InputTransparent
-        {
-            get { return (bool)GetValue(InputTransparentProperty); }
-            set { SetValue(InputTransparentProperty, value); }
         }
 
         public Style Style

@@ -67,8 +67,6 @@ namespace Xamarin.Forms
             }
         }
 
-        public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
-
         #endregion
 
         #region Life cycle
@@ -241,8 +239,6 @@ namespace Xamarin.Forms
 
         public static readonly BindableProperty TitleProperty = BindableProperty.Create("Title", typeof(string), typeof(Page), null);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create("Padding", typeof(Thickness), typeof(Page), default(Thickness));
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create("IsBusy", typeof(bool), typeof(Page), false);
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create("IconImageSource", typeof(ImageSource), typeof(Page), null);
 
         private bool _hasAppeared;
 
@@ -257,15 +253,13 @@ namespace Xamarin.Forms
 
         public string Title { get { return (string)GetValue(TitleProperty); } set { SetValue(TitleProperty, value); } }
         public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
-        public bool IsBusy { get { return (bool)GetValue(IsBusyProperty); } set { SetValue(IsBusyProperty, value); } }
-        public ImageSource IconImageSource { get { return (ImageSource)GetValue(IconImageSourceProperty); } set { SetValue(IconImageSourceProperty, value); } }
 
         public INavigation Navigation { get; private set; }
 
         /// <summary>
         /// True between SendAppearing and SendDisappearing (the page is shown).
         /// </summary>
-        public bool HasAppeared { get { return _hasAppeared; } }
+        internal bool HasAppeared { get { return _hasAppeared; } }
 
         #endregion
 
@@ -372,12 +366,10 @@ namespace Xamarin.Forms
     {
         #region Attached properties
 
-        public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(Page), true);
+        public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
         public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
         public static readonly BindableProperty TitleViewProperty = BindableProperty.CreateAttached("TitleView", typeof(View), typeof(NavigationPage), null,
             propertyChanged: (b, o, n) => Layout.Reparent(b as Element, (Element)o, (Element)n));
-        public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create("BarBackgroundColor", typeof(Color), typeof(NavigationPage), Color.Default);
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create("BarTextColor", typeof(Color), typeof(NavigationPage), Color.Default);
 
         public static bool GetHasNavigationBar(BindableObject page) { return (bool)page.GetValue(HasNavigationBarProperty); }
         public static void SetHasNavigationBar(BindableObject page, bool value) { page.SetValue(HasNavigationBarProperty, value); }
@@ -409,8 +401,6 @@ namespace Xamarin.Forms
         public Page CurrentPage { get { return Stack.Count > 0 ? Stack[Stack.Count - 1] : null; } }
         public Page RootPage { get { return Stack.Count > 0 ? Stack[0] : null; } }
         public int StackDepth { get { return Stack.Count; } }
-        public Color BarBackgroundColor { get { return (Color)GetValue(BarBackgroundColorProperty); } set { SetValue(BarBackgroundColorProperty, value); } }
-        public Color BarTextColor { get { return (Color)GetValue(BarTextColorProperty); } set { SetValue(BarTextColorProperty, value); } }
 
         #endregion
 

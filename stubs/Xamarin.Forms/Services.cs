@@ -323,12 +323,8 @@ namespace Xamarin.Forms
     public static class Device
     {
         public const string Android = "Android";
-        public const string iOS = "iOS";
-        public const string UWP = "UWP";
 
         public static string RuntimePlatform { get { return Android; } }
-
-        public static bool IsInvokeRequired { get { return !Internals.MainThread.IsMainThread; } }
 
         /// <summary>
         /// Queues the action on the main thread (it runs later, even when called from the main thread).

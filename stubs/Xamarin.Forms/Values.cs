@@ -54,10 +54,6 @@ namespace Xamarin.Forms
         public double A { get { return _a; } }
         public bool IsDefault { get { return _isDefault; } }
 
-        public double Hue { get { double h, s, l; ToHsl(out h, out s, out l); return h; } }
-        public double Saturation { get { double h, s, l; ToHsl(out h, out s, out l); return s; } }
-        public double Luminosity { get { double h, s, l; ToHsl(out h, out s, out l); return l; } }
-
         #endregion
 
         #region Named colors
@@ -68,8 +64,6 @@ namespace Xamarin.Forms
         public static readonly Color White = FromRgb(255, 255, 255);
         public static readonly Color Red = FromRgb(255, 0, 0);
         public static readonly Color Green = FromRgb(0, 128, 0);
-        public static readonly Color Blue = FromRgb(0, 0, 255);
-        public static readonly Color Yellow = FromRgb(255, 255, 0);
         public static readonly Color Orange = FromRgb(255, 165, 0);
         public static readonly Color Gray = FromRgb(128, 128, 128);
         public static readonly Color DimGray = FromRgb(105, 105, 105);
@@ -137,7 +131,7 @@ namespace Xamarin.Forms
             }
         }
 
-        public static Color FromHsla(double h, double s, double l, double a = 1)
+        private static Color FromHsla(double h, double s, double l, double a)
         {
             double r = l, g = l, b = l;
             if (s != 0)
@@ -166,15 +160,10 @@ namespace Xamarin.Forms
             return FromHsla(h, s, Clamp(l + delta), _a);
         }
 
-        public Color MultiplyAlpha(double alpha)
-        {
-            return new Color(_r, _g, _b, _a * alpha);
-        }
-
         /// <summary>
         /// "#AARRGGBB".
         /// </summary>
-        public string ToHex()
+        private string ToHex()
         {
             return "#" + ToByte(_a).ToString("X2") + ToByte(_r).ToString("X2") + ToByte(_g).ToString("X2") + ToByte(_b).ToString("X2");
         }
@@ -630,9 +619,6 @@ namespace Xamarin.Forms
         public static Keyboard Numeric { get; } = new Keyboard("Numeric");
         public static Keyboard Email { get; } = new Keyboard("Email");
         public static Keyboard Telephone { get; } = new Keyboard("Telephone");
-        public static Keyboard Url { get; } = new Keyboard("Url");
-        public static Keyboard Chat { get; } = new Keyboard("Chat");
-        public static Keyboard Plain { get; } = new Keyboard("Plain");
 
         public override string ToString()
         {
