@@ -80,6 +80,11 @@ namespace ZenraDor.Device
             return Dialogs().Dialogs.Count > 0 || Alerts.Pending.Count > 0;
         }
 
+        public bool IsLoading()
+        {
+            return Dialogs().IsLoading;
+        }
+
         public bool IsClosed()
         {
             return activity.IsFinishing;
@@ -134,7 +139,7 @@ namespace ZenraDor.Device
         }
 
         /// <summary>
-        /// Taps a button, an image button or an element with a tap gesture, found by x:Name or by its text.
+        /// Taps a button, an image button or an element with a tap gesture, found by x:Name, by its text or by its image.
         /// </summary>
         public void Tap(string sTarget)
         {
@@ -405,7 +410,8 @@ namespace ZenraDor.Device
             var lstShown = Shown().Where(fits).ToList();
             var element = lstShown.FirstOrDefault(e => e.StyleId == sTarget)
                 ?? lstShown.FirstOrDefault(e => ScreenText.TextOf(e) == sTarget)
-                ?? lstShown.FirstOrDefault(e => ScreenText.TextOf(e)?.Contains(sTarget, StringComparison.OrdinalIgnoreCase) == true);
+                ?? lstShown.FirstOrDefault(e => ScreenText.TextOf(e)?.Contains(sTarget, StringComparison.OrdinalIgnoreCase) == true)
+                ?? lstShown.FirstOrDefault(e => ScreenText.ImageOf(e) == sTarget);
             if (element == null)
                 throw new ArgumentException("Nothing shown is '" + sTarget + "'");
             if (element is VisualElement visual && !visual.IsEnabled)

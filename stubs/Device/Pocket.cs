@@ -11,7 +11,7 @@
 //   void Keys(string sText)                           key strokes of a hardware scanner/keyboard, then Enter
 //   void Intent(string sCode)                         a scanner broadcast intent (ScanReceiver's action)
 //   void Camera(string sCode, string sFormat = null)  the camera reads a code (ZXing format, EAN_13 by default)
-//   void Tap(string sTarget)                          a button, image button or tappable element (x:Name or text)
+//   void Tap(string sTarget)                          a button, image button or tappable element (x:Name, text or image)
 //   void Type(string sEntry, string sText)            sets an entry's Text (by x:Name), then Completed
 //   void Select(string sRow, string sList = null)     a list row by index or text
 //   void Back()                                       the back button
@@ -20,6 +20,7 @@
 //   void Do(string sLine)                             one console line (see Program.cs for the syntax)
 //   bool WaitIdle(TimeSpan timeout)                   the main thread has nothing to do (false on timeout)
 //   bool HasDialog                                    a dialog waits for the user's answer
+//   bool IsLoading                                    the loading indicator is shown
 //   bool IsClosed                                     the app has closed (back on the last page)
 //   IReadOnlyList<string> Errors                      exceptions that escaped work on the main thread
 using System;
@@ -83,6 +84,11 @@ namespace ZenraDor.Device
         public bool HasDialog
         {
             get { return (bool)Call(nameof(Phone.HasDialog)); }
+        }
+
+        public bool IsLoading
+        {
+            get { return (bool)Call(nameof(Phone.IsLoading)); }
         }
 
         public bool IsClosed

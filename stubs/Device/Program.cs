@@ -3,7 +3,7 @@
 //   keys <text>                     key strokes of the hardware scanner/keyboard, then Enter
 //   intent <code>                   the scanner's broadcast intent with the code
 //   camera <code> [format]          the camera reads the code (ZXing format, EAN_13 by default)
-//   tap <name or text>              a button, image button or tappable element
+//   tap <name, text or image>       a button, image button or tappable element
 //   type <entry name> <text>        types the text into the entry, then Completed
 //   select [<list name>] <row>      a list row, by index (from 0) or by text
 //   back                            the back button
@@ -51,7 +51,7 @@ namespace ZenraDor.Device
 
         #region Screen
         /// <summary>
-        /// Waits until the app has settled (idle for a moment, or a dialog waits), then shows the screen.
+        /// Waits until the app has settled (idle without loading for a moment, or a dialog waits), then shows the screen.
         /// </summary>
         static void Show(Pocket pocket)
         {
@@ -59,7 +59,7 @@ namespace ZenraDor.Device
             var idleSince = TimeSpan.Zero;
             while (watch.Elapsed < TimeSpan.FromSeconds(10))
             {
-                if (!pocket.WaitIdle(TimeSpan.FromMilliseconds(100)) && !pocket.HasDialog)
+                if (!(pocket.WaitIdle(TimeSpan.FromMilliseconds(100)) && !pocket.IsLoading) && !pocket.HasDialog)
                 {
                     idleSince = watch.Elapsed;
                     continue;

@@ -1,7 +1,7 @@
 // Stand-in for the Android device's screen (not available here): what the phone shows, as text. The page
 // (the last modal page, else the navigation's current page) with its title and title bar (NavigationPage's
 // TitleView), its visible elements with their bound texts, lists with one line a row (each row made from the
-// ItemTemplate with its item), the open popup (PopupNavigation), the open dialogs (Acr.UserDialogs and
+// ItemTemplate with its item; then its image-only buttons and the colour it is painted with), the open popup (PopupNavigation), the open dialogs (Acr.UserDialogs and
 // Page.DisplayAlert), the toasts since the last action and the loading text while it is shown.
 using System;
 using System.Collections.Generic;
@@ -159,7 +159,35 @@ namespace ZenraDor.Device
         /// </summary>
         public static string RowText(Element row)
         {
-            return Join(row);
+            return Join(row)
+                + string.Concat(Walk(row).Where(e => e is Button b && string.IsNullOrEmpty(b.Text) || e is ImageButton).Select(e => " (" + ImageOf(e) + ")"))
+                + RowColor(row);
+        }
+
+        /// <summary>
+        /// The image file of a button or image button, or null.
+        /// </summary>
+        public static string ImageOf(Element element)
+        {
+            switch (element)
+            {
+                case Button button: return button.ImageSource == null ? null : FileOf(button.ImageSource);
+                case ImageButton imageButton: return imageButton.Source == null ? null : FileOf(imageButton.Source);
+                default: return null;
+            }
+        }
+
+        /// <summary>
+        /// The colour a row is painted with (its background, else the start of its gradient), or nothing.
+        /// </summary>
+        static string RowColor(Element row)
+        {
+            var color = (row as VisualElement)?.BackgroundColor ?? Color.Default;
+            if (color.IsDefault)
+                color = row.GetType().GetProperty("StartGradientColor")?.GetValue(row) as Color? ?? Color.Default;
+            if (color.IsDefault)
+                return string.Empty;
+            return ColorName(System.Drawing.Color.FromArgb((int)(color.R * 255), (int)(color.G * 255), (int)(color.B * 255)));
         }
 
         /// <summary>
