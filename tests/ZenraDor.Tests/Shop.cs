@@ -99,7 +99,8 @@ namespace ZenraDor.Tests
 
         #region Waiting
         /// <summary>
-        /// Waits until the app is idle (or waits on a dialog) and the screen shows the text; returns the screen.
+        /// Waits until the app is idle without loading (or waits on a dialog) and the screen shows the text;
+        /// returns the screen.
         /// </summary>
         public string WaitFor(string sText)
         {
@@ -107,7 +108,8 @@ namespace ZenraDor.Tests
         }
 
         /// <summary>
-        /// Waits until the app is idle (or waits on a dialog) and the screen fits; returns the screen.
+        /// Waits until the app is idle without loading (or waits on a dialog) and the screen fits; returns the
+        /// screen.
         /// </summary>
         public string WaitUntil(Func<string, bool> fits, string sWhat)
         {
@@ -115,7 +117,7 @@ namespace ZenraDor.Tests
             var sScreen = string.Empty;
             while (watch.Elapsed < Timeout)
             {
-                var bSettled = Pocket.WaitIdle(TimeSpan.FromMilliseconds(100)) || Pocket.HasDialog;
+                var bSettled = (Pocket.WaitIdle(TimeSpan.FromMilliseconds(100)) && !Pocket.IsLoading) || Pocket.HasDialog;
                 sScreen = Pocket.Screen();
                 if (bSettled && fits(sScreen))
                 {
