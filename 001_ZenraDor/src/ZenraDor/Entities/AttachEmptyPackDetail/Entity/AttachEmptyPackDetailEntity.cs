@@ -4,7 +4,7 @@ using ZenraDor.Entities.Common;
 
 namespace ZenraDor.Entities.AttachEmptyPackDetail.Entity
 {
-    [XmlType("AttachEmptyPackDetail")]
+    [XmlType("Detail")]
     public class AttachEmptyPackDetailEntity : BaseEntity
     {
         private string surname;

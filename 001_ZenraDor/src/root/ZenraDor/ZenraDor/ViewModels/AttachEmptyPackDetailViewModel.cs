@@ -133,7 +133,7 @@ namespace ZenraDor.ViewModels
                                                                            if (bOk)
                                                                            {
 
-                                                                               iErrorCode = ChekMessageConformity(attachMessage, out sMsg);
+                                                                               iErrorCode = ChekMessageConformity(attachMessage, out sMessage);
 
                                                                                if (iErrorCode >= 0)
                                                                                {
@@ -164,13 +164,13 @@ namespace ZenraDor.ViewModels
                                                                                    }
                                                                                    else
                                                                                    {
-                                                                                       DisplayWarningToaster(sMsg, 6);
+                                                                                       DisplayWarningToaster(sMsg + " " + sMessage, 6);
                                                                                    }
 
                                                                                }
                                                                                else
                                                                                {
-                                                                                   DisplayErrorToaster(sMsg, 3);
+                                                                                   DisplayErrorToaster(sMessage, 3);
                                                                                }
                                                                            }
                                                                            else

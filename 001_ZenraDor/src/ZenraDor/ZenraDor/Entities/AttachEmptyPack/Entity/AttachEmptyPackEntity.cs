@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 
 namespace ZenraDor.Entities.AttachEmptyPack.Entity
 {
-    [XmlType("AttachEmptyPack")]
+    [XmlType("FL")]
     public class AttachEmptyPackEntity : Common.BaseEntity
     {
         private int rentSheetCode;
