@@ -30,18 +30,44 @@ namespace ZenraDor.Tests
 
         #region Fields
         readonly string sFolder;
+
+        /// <summary>
+        /// Held while the server listens: test runs of other processes on the same address wait for it.
+        /// </summary>
+        readonly FileStream fsAddressLock;
         #endregion
 
         #region Constructor
         Shop()
         {
+            var sLock = Path.Combine(Path.GetTempPath(), "zenrador-tests-" + ServerAddress + ".lock");
+            var watch = Stopwatch.StartNew();
+            while (fsAddressLock == null)
+            {
+                try
+                {
+                    fsAddressLock = new FileStream(sLock, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                }
+                catch (IOException) when (watch.Elapsed < TimeSpan.FromMinutes(10))
+                {
+                    Thread.Sleep(100);
+                }
+            }
             sFolder = Path.Combine(Path.GetTempPath(), "zenrador-tests", Guid.NewGuid().ToString("N"));
             DataFolder = Path.Combine(sFolder, "device");
             var sDataFile = Path.Combine(sFolder, "ellevik.xml");
             Directory.CreateDirectory(DataFolder);
             File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "ellevik.xml"), sDataFile);
             Server = new EllevikServer.Server();
-            Server.Start(ServerAddress, sDataFile);
+            try
+            {
+                Server.Start(ServerAddress, sDataFile);
+            }
+            catch
+            {
+                fsAddressLock.Dispose();
+                throw;
+            }
         }
         #endregion
 
@@ -66,7 +92,15 @@ namespace ZenraDor.Tests
         public static Shop Open()
         {
             var shop = new Shop();
-            shop.Restart();
+            try
+            {
+                shop.Restart();
+            }
+            catch
+            {
+                shop.Dispose();
+                throw;
+            }
             return shop;
         }
 
@@ -134,6 +168,7 @@ namespace ZenraDor.Tests
         public void Dispose()
         {
             Server.Stop();
+            fsAddressLock.Dispose();
             try
             {
                 Directory.Delete(sFolder, true);
