@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace ZenraDor.Tests
@@ -119,6 +120,23 @@ namespace ZenraDor.Tests
             sScreen = shop.WaitUntil(s => !s.Contains("dialog"), "the list again");
             Assert.Contains("list ItemModelCollection: 4 rows", sScreen);
             Assert.Contains("  [3] LEROUX | Julie | 2 |", sScreen);
+        }
+
+        [Fact]
+        public void EmptyPacks_InitRefused_GoesBackToTheMenu()
+        {
+            using var shop = Shop.Open();
+            shop.Connect();
+            shop.Pocket.Tap("btnMainMenu1");
+            shop.WaitFor("== MainMenu1");
+
+            // The server starts again from its data file: it no longer knows the pocket's shop
+            shop.Server.Stop();
+            shop.Server.Start(Shop.ServerAddress, Path.Combine(AppContext.BaseDirectory, "Data", "ellevik.xml"));
+            shop.Pocket.Tap("btnAttachEmptyPack");
+
+            var sScreen = shop.WaitFor("toast (red): ATTENTION ! Ellevik n'a pas pu initialiser la fonctionnalité");
+            Assert.StartsWith("== MainMenu" + Environment.NewLine, sScreen);
         }
 
         [Fact]
