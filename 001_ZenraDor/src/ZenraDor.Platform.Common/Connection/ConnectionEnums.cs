@@ -20,8 +20,7 @@ namespace ZenraDor.Platform.Common
         Error,
         Warning,
         Liste,
-        Associated,
-        Free
+        Associated
     }
 
     /// <summary>

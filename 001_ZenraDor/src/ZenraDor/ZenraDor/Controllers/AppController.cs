@@ -122,7 +122,11 @@ namespace ZenraDor.Controllers
 
                 // Go to Network parameter page
                 case NavigationCommand.NetworkParameter:
-                    await DisplayPage<NetworkParameter, NetworkParameterViewModel>();
+                    var cpNetworkParameterPage = await DisplayPage<NetworkParameter, NetworkParameterViewModel>();
+                    if (cpNetworkParameterPage != null)
+                    {
+                        cpNetworkParameterPage.ViewModel.ResetData();
+                    }
                     break;
 
                 // Go to the polyvalent screen for the customer welcoming and booking treatment
@@ -481,6 +485,7 @@ namespace ZenraDor.Controllers
 
                     Acr.UserDialogs.UserDialogs.Instance.ShowLoading("Association avec vendeur en cours ...");
                     (resultOfSalRes, sErrorMessageRes) = await salerManager.ResetAssoToSaler();
+                    Acr.UserDialogs.UserDialogs.Instance.HideLoading();
 
                     if (resultOfSalRes == 1)
                     {
@@ -502,7 +507,6 @@ namespace ZenraDor.Controllers
                         // Try to get the associated Saler
                         await TryToAsssociateSalerAsync();
                     }
-                    Acr.UserDialogs.UserDialogs.Instance.HideLoading();
                     break;
 
                 // Possibility to share an passfeet
@@ -553,7 +557,7 @@ namespace ZenraDor.Controllers
                             // Tell if it's well associated
                             BaseViewModel.DisplayInfoToaster(_sMsg, 3);
                         }
-                        else if (_Resp == enumPosteState.Free)
+                        else if (_Resp == enumPosteState.Warning)
                         {
                             // Tell if it's well associated
                             BaseViewModel.DisplayWarningToaster(_sMsg, 3);

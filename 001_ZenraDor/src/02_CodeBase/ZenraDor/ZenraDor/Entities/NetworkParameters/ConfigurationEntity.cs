@@ -52,7 +52,7 @@ namespace ZenraDor.Entities.NetworkParameters
             }
 
             this.ipAddress = sIpAddress;
-            this.SelectedMagasin = new MagasinEntity(sCodeMagasin, sCodeMagasin, sLibelleMagasin);
+            this.SelectedMagasin = new MagasinEntity(sCodeMagasin, sLibelleMagasin, string.Empty);
         }
 
         /// <summary>
