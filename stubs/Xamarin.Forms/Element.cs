@@ -109,6 +109,14 @@ namespace Xamarin.Forms
         {
             base.InsertItem(index, item);
             Attach(item);
+
+            // An item inserted before others takes its place among the logical children too (Children.Insert)
+            var next = index + 1 < Count ? this[index + 1] as BindableObject : null;
+            if (next != null && item is BindableObject child && _owner.ContextChildren.Contains(next))
+            {
+                _owner.ContextChildren.Remove(child);
+                _owner.ContextChildren.Insert(_owner.ContextChildren.IndexOf(next), child);
+            }
         }
 
         protected override void SetItem(int index, T item)
