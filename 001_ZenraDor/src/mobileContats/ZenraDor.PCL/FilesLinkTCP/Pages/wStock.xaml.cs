@@ -671,7 +671,6 @@ namespace ZenraDor.Pages
 
 				bNewProd = sPrevProdCode == produit.Code ? false : true;
 				bNewProdColor = sPrevProdCouleur == produit.Couleur ? false : true;
-				if (IsProdFirst(produit.CodeBarre, codeBarre)) bIsProdStkFirst = true;
 
 				if (bNewProd || bNewProdColor)
 				{
@@ -708,6 +707,7 @@ namespace ZenraDor.Pages
 					InitProductContent(ref productContentGrid, iMagNumber);
 				}
 
+				if (IsProdFirst(produit.CodeBarre, codeBarre)) bIsProdStkFirst = true;
 				FeedProductContent(ref productContentGrid, produit, iMagNumber, ref iRowNumber, iProdNumber);
 				bHighligthed = false;
 
