@@ -178,13 +178,16 @@ namespace ZenraDor.Device
         }
 
         /// <summary>
-        /// The colour a row is painted with (its background, else the start of its gradient), or nothing.
+        /// The colour a row is painted with (its background, else the start of its gradient, else the colour of the
+        /// one layout that fills it), or nothing.
         /// </summary>
         static string RowColor(Element row)
         {
             var color = (row as VisualElement)?.BackgroundColor ?? Color.Default;
             if (color.IsDefault)
                 color = row.GetType().GetProperty("StartGradientColor")?.GetValue(row) as Color? ?? Color.Default;
+            if (color.IsDefault && row is Layout && row.LogicalChildren.Count == 1 && row.LogicalChildren[0] is Layout)
+                return RowColor(row.LogicalChildren[0]);
             if (color.IsDefault)
                 return string.Empty;
             return ColorName(System.Drawing.Color.FromArgb((int)(color.R * 255), (int)(color.G * 255), (int)(color.B * 255)));
