@@ -52,18 +52,18 @@ namespace ZenraDor.Tests
 
             shop.Pocket.Keys("2000000100180");
             var sScreen = shop.WaitFor("list ItemModelCollection: 4 rows");
-            Assert.Contains(Lines("  [1] SK1008 | Atomic Redster X7 | 176 | SKI",
-                                  "  [2] CH2005 | Lange Shadow 110 | 27.5 | CHAUS | 315",
-                                  "  [3] BA5002 | Bâtons Leki Spitfire | 125 | BATON"), sScreen);
+            Assert.Contains(Lines("  [1] SK1008 | Atomic Redster X7 | 176 | SKI (green)",
+                                  "  [2] CH2005 | Lange Shadow 110 | 27.5 | CHAUS | 315 (green)",
+                                  "  [3] BA5002 | Bâtons Leki Spitfire | 125 | BATON (green)"), sScreen);
 
             shop.Pocket.Tap("ChangeScanModeButton");
             shop.WaitFor("entry inputItemEntry");
             shop.Pocket.Type("inputItemEntry", "CH2004");
 
             sScreen = shop.WaitFor("list ItemModelCollection: 6 rows");
-            Assert.Contains(Lines("  [1] SK1007 | Rossignol Nova 6 | 163 | SKI",
-                                  "  [2] CH2004 | Salomon Shift 90 W | 24.5 | CHAUS | 285",
-                                  "  [3] SK1008 | Atomic Redster X7 | 176 | SKI"), sScreen);
+            Assert.Contains(Lines("  [1] SK1007 | Rossignol Nova 6 | 163 | SKI (green)",
+                                  "  [2] CH2004 | Salomon Shift 90 W | 24.5 | CHAUS | 285 (green)",
+                                  "  [3] SK1008 | Atomic Redster X7 | 176 | SKI (#EEEEEE)"), sScreen);
         }
 
         [Fact]
@@ -83,8 +83,8 @@ namespace ZenraDor.Tests
             // The twelfth group pushes out the first one (3 items) from the bottom
             shop.Pocket.Keys("SK1007");
             var sScreen = shop.WaitFor("list ItemModelCollection: " + (iRows + 2 - 3) + " rows");
-            Assert.Contains(Lines("  [26] SK1007 | Rossignol Nova 6 | 163 | SKI",
-                                  "  [27] CH2004 | Salomon Shift 90 W | 24.5 | CHAUS | 285"), sScreen);
+            Assert.Contains(Lines("  [26] SK1007 | Rossignol Nova 6 | 163 | SKI (#FFFFFF)",
+                                  "  [27] CH2004 | Salomon Shift 90 W | 24.5 | CHAUS | 285 (#FFFFFF)"), sScreen);
         }
 
         [Fact]
@@ -108,9 +108,9 @@ namespace ZenraDor.Tests
             using var shop = OpenPage("btnAttachEmptyPack", "Nom | Prenom | Pk | Sortie(j) | Pst");
 
             var sScreen = shop.WaitFor("list ItemModelCollection: 4 rows");
-            Assert.Contains(Lines("  [1] CHEVALIER | Anne | 1 | " + Out(0, 2) + " | P02",
-                                  "  [2] GAUTHIER | Thomas | 1 | " + Out(1, 3) + " | P03",
-                                  "  [3] LEROUX | Julie | 2 | " + Out(0, 6) + " | P01 (postitGrey40.png)"), sScreen);
+            Assert.Contains(Lines("  [1] CHEVALIER | Anne | 1 | " + Out(0, 2) + " | P02 (#FFFFFF)",
+                                  "  [2] GAUTHIER | Thomas | 1 | " + Out(1, 3) + " | P03 (#EEEEEE)",
+                                  "  [3] LEROUX | Julie | 2 | " + Out(0, 6) + " | P01 (postitGrey40.png) (#FFFFFF)"), sScreen);
 
             shop.Pocket.Tap("postitGrey40.png");
             shop.WaitFor("dialog alert \"Post it\": Repasse prendre les skis à 14h");
@@ -143,13 +143,15 @@ namespace ZenraDor.Tests
         public void PackDetail_ScannedItemsFillTheElementsInTurn_TheLastOneReturnsToTheReloadedList()
         {
             using var shop = OpenSheet("LEROUX", "LEROUX Julie");
-            Assert.Contains(Lines("  [1] Léo | CHAUS | 6 | J1",
-                                  "  [2] Léo | SKIJ | 6 | J1",
-                                  "  [3] Julie | CASQ | 6 | J1"), shop.Pocket.Screen());
+            // The first element is selected
+            Assert.Contains(Lines("  [1] Léo | CHAUS | 6 | J1 (green)",
+                                  "  [2] Léo | SKIJ | 6 | J1 (#FFFFFF)",
+                                  "  [3] Julie | CASQ | 6 | J1 (#FFFFFF)"), shop.Pocket.Screen());
 
             shop.Pocket.Keys("2000000100234");
             var sScreen = shop.WaitFor("toast (green): Article CH2007 associé !");
-            Assert.Contains("  [1] Léo | CHAUS | 6 | CH2007 | J1", sScreen);
+            Assert.Contains(Lines("  [1] Léo | CHAUS | 6 | CH2007 | J1 (#EEEEEE)",
+                                  "  [2] Léo | SKIJ | 6 | J1 (green)"), sScreen);
 
             shop.Pocket.Keys("SJ1104");
             shop.WaitFor("  [2] Léo | SKIJ | 6 | SJ1104 | J1");
@@ -218,9 +220,9 @@ namespace ZenraDor.Tests
             shop.Pocket.Keys("C006");
 
             var sScreen = shop.WaitFor("list ItemModelCollection: 4 rows");
-            Assert.Contains(Lines("  [1] LEROUX | Julie | G 24.3 / D 24.6 | Fin",
-                                  "  [2] LEROUX | Léo | G 21.0 / D 21.2 | Enfant",
-                                  "  [3] LEROUX | Marion | G 19.8 / D 19.9 | Enfant"), sScreen);
+            Assert.Contains(Lines("  [1] LEROUX | Julie | G 24.3 / D 24.6 | Fin (#EEEEEE)",
+                                  "  [2] LEROUX | Léo | G 21.0 / D 21.2 | Enfant (#FFFFFF)",
+                                  "  [3] LEROUX | Marion | G 19.8 / D 19.9 | Enfant (#EEEEEE)"), sScreen);
         }
 
         [Fact]
