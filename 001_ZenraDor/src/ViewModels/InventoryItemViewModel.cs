@@ -780,9 +780,9 @@ namespace ZenraDor.ViewModels
                         {
                             DisplayInfoToaster(LoadInvItmMsg.Message + ". Code : " + LoadInvItmMsg.ResultCode.ToString());
                         }
-                    }
 
-                    lInvEnt = LoadInvItmMsg.ItemCollection;
+                        lInvEnt = LoadInvItmMsg.ItemCollection;
+                    }
                 }
             }
             else

@@ -355,7 +355,7 @@ namespace ZenraDor.ViewModels
                         "Location"
                     };
                     listType = await UserDialogs.Instance.ActionSheetAsync("Sélectionner le type de la liste", "Annuler", null, null, actionSheetsCb.ToArray()).ConfigureAwait(true);
-                    if (!string.IsNullOrEmpty(listType))
+                    if (!string.IsNullOrEmpty(listType) && listType != "Annuler")
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {

@@ -328,6 +328,8 @@ namespace ZenraDor.ViewModels
 
                 if (ellevikInvCollection != null && ellevikInvCollection.Count > 0)
                 {
+                    //Les inventaires du serveur sont ceux du magasin et du serveur courants
+                    ellevikInvCollection.ForEach(i => { i.CodeMag = CodeMag; i.ServerId = ServerId; });
                     //On initialise la collected'inventaires
                     InitInventoryCollection();
 
@@ -343,6 +345,7 @@ namespace ZenraDor.ViewModels
                             grpInvs.InvEllevik.IsLoaded           = grpInvs.InvBd.IsLoaded;
                             grpInvs.InvEllevik.NbrItems           = grpInvs.InvBd.NbrItems;
                             grpInvs.InvEllevik.IsSynchronized     = grpInvs.InvBd.IsSynchronized;
+                            grpInvs.InvEllevik.Id                 = grpInvs.InvBd.Id;
 
                             try
                             {
