@@ -139,18 +139,21 @@ namespace ZenraDor.Device
         }
 
         /// <summary>
-        /// Taps a button, an image button or an element with a tap gesture, found by x:Name, by its text or by its image.
+        /// Taps a button, an image button, a check box (ticks or unticks it) or an element with a tap gesture, found by
+        /// x:Name, by its text or by its image (a check box also by the label after it).
         /// </summary>
         public void Tap(string sTarget)
         {
             Begin();
             OnMain(() =>
             {
-                var element = Find(sTarget, e => e is Button || e is ImageButton || TappableOf(e) != null);
+                var element = Find(sTarget, e => e is Button || e is ImageButton || e is CheckBox || TappableOf(e) != null);
                 if (element is Button button)
                     button.SendClicked();
                 else if (element is ImageButton imageButton)
                     imageButton.SendClicked();
+                else if (element is CheckBox checkBox)
+                    checkBox.IsChecked = !checkBox.IsChecked;
                 else
                 {
                     var tappable = TappableOf(element);
@@ -161,7 +164,7 @@ namespace ZenraDor.Device
         }
 
         /// <summary>
-        /// Types into an entry found by x:Name: sets its Text, then Completed.
+        /// Types into an entry found by x:Name (else by its text or placeholder): sets its Text, then Completed.
         /// </summary>
         public void Type(string sEntry, string sText)
         {
@@ -411,6 +414,8 @@ namespace ZenraDor.Device
             var element = lstShown.FirstOrDefault(e => e.StyleId == sTarget)
                 ?? lstShown.FirstOrDefault(e => ScreenText.TextOf(e) == sTarget)
                 ?? lstShown.FirstOrDefault(e => ScreenText.TextOf(e)?.Contains(sTarget, StringComparison.OrdinalIgnoreCase) == true)
+                ?? lstShown.FirstOrDefault(e => e is InputView input && input.Placeholder?.Contains(sTarget, StringComparison.OrdinalIgnoreCase) == true)
+                ?? lstShown.FirstOrDefault(e => e is CheckBox && (Shown().SkipWhile(s => s != e).Skip(1).FirstOrDefault(s => s is Label) as Label)?.Text == sTarget)
                 ?? lstShown.FirstOrDefault(e => ScreenText.ImageOf(e) == sTarget);
             if (element == null)
                 throw new ArgumentException("Nothing shown is '" + sTarget + "'");

@@ -11,8 +11,8 @@
 //   void Keys(string sText)                           key strokes of a hardware scanner/keyboard, then Enter
 //   void Intent(string sCode)                         a scanner broadcast intent (ScanReceiver's action)
 //   void Camera(string sCode, string sFormat = null)  the camera reads a code (ZXing format, EAN_13 by default)
-//   void Tap(string sTarget)                          a button, image button or tappable element (x:Name, text or image)
-//   void Type(string sEntry, string sText)            sets an entry's Text (by x:Name), then Completed
+//   void Tap(string sTarget)                          a button, image button, check box or tappable element (x:Name, text or image)
+//   void Type(string sEntry, string sText)            sets an entry's Text (by x:Name or placeholder), then Completed
 //   void Select(string sRow, string sList = null)     a list row by index or text
 //   void Back()                                       the back button
 //   void Answer(string sAnswer)                       the open dialog: ok, cancel, a button, a choice, a text,
@@ -61,6 +61,8 @@ namespace ZenraDor.Device
             Directory.CreateDirectory(sDataFolder);
             Environment.SetEnvironmentVariable("ZENRADOR_DATA", sDataFolder);
             Environment.SetEnvironmentVariable("HOME", sDataFolder);
+            // .NET reads the personal folder (Android's files folder, where the app keeps its SQLite file) from here
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", sDataFolder);
 
             var process = new AppProcess();
             var assembly = process.LoadFromAssemblyName(typeof(Pocket).Assembly.GetName());

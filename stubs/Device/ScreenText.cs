@@ -1,7 +1,7 @@
 // Stand-in for the Android device's screen (not available here): what the phone shows, as text. The page
 // (the last modal page, else the navigation's current page) with its title and title bar (NavigationPage's
 // TitleView), its visible elements with their bound texts, lists with one line a row (each row made from the
-// ItemTemplate with its item; then its image-only buttons and the colour it is painted with), the open popup (PopupNavigation), the open dialogs (Acr.UserDialogs and
+// ItemTemplate with its item; then its images and image-only buttons and the colour it is painted with), the open popup (PopupNavigation), the open dialogs (Acr.UserDialogs and
 // Page.DisplayAlert), the toasts since the last action and the loading text while it is shown.
 using System;
 using System.Collections.Generic;
@@ -160,12 +160,12 @@ namespace ZenraDor.Device
         public static string RowText(Element row)
         {
             return Join(row)
-                + string.Concat(Walk(row).Where(e => e is Button b && string.IsNullOrEmpty(b.Text) || e is ImageButton).Select(e => " (" + ImageOf(e) + ")"))
+                + string.Concat(Walk(row).Where(e => e is Button b && string.IsNullOrEmpty(b.Text) || e is ImageButton || e is Image && !string.IsNullOrEmpty(ImageOf(e))).Select(e => " (" + ImageOf(e) + ")"))
                 + RowColor(row);
         }
 
         /// <summary>
-        /// The image file of a button or image button, or null.
+        /// The image file of a button, image button or image, or null.
         /// </summary>
         public static string ImageOf(Element element)
         {
@@ -173,6 +173,7 @@ namespace ZenraDor.Device
             {
                 case Button button: return button.ImageSource == null ? null : FileOf(button.ImageSource);
                 case ImageButton imageButton: return imageButton.Source == null ? null : FileOf(imageButton.Source);
+                case Image image: return image.Source == null ? null : FileOf(image.Source);
                 default: return null;
             }
         }
