@@ -159,7 +159,7 @@ namespace ZenraDor.Device
         /// </summary>
         public static string RowText(Element row)
         {
-            return Join(row)
+            return Join(row, true)
                 + string.Concat(Walk(row).Where(e => e is Button b && string.IsNullOrEmpty(b.Text) || e is ImageButton || e is Image && !string.IsNullOrEmpty(ImageOf(e))).Select(e => " (" + ImageOf(e) + ")"))
                 + RowColor(row);
         }
@@ -191,7 +191,7 @@ namespace ZenraDor.Device
                 return RowColor(row.LogicalChildren[0]);
             if (color.IsDefault)
                 return string.Empty;
-            return ColorName(System.Drawing.Color.FromArgb((int)(color.R * 255), (int)(color.G * 255), (int)(color.B * 255)));
+            return ColorName(color);
         }
 
         /// <summary>
@@ -210,9 +210,20 @@ namespace ZenraDor.Device
         #endregion
 
         #region Texts
-        static string Join(Element root)
+        static string Join(Element root, bool badges = false)
         {
-            return string.Join(" | ", Walk(root).Select(e => e is CheckBox c ? (c.IsChecked ? "[x]" : "[ ]") : TextOf(e)).Where(s => !string.IsNullOrEmpty(s)));
+            return string.Join(" | ", Walk(root).Select(e => e is CheckBox c ? (c.IsChecked ? "[x]" : "[ ]") : TextOf(e) + (badges ? BadgeColors(e) : string.Empty)).Where(s => !string.IsNullOrEmpty(s)));
+        }
+
+        /// <summary>
+        /// The colours of a badge (a button showing a text on a gradient): its text colour on its background, or nothing.
+        /// </summary>
+        static string BadgeColors(Element element)
+        {
+            var background = element.GetType().GetProperty("StartGradientColors")?.GetValue(element) as Color? ?? Color.Default;
+            if (!(element is Button button) || string.IsNullOrEmpty(button.Text) || background.IsDefault)
+                return string.Empty;
+            return " (" + ColorName(button.TextColor).Trim(' ', '(', ')') + " on " + ColorName(background).Trim(' ', '(', ')') + ")";
         }
 
         static string EntryText(InputView input)
@@ -245,6 +256,14 @@ namespace ZenraDor.Device
             sb.Append(Buttons(dialog.Choices.ToArray()));
             sb.Append(Buttons(dialog.DestructiveText, dialog.Kind == DialogKind.ActionSheet ? null : dialog.OkText, dialog.CancelText));
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// A colour of the screen, in a word as a toast's.
+        /// </summary>
+        static string ColorName(Color color)
+        {
+            return ColorName(System.Drawing.Color.FromArgb((int)(color.R * 255), (int)(color.G * 255), (int)(color.B * 255)));
         }
 
         /// <summary>
