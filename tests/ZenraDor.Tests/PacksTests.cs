@@ -107,10 +107,11 @@ namespace ZenraDor.Tests
         {
             using var shop = OpenPage("btnAttachEmptyPack", "Nom | Prenom | Pk | Sortie(j) | Pst");
 
+            // The poste badges in the colours of the shop's postes: P01, P02, P03
             var sScreen = shop.WaitFor("list ItemModelCollection: 4 rows");
-            Assert.Contains(Lines("  [1] CHEVALIER | Anne | 1 | " + Out(0, 2) + " | P02 (#FFFFFF)",
-                                  "  [2] GAUTHIER | Thomas | 1 | " + Out(1, 3) + " | P03 (#EEEEEE)",
-                                  "  [3] LEROUX | Julie | 2 | " + Out(0, 6) + " | P01 (postitGrey40.png) (#FFFFFF)"), sScreen);
+            Assert.Contains(Lines("  [1] CHEVALIER | Anne | 1 | " + Out(0, 2) + " | P02 (#696969 on green) (#FFFFFF)",
+                                  "  [2] GAUTHIER | Thomas | 1 | " + Out(1, 3) + " | P03 (#696969 on #FFB6C1) (#EEEEEE)",
+                                  "  [3] LEROUX | Julie | 2 | " + Out(0, 6) + " | P01 (#696969 on #ADD8E6) (postitGrey40.png) (#FFFFFF)"), sScreen);
 
             shop.Pocket.Tap("postitGrey40.png");
             shop.WaitFor("dialog alert \"Post it\": Repasse prendre les skis à 14h");
@@ -220,9 +221,9 @@ namespace ZenraDor.Tests
             shop.Pocket.Keys("C006");
 
             var sScreen = shop.WaitFor("list ItemModelCollection: 4 rows");
-            Assert.Contains(Lines("  [1] LEROUX | Julie | G 24.3 / D 24.6 | Fin (#EEEEEE)",
-                                  "  [2] LEROUX | Léo | G 21.0 / D 21.2 | Enfant (#FFFFFF)",
-                                  "  [3] LEROUX | Marion | G 19.8 / D 19.9 | Enfant (#EEEEEE)"), sScreen);
+            Assert.Contains(Lines("  [1] LEROUX | Julie | G 24.3 / D 24.6 | Fin (#FFFFFF on green) (#EEEEEE)",
+                                  "  [2] LEROUX | Léo | G 21.0 / D 21.2 | Enfant (#FFFFFF on #1E88E5) (#FFFFFF)",
+                                  "  [3] LEROUX | Marion | G 19.8 / D 19.9 | Enfant (#FFFFFF on #1E88E5) (#EEEEEE)"), sScreen);
         }
 
         [Fact]
