@@ -175,8 +175,8 @@ namespace ZenraDor.Device
                 case "tap": Tap(sRest); break;
                 case "type": Type(sFirst, sSecond ?? string.Empty); break;
                 case "select":
-                    if (sSecond == null)
-                        Select(sFirst);
+                    if (sSecond == null || !Screen().Contains("list " + sFirst + ":"))
+                        Select(sRest);
                     else
                         Select(sSecond, sFirst);
                     break;
