@@ -3,7 +3,8 @@
 // GetSale / GetRent: the items to count of a sale / rent inventory (InvI: E = EAN13, P = product code, T = size from
 // the catalogue, Qt = the count Ellevik holds, B = O for a banalised item, N otherwise). SyncSale / SyncRent: the counts
 // of the pocket (Itm: E, Qt, absolute quantities) are kept in the inventory. Errors: -2 unknown inventory, -3 an
-// inventory of the other kind, -4 an EAN13 that is not in the inventory (nothing is changed).
+// inventory of the other kind, -4 an EAN13 that is not in the inventory (nothing is changed), -5 an inventory without
+// items to count.
 using System.Linq;
 using System.Xml.Linq;
 
@@ -41,6 +42,11 @@ namespace EllevikServer.Handlers
 
             if (sAction.StartsWith("Get"))
             {
+                if (!xInventaire.Elements("Article").Any())
+                {
+                    return Reply.Error(ReplyRoot, -5, "L'inventaire " + sCode + " ne contient aucun article à inventorier");
+                }
+
                 return Reply.Ok(ReplyRoot, 1, null, new XElement("InvIts", xInventaire.Elements("Article").Select(a => InvI(data, a))));
             }
 
