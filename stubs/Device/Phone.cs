@@ -178,13 +178,23 @@ namespace ZenraDor.Device
         }
 
         /// <summary>
-        /// Selects a row (index or text) of the list named, or of the only list shown.
+        /// Selects a row (index or text) of the list named, or of the only list shown; or an item of the picker named.
         /// </summary>
         public void Select(string sRow, string sList)
         {
             Begin();
             OnMain(() =>
             {
+                var picker = Shown().OfType<Picker>().FirstOrDefault(p => sList != null && p.StyleId == sList);
+                if (picker != null)
+                {
+                    int iItem = picker.Items.IndexOf(sRow);
+                    if (iItem < 0 && (!int.TryParse(sRow, out iItem) || iItem >= picker.Items.Count))
+                        throw new ArgumentException("No item '" + sRow + "'");
+                    picker.SelectedIndex = iItem;
+                    return;
+                }
+
                 var lstLists = Shown().Where(e => e is ListView || e is ItemsView).ToList();
                 if (sList != null)
                     lstLists = lstLists.Where(e => e.StyleId == sList).ToList();
