@@ -62,7 +62,7 @@ namespace ZenraDor.Tests
             shop.Pocket.Type("inputItemEntry", "1043");
             shop.WaitFor("RC26-1043");
             shop.Pocket.Select("RC26-1043");
-            Assert.Contains("[0] 1:SKI>MOREL Camille | 160 | @A2 3 j", shop.WaitFor("== BookingDetails"));
+            Assert.StartsWith("== BookingDetails", shop.WaitFor("[0] 1:SKI>MOREL Camille | 160 | @A2 3 j"));
         }
 
         [Fact]
@@ -94,7 +94,7 @@ namespace ZenraDor.Tests
         {
             using var shop = OpenBooking("1042");
             shop.Pocket.Keys("310102");
-            shop.WaitFor("label lblNomWizardReglage: Poids du skieur");
+            shop.WaitFor("button btn1: (1) 10-13 kg");
             shop.Pocket.Tap("btnRetour");
             shop.WaitFor("[0] 1:SKI>GIRARD Julien | 170 | 310102");
             shop.Pocket.Tap("2:CHAUSS>GIRARD Julien");
@@ -157,8 +157,8 @@ namespace ZenraDor.Tests
             shop.WaitFor("button btnIntermediaire: (2) Intermédiaire");
             shop.Pocket.Tap("btnIntermediaire");
 
-            var sScreen = shop.WaitFor("toast (green): Article 310101 réglé à 4");
-            Assert.Contains("[0] 1:SKI>GIRARD Julien | 170 | 310101 | 4", sScreen);
+            var sScreen = shop.WaitFor("[0] 1:SKI>GIRARD Julien | 170 | 310101 | 4");
+            Assert.Contains("toast (green): Article 310101 réglé à 4", sScreen);
             shop.Pocket.Keys("310201");
             shop.WaitFor("[1] 2:CHAUSS>GIRARD Julien | 43 | 310201");
         }
@@ -173,7 +173,7 @@ namespace ZenraDor.Tests
             shop.Pocket.Keys("310301");
             shop.WaitFor("Article 310301 ajouté");
             shop.Pocket.Keys("310104");
-            shop.WaitFor("label lblNomWizardReglage: Poids du skieur");
+            shop.WaitFor("button btn1: (1) 10-13 kg");
             shop.Pocket.Tap("btnRetour");
             shop.WaitFor("310104 | Head Kore 87 | SKI | 160");
 
@@ -188,7 +188,7 @@ namespace ZenraDor.Tests
             shop.Pocket.Tap("more_vert.png");
             shop.WaitFor("Faire le réglage de l'article");
             shop.Pocket.Answer("Faire le réglage de l'article");
-            shop.WaitFor("label lblNomWizardReglage: Poids du skieur");
+            shop.WaitFor("button btn1: (1) 10-13 kg");
             shop.Pocket.Type("tbxRegMan", "6.5");
             shop.WaitFor("310104 | Head Kore 87 | SKI | 160 | 6½");
 
@@ -227,7 +227,7 @@ namespace ZenraDor.Tests
             shop.Pocket.Tap("btnOutputControl");
             shop.WaitFor("== OutputControl");
             shop.Pocket.Keys("310105");
-            shop.WaitFor("label lblNomWizardReglage: Poids du skieur");
+            shop.WaitFor("button btn1: (1) 10-13 kg");
             shop.Pocket.Tap("btnRetour");
             shop.WaitFor("310105 | Atomic Redster");
             shop.Pocket.Tap("more_vert.png");
@@ -257,6 +257,197 @@ namespace ZenraDor.Tests
             shop.WaitFor("label: Planning 30jrs catégorie SNOW et taille 155");
         }
 
+        [Fact]
+        public void CustomerDetails_WebBooking_ImportedThenItsLinesOpen()
+        {
+            using var shop = OpenWelcome();
+            shop.Pocket.Type("inputItemEntry", "emma.leroy@example.fr");
+            shop.WaitFor("Aucun résultat dans Ellevik");
+            shop.Pocket.Tap("btnExtendResearch");
+            shop.WaitFor("WEB-7001 | Emma LEROY");
+            shop.Pocket.Select("WEB-7001", "lvBookingCustomer");
+            shop.WaitFor("entry surnameEntry: LEROY");
+
+            shop.Pocket.Tap("btnValid");
+
+            var sScreen = shop.WaitFor("[1] 2:CHAUSS>LEROY Emma | 39");
+            Assert.StartsWith("== BookingDetails", sScreen);
+            Assert.Contains("Réservation importée depuis ellevikResa et données client sauvegardées", sScreen);
+        }
+
+        #endregion
+
+        #region Rules and error paths
+
+        [Fact]
+        public void Welcome_EmptySearch_AsksWhatToType()
+        {
+            using var shop = OpenWelcome();
+
+            shop.Pocket.Type("inputItemEntry", "");
+
+            shop.WaitFor("toast (orange): Saisir un nom, un email, un téléphone ou un numéro de réservation");
+        }
+
+        [Fact]
+        public void Serve_FarStartAbandoned_OutBookingRefused_ExpiredWarned_ImportedWebBookingServedLocally()
+        {
+            using var shop = OpenWelcome();
+            shop.Pocket.Type("inputItemEntry", "lambert");
+            shop.WaitFor("RC26-1060");
+            shop.Pocket.Select("RC26-1060");
+            Assert.Contains("label lblStartingDate: " + Day(20), shop.WaitFor("La date de début de la réservation est lointaine !"));
+            shop.Pocket.Tap("btnCancel");
+            shop.WaitFor("Abandon de la réservartion");
+
+            shop.Pocket.Type("inputItemEntry", "faure");
+            shop.WaitFor("RC26-1025");
+            shop.Pocket.Select("RC26-1025");
+            Assert.StartsWith("== WelcomeCustomer", shop.WaitFor("toast (orange): La réservation 1025 est déjà sortie"));
+            shop.Pocket.Select("RC26-1030");
+            Assert.StartsWith("== wCustomerDetails", shop.WaitFor("Attention : la réservation sélectionnée est périmée !"));
+
+            shop.Pocket.Back();
+            shop.WaitFor("== WelcomeCustomer");
+            shop.Pocket.Type("inputItemEntry", "garnier");
+            shop.WaitFor("[1] Luc GARNIER");
+            shop.Pocket.Tap("btnExtendResearch");
+            shop.WaitFor("1 réservation(s) web");
+            shop.Pocket.Select("WEB-7002", "lvBookingCustomer");
+            shop.WaitFor("Cette résa est déjà importée sur Ellevik !");
+            shop.Pocket.Tap("btnValid");
+            Assert.StartsWith("== BookingDetails", shop.WaitFor("[0] 1:SKI>GARNIER Luc | 170"));
+        }
+
+        [Fact]
+        public void CustomerDetails_EmptyNameAndBadEmailRefused_ForeignZipTakesATypedCity()
+        {
+            using var shop = OpenWelcome();
+            shop.Pocket.Tap("btnAddCustomer");
+            shop.WaitFor("== wCustomerDetails");
+
+            shop.Pocket.Tap("btnValid");
+            shop.WaitFor("Le nom et le prénom du client sont vides");
+            shop.Pocket.Type("surnameEntry", "peeters");
+            shop.Pocket.Type("nameEntry", "jan");
+            shop.Pocket.Type("emailEntry", "jan.peeters@example");
+            shop.Pocket.Tap("btnValid");
+            Assert.StartsWith("== wCustomerDetails", shop.WaitFor("Format de l'email incorrect"));
+
+            shop.Pocket.Type("emailEntry", "jan.peeters@example.be");
+            shop.Pocket.Type("countryEntry", "Belgique");
+            shop.Pocket.Type("zipCodeEntry", "1000");
+            Assert.DoesNotContain("picker cityPicker", shop.WaitFor("entry cityEntry"));
+            shop.Pocket.Type("cityEntry", "Bruxelles");
+            shop.Pocket.Tap("btnValid");
+            Assert.Contains("button CustomerNameButton: Jan", shop.WaitFor("== OutputControl"));
+        }
+
+        [Fact]
+        public void BookingDetails_RefusedScansAndExtraBeforeAnyLink_LinkedLineCleared()
+        {
+            using var shop = OpenBooking("1042");
+            shop.Pocket.Tap("AddExtraItemButton");
+            shop.WaitFor("Fiche skiman inexistante");
+
+            shop.Pocket.Keys("310202");
+            shop.WaitFor("L'article 310202 (CHAUSS) ne correspond pas à la catégorie SKI");
+            shop.Pocket.Keys("310106");
+            shop.WaitFor("L'article 310106 est au rebut");
+            shop.Pocket.Keys("999999");
+            shop.WaitFor("Article 999999 inconnu");
+            shop.Pocket.Tap("2:CHAUSS>GIRARD Julien");
+            shop.Pocket.Keys("310203");
+            shop.WaitFor("L'article 310203 est déjà sorti sur la fiche skiman FS0001");
+            Assert.Contains("[1] 2:CHAUSS>GIRARD Julien | 43 | @B1 6 j", shop.Pocket.Screen());
+
+            shop.Pocket.Keys("310201");
+            shop.WaitFor("| 43 | 310201");
+            shop.Pocket.Tap("2:CHAUSS>GIRARD Julien");
+            shop.WaitFor("Voulez-vous effacer l'article lié à cette ligne ?");
+            shop.Pocket.Answer("Effacer");
+            shop.WaitFor("[1] 2:CHAUSS>GIRARD Julien | 43 | @B1 6 j");
+        }
+
+        [Fact]
+        public void OutputControl_UnknownOutScrappedRefused_ServiceWarned_OnlyBanalisedTwice()
+        {
+            using var shop = Shop.Open();
+            shop.Connect();
+            shop.Pocket.Tap("btnOutputControl");
+            shop.WaitFor("== OutputControl");
+            shop.Pocket.Tap("ValidateButton");
+            Assert.StartsWith("== MainMenu", shop.WaitFor("Aucun article : pointage de sortie annulé"));
+            shop.Pocket.Tap("btnOutputControl");
+            shop.WaitFor("== OutputControl");
+
+            shop.Pocket.Keys("999999");
+            shop.WaitFor("toast (red): Article 999999 inconnu");
+            shop.Pocket.Keys("310203");
+            shop.WaitFor("toast (red): L'article 310203 est déjà sorti sur la fiche skiman FS0001");
+            shop.Pocket.Keys("310106");
+            shop.WaitFor("toast (red): L'article 310106 est au rebut");
+            shop.Pocket.Keys("310202");
+            shop.WaitFor("toast (orange): L'article 310202 doit passer à l'entretien : semelles à contrôler");
+            shop.Pocket.Keys("310202");
+            shop.WaitFor("L'article 310202 est déjà sorti sur la fiche skiman FS0003");
+            shop.Pocket.Keys("310401");
+            shop.WaitFor("Article 310401 ajouté");
+            shop.Pocket.Keys("310401");
+
+            var sScreen = shop.WaitFor("list controlledItemListView: 4 rows");
+            Assert.Contains("[2] 310401 | Leki Spark", sScreen);
+            Assert.Contains("[3] 310401 | Leki Spark", sScreen);
+        }
+
+        [Fact]
+        public void Setting_ManualValueNotANumberOrOutOfRange_WizardWithoutValue()
+        {
+            using var shop = Shop.Open();
+            shop.Connect();
+            shop.Pocket.Tap("btnOutputControl");
+            shop.WaitFor("== OutputControl");
+            shop.Pocket.Keys("310103");
+            shop.WaitFor("button btn1: (1) 10-13 kg");
+
+            shop.Pocket.Type("tbxRegMan", "abc");
+            shop.WaitFor("Le réglage doit être un nombre.");
+            shop.Pocket.Answer("OK");
+            shop.Pocket.Type("tbxRegMan", "25");
+            shop.WaitFor("Réglage 25 hors des valeurs possibles (0 à 20)");
+            shop.Pocket.Answer("OK");
+
+            // 10-13 kg with a 331 mm sole: the table has no value
+            shop.Pocket.Tap("btn1");
+            shop.WaitFor("Taille du skieur");
+            shop.Pocket.Tap("btn1");
+            shop.WaitFor("Âge du skieur");
+            shop.Pocket.Tap("btn2");
+            shop.WaitFor("Longueur de semelle");
+            shop.Pocket.Tap("btn7");
+            shop.WaitFor("Type de skieur");
+            shop.Pocket.Tap("btnDebutant");
+            shop.WaitFor("Il n'y a aucune correspondance pour ce réglage");
+            shop.Pocket.Answer("Ok");
+
+            var sScreen = shop.WaitFor("== OutputControl");
+            Assert.Contains("310103 | Rossignol Experience Jr | SKI | 150 (more_vert.png)", sScreen);
+        }
+
+        [Fact]
+        public void Forecast_UnknownItem_ShowsEllevikError()
+        {
+            using var shop = Shop.Open();
+            shop.Connect();
+            shop.Pocket.Tap("btnMainMenu1");
+            shop.Pocket.Tap("btnItmCategForecast");
+            shop.WaitFor("== ItmCategForecastPage");
+
+            shop.Pocket.Keys("999999");
+
+            shop.WaitFor("toast (red): Article 999999 inconnu. Code Erreur : -1");
+        }
+
         #endregion
 
         #region Helpers
@@ -284,7 +475,7 @@ namespace ZenraDor.Tests
             shop.Pocket.Select("0", "lvBookingCustomer");
             shop.WaitFor("== wCustomerDetails");
             shop.Pocket.Tap("btnValid");
-            shop.WaitFor("== BookingDetails");
+            shop.WaitUntil(s => s.StartsWith("== BookingDetails") && s.Contains("[0] 1:"), "the booking's lines");
             return shop;
         }
 
