@@ -1,40 +1,9 @@
-using Xamarin.Forms;
-
 namespace ZenraDor.Pages.Controls
 {
     /// <summary>
     /// Bouton rond au fond en dégradé de couleurs
     /// </summary>
-    public class GradientColorCircleButtonControl : Button
+    public class GradientColorCircleButtonControl : GradientColorButtonControl
     {
-        #region Bindable properties
-
-        public static readonly BindableProperty StartGradientColorsProperty = BindableProperty.Create(nameof(StartGradientColors), typeof(Color), typeof(GradientColorCircleButtonControl), Color.Default);
-
-        public static readonly BindableProperty EndGradientColorsProperty = BindableProperty.Create(nameof(EndGradientColors), typeof(Color), typeof(GradientColorCircleButtonControl), Color.Default);
-
-        #endregion
-
-        #region Properties
-
-        /// <summary>
-        /// Couleur de début du dégradé
-        /// </summary>
-        public Color StartGradientColors
-        {
-            get { return (Color)GetValue(StartGradientColorsProperty); }
-            set { SetValue(StartGradientColorsProperty, value); }
-        }
-
-        /// <summary>
-        /// Couleur de fin du dégradé
-        /// </summary>
-        public Color EndGradientColors
-        {
-            get { return (Color)GetValue(EndGradientColorsProperty); }
-            set { SetValue(EndGradientColorsProperty, value); }
-        }
-
-        #endregion
     }
 }
