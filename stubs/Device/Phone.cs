@@ -140,14 +140,15 @@ namespace ZenraDor.Device
 
         /// <summary>
         /// Taps a button, an image button, a check box (ticks or unticks it) or an element with a tap gesture, found by
-        /// x:Name, by its text or by its image (a check box also by the label after it).
+        /// x:Name, by its text or by its image (a check box also by the label after it); inside the list row given, if any.
         /// </summary>
-        public void Tap(string sTarget)
+        public void Tap(string sTarget, string sRow)
         {
             Begin();
             OnMain(() =>
             {
-                var element = Find(sTarget, e => e is Button || e is ImageButton || e is CheckBox || TappableOf(e) != null);
+                var scope = sRow == null ? null : ScreenText.Walk(Row(sRow, null).Item2);
+                var element = Find(sTarget, e => e is Button || e is ImageButton || e is CheckBox || TappableOf(e) != null, scope);
                 if (element is Button button)
                     button.SendClicked();
                 else if (element is ImageButton imageButton)
@@ -195,30 +196,15 @@ namespace ZenraDor.Device
                     return;
                 }
 
-                var lstLists = Shown().Where(e => e is ListView || e is ItemsView).ToList();
-                if (sList != null)
-                    lstLists = lstLists.Where(e => e.StyleId == sList).ToList();
-                if (lstLists.Count != 1)
-                    throw new ArgumentException(lstLists.Count == 0 ? "No list shown" : "Several lists shown: name one");
-
-                var rows = ScreenText.Rows(lstLists[0]);
-                int iIndex;
-                if (!int.TryParse(sRow, out iIndex) || iIndex >= rows.Count)
-                {
-                    iIndex = rows.FindIndex(r => ScreenText.RowText(r) == sRow);
-                    if (iIndex < 0)
-                        iIndex = rows.FindIndex(r => ScreenText.RowText(r).Contains(sRow, StringComparison.OrdinalIgnoreCase));
-                }
-                if (iIndex < 0 || iIndex >= rows.Count)
-                    throw new ArgumentException("No row '" + sRow + "'");
-
-                if (lstLists[0] is ListView listView)
+                var (list, row, iIndex) = Row(sRow, sList);
+                // a finger on a row whose content has a tap gesture fires that tap
+                if (list is ListView listView && !(row is View rowView && rowView.GestureRecognizers.OfType<TapGestureRecognizer>().Any()))
                     listView.NotifyRowTapped(iIndex);
-                else if (lstLists[0] is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None)
-                    selectable.SelectedItem = rows[iIndex].BindingContext;
+                else if (list is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None)
+                    selectable.SelectedItem = row.BindingContext;
                 else
                 {
-                    var tappable = ScreenText.Walk(rows[iIndex]).Select(TappableOf).FirstOrDefault(t => t != null)
+                    var tappable = ScreenText.Walk(row).Select(TappableOf).FirstOrDefault(t => t != null)
                         ?? throw new InvalidOperationException("The row cannot be selected");
                     foreach (var tap in tappable.GestureRecognizers.OfType<TapGestureRecognizer>())
                         tap.SendTapped(tappable);
@@ -416,11 +402,35 @@ namespace ZenraDor.Device
         }
 
         /// <summary>
+        /// The row (index or text) of the list named, or of the only list shown: its list, the row and its index.
+        /// </summary>
+        static (Element, Element, int) Row(string sRow, string sList)
+        {
+            var lstLists = Shown().Where(e => e is ListView || e is ItemsView).ToList();
+            if (sList != null)
+                lstLists = lstLists.Where(e => e.StyleId == sList).ToList();
+            if (lstLists.Count != 1)
+                throw new ArgumentException(lstLists.Count == 0 ? "No list shown" : "Several lists shown: name one");
+
+            var rows = ScreenText.Rows(lstLists[0]);
+            int iIndex;
+            if (!int.TryParse(sRow, out iIndex) || iIndex >= rows.Count)
+            {
+                iIndex = rows.FindIndex(r => ScreenText.RowText(r) == sRow);
+                if (iIndex < 0)
+                    iIndex = rows.FindIndex(r => ScreenText.RowText(r).Contains(sRow, StringComparison.OrdinalIgnoreCase));
+            }
+            if (iIndex < 0 || iIndex >= rows.Count)
+                throw new ArgumentException("No row '" + sRow + "'");
+            return (lstLists[0], rows[iIndex], iIndex);
+        }
+
+        /// <summary>
         /// The shown element fitting the kind, by x:Name, else by its text (exact, then part of it).
         /// </summary>
-        static Element Find(string sTarget, Func<Element, bool> fits)
+        static Element Find(string sTarget, Func<Element, bool> fits, IEnumerable<Element> scope = null)
         {
-            var lstShown = Shown().Where(fits).ToList();
+            var lstShown = (scope ?? Shown()).Where(fits).ToList();
             var element = lstShown.FirstOrDefault(e => e.StyleId == sTarget)
                 ?? lstShown.FirstOrDefault(e => ScreenText.TextOf(e) == sTarget)
                 ?? lstShown.FirstOrDefault(e => ScreenText.TextOf(e)?.Contains(sTarget, StringComparison.OrdinalIgnoreCase) == true)

@@ -11,7 +11,8 @@
 //   void Keys(string sText)                           key strokes of a hardware scanner/keyboard, then Enter
 //   void Intent(string sCode)                         a scanner broadcast intent (ScanReceiver's action)
 //   void Camera(string sCode, string sFormat = null)  the camera reads a code (ZXing format, EAN_13 by default)
-//   void Tap(string sTarget)                          a button, image button, check box or tappable element (x:Name, text or image)
+//   void Tap(string sTarget, string sRow = null)      a button, image button, check box or tappable element (x:Name, text or image),
+//                                                     in the list row given (index or text) if any
 //   void Type(string sEntry, string sText)            sets an entry's Text (by x:Name or placeholder), then Completed
 //   void Select(string sRow, string sList = null)     a list row by index or text
 //   void Back()                                       the back button
@@ -29,6 +30,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
+using System.Text.RegularExpressions;
 
 namespace ZenraDor.Device
 {
@@ -120,9 +122,9 @@ namespace ZenraDor.Device
             Call(nameof(Phone.Camera), sCode, sFormat ?? "EAN_13");
         }
 
-        public void Tap(string sTarget)
+        public void Tap(string sTarget, string sRow = null)
         {
-            Call(nameof(Phone.Tap), sTarget);
+            Call(nameof(Phone.Tap), sTarget, sRow);
         }
 
         public void Type(string sEntry, string sText)
@@ -172,10 +174,16 @@ namespace ZenraDor.Device
                 case "keys": Keys(sRest); break;
                 case "intent": Intent(sRest); break;
                 case "camera": Camera(sFirst, sSecond); break;
-                case "tap": Tap(sRest); break;
+                case "tap":
+                    var iInRow = sRest.LastIndexOf(" in row ", StringComparison.Ordinal);
+                    if (iInRow > 0)
+                        Tap(sRest.Substring(0, iInRow), sRest.Substring(iInRow + " in row ".Length).Trim());
+                    else
+                        Tap(sRest);
+                    break;
                 case "type": Type(sFirst, sSecond ?? string.Empty); break;
                 case "select":
-                    if (sSecond == null || !Screen().Contains("list " + sFirst + ":"))
+                    if (sSecond == null || !Regex.IsMatch(Screen(), "(list|picker) " + Regex.Escape(sFirst) + ":"))
                         Select(sRest);
                     else
                         Select(sSecond, sFirst);

@@ -3,7 +3,8 @@
 //   keys <text>                     key strokes of the hardware scanner/keyboard, then Enter
 //   intent <code>                   the scanner's broadcast intent with the code
 //   camera <code> [format]          the camera reads the code (ZXing format, EAN_13 by default)
-//   tap <name, text or image>       a button, image button, check box or tappable element
+//   tap <name, text or image> [in row <row>]
+//                                   a button, image button, check box or tappable element (in that list row)
 //   type <entry> <text>             types the text into the entry (x:Name or a word of its placeholder), then Completed
 //   select [<list name>] <row>      a list row, by index (from 0) or by text
 //   back                            the back button
