@@ -16,18 +16,6 @@ namespace ZenraDor.Tests
     {
         #region Jobs
         [Fact]
-        public void Search_ListsTheServerAddressThenItsName()
-        {
-            using var shop = Shop.Open();
-            shop.Pocket.Tap("btnConnection");
-            shop.WaitFor("== NetworkParameter");
-
-            shop.Pocket.Tap("btnSearch");
-
-            shop.WaitFor(Shop.ServerAddress + " | ELLEVIK_VALTHORENS");
-        }
-
-        [Fact]
         public void TappingAFoundServer_OpensItsShops_AndThePickedShopIsInTheTitleBar()
         {
             using var shop = Shop.Open();

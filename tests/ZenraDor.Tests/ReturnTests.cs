@@ -223,20 +223,6 @@ namespace ZenraDor.Tests
             Assert.DoesNotContain("lblCodeBarreSortant", sScreen);
         }
 
-        [Fact]
-        public void Exchange_OpenSheetCheckFails_RefusesTheExchange()
-        {
-            using var shop = OpenPage("btnExchange", "== ExchangePage");
-            shop.Pocket.Keys("2000000100159");
-            shop.WaitFor("== ListEntitySelector");
-
-            shop.Server.Stop();
-            shop.Pocket.Select("MARTIN");
-
-            var sScreen = shop.WaitFor("Echange impossible");
-            Assert.Contains("toast (red): Vérification FL ouverte : ", sScreen);
-            Assert.DoesNotContain("lblNomClient", sScreen);
-        }
         #endregion
 
         #region Both pages

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Xml.Linq;
 using Xunit;
 
@@ -41,6 +42,26 @@ namespace ZenraDor.Tests
             shop.Pocket.Keys("1234A");
 
             Assert.StartsWith("== WelcomeCustomer", shop.WaitFor("entry inputItemEntry: 1234A" + Environment.NewLine));
+        }
+
+        [Fact]
+        public void HardwareScan_OnlyThePageShownTakesIt_AndTheMenuWithoutServerRefusesIt()
+        {
+            using var shop = Shop.Open();
+            shop.WaitFor("== MainMenu");
+            shop.Pocket.Tap("btnAbout");
+            shop.WaitFor("== About");
+
+            // The main menu has disappeared: it no longer takes the scan
+            shop.Pocket.Keys("2020000000011");
+            Thread.Sleep(300);
+            Assert.DoesNotContain("toast", shop.WaitFor("== About"));
+
+            // Back on the menu, it takes the scan again and cannot reach a server
+            shop.Pocket.Back();
+            shop.WaitFor("== MainMenu");
+            shop.Pocket.Keys("2020000000011");
+            shop.WaitFor("toast (red): Il n'y a aucune adresse ip de connexion");
         }
 
         [Fact]

@@ -188,6 +188,8 @@ namespace ZenraDor.Tests
             shop.Pocket.Tap("more_vert.png");
             shop.WaitFor("Faire le réglage de l'article");
             shop.Pocket.Answer("Faire le réglage de l'article");
+            // the page shows the previous wizard under the loading until the item's wizard arrives
+            System.Threading.SpinWait.SpinUntil(() => shop.Pocket.IsLoading, Shop.Timeout);
             shop.WaitFor("button btn1: (1) 10-13 kg");
             shop.Pocket.Type("tbxRegMan", "6.5");
             shop.WaitFor("310104 | Head Kore 87 | SKI | 160 | 6½");

@@ -272,7 +272,7 @@ namespace ZenraDor.ViewModels
             //Check if has finished without error
             if (messFact.SendProcessOk)
             {
-                if (ChekMessageConformity(receivedMessage, out sMess) && receivedMessage.BookLocEntity != null)
+                if (ChekMessageConformity(receivedMessage, out sMess))
                 {
                     //Check the results
                     bleItm.ItmBooking.Category = receivedMessage.BookLocEntity.ItmBooking.Category;
@@ -321,7 +321,7 @@ namespace ZenraDor.ViewModels
             //Check if has finished without error
             if (messFact.SendProcessOk)
             {
-                if (ChekMessageConformity(receivedMessage, out sMess) && receivedMessage.BookLocEntity != null)
+                if (ChekMessageConformity(receivedMessage, out sMess))
                 {
                     //Check the results
                     bleItm.Location.Label = receivedMessage.BookLocEntity.Location.Label;

@@ -54,7 +54,7 @@ namespace ZenraDor.ViewModels
                             if (iResCode == 10)
                             {
                                 CaretakingModel ctModel = new CaretakingModel(resLoad.receivedMessage.CaretakingEntity);
-                                if (ctModel.CtEntity != null && ctModel.CtEntity.Rentsheet != null)
+                                if (ctModel != null)
                                 {
                                     if (!string.IsNullOrEmpty(ctModel.CtEntity.Rentsheet.InDateTimeStr))
                                     {

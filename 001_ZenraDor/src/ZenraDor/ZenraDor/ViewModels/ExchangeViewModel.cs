@@ -438,10 +438,6 @@ namespace ZenraDor.ViewModels
                     }
                 }
             }
-            else
-            {
-                tResult = (true, "Vérification FL ouverte : " + messFactory.ErrorMessage);
-            }
 
             UserDialogs.Instance.HideLoading();
 

@@ -314,7 +314,7 @@ namespace ZenraDor.ViewModels
 
             WaitingLineEntity returnedItem = lineWaitingFact.RemoveUserInLine(userCode);
 
-            if(lineWaitingFact.SendProcessOk == true && returnedItem != null)
+            if(lineWaitingFact.SendProcessOk == true)
             {
                 if(returnedItem.ReturnedError != null)
                 {
@@ -354,7 +354,7 @@ namespace ZenraDor.ViewModels
 
             WaitingLineEntity returnedItem = lineWaitingFact.AddUserInLine(userCode);
 
-            if(lineWaitingFact.SendProcessOk == true && returnedItem != null)
+            if(lineWaitingFact.SendProcessOk == true)
             {
                 if(returnedItem.ReturnedError != null)
                 {

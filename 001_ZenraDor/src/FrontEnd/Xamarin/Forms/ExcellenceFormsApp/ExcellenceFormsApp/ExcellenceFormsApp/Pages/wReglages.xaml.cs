@@ -86,7 +86,6 @@ namespace ZenraDor.Pages
             wizards = new SortedDictionary<int, int>();
             plots = new SortedDictionary<int, string>();
             codeHtml = cUtilitaireEllevik.SetHtmlDictionnary();
-            VisibiliteGrid(0, message: "Chargement en cours...");
             ResetPausingEvent();
             bQuitter = false;
             iTypeEchange = 0;
