@@ -1,5 +1,5 @@
 // Stand-in for Acr.UserDialogs (not available here): the dialog configurations and results, with the
-// defaults of Acr.UserDialogs.
+// default of Acr.UserDialogs the app relies on (an alert's OK text).
 using System;
 
 namespace Acr.UserDialogs
@@ -15,8 +15,8 @@ namespace Acr.UserDialogs
     {
         public string Title { get; set; }
         public string Message { get; set; }
-        public string OkText { get; set; } = "Ok";
-        public string CancelText { get; set; } = "Cancel";
+        public string OkText { get; set; }
+        public string CancelText { get; set; }
 
         /// <summary>
         /// Called on the main thread with the answer (true: OK).
@@ -48,19 +48,19 @@ namespace Acr.UserDialogs
         public string Message { get; set; }
         public string Placeholder { get; set; }
         public string Text { get; set; }
-        public string OkText { get; set; } = "Ok";
-        public string CancelText { get; set; } = "Cancel";
-        public InputType InputType { get; set; } = InputType.Default;
+        public string OkText { get; set; }
+        public string CancelText { get; set; }
+        public InputType InputType { get; set; }
     }
 
     public class LoginConfig
     {
-        public string Title { get; set; } = "Login";
+        public string Title { get; set; }
         public string Message { get; set; }
-        public string OkText { get; set; } = "Ok";
-        public string CancelText { get; set; } = "Cancel";
-        public string LoginPlaceholder { get; set; } = "User Name";
-        public string PasswordPlaceholder { get; set; } = "Password";
+        public string OkText { get; set; }
+        public string CancelText { get; set; }
+        public string LoginPlaceholder { get; set; }
+        public string PasswordPlaceholder { get; set; }
     }
 
     public class ToastConfig
@@ -71,7 +71,7 @@ namespace Acr.UserDialogs
         }
 
         public string Message { get; set; }
-        public TimeSpan Duration { get; set; } = TimeSpan.FromSeconds(2.5);
+        public TimeSpan Duration { get; set; }
         public System.Drawing.Color? BackgroundColor { get; set; }
     }
 
@@ -110,9 +110,5 @@ namespace Acr.UserDialogs
 
     public enum MaskType
     {
-        Black,
-        Gradient,
-        Clear,
-        None
     }
 }

@@ -115,8 +115,7 @@ namespace Acr.UserDialogs
 
         public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null)
         {
-            var config = new ConfirmConfig { Message = message, Title = title };
-            return ConfirmAsync(config.SetOkText(okText ?? config.OkText).SetCancelText(cancelText ?? config.CancelText), cancelToken);
+            return ConfirmAsync(new ConfirmConfig { Message = message, Title = title, OkText = okText, CancelText = cancelText }, cancelToken);
         }
 
         public Task<bool> ConfirmAsync(ConfirmConfig config, CancellationToken? cancelToken = null)
@@ -129,9 +128,7 @@ namespace Acr.UserDialogs
         #region Prompt
         public Task<PromptResult> PromptAsync(string message, string title = null, string okText = null, string cancelText = null, string placeholder = "", InputType inputType = InputType.Default, CancellationToken? cancelToken = null)
         {
-            var config = new PromptConfig { Message = message, Title = title, Placeholder = placeholder, InputType = inputType };
-            config.OkText = okText ?? config.OkText;
-            config.CancelText = cancelText ?? config.CancelText;
+            var config = new PromptConfig { Message = message, Title = title, OkText = okText, CancelText = cancelText, Placeholder = placeholder, InputType = inputType };
             return PromptAsync(config, cancelToken);
         }
 

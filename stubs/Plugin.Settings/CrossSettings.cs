@@ -45,24 +45,6 @@ namespace Plugin.Settings
             return sValue == null ? defaultValue : int.Parse(sValue, CultureInfo.InvariantCulture);
         }
 
-        public long GetValueOrDefault(string key, long defaultValue)
-        {
-            var sValue = Read(key);
-            return sValue == null ? defaultValue : long.Parse(sValue, CultureInfo.InvariantCulture);
-        }
-
-        public double GetValueOrDefault(string key, double defaultValue)
-        {
-            var sValue = Read(key);
-            return sValue == null ? defaultValue : double.Parse(sValue, CultureInfo.InvariantCulture);
-        }
-
-        public bool GetValueOrDefault(string key, bool defaultValue)
-        {
-            var sValue = Read(key);
-            return sValue == null ? defaultValue : bool.Parse(sValue);
-        }
-
         public bool AddOrUpdateValue(string key, string value)
         {
             return Write(key, value);
@@ -71,21 +53,6 @@ namespace Plugin.Settings
         public bool AddOrUpdateValue(string key, int value)
         {
             return Write(key, value.ToString(CultureInfo.InvariantCulture));
-        }
-
-        public bool AddOrUpdateValue(string key, long value)
-        {
-            return Write(key, value.ToString(CultureInfo.InvariantCulture));
-        }
-
-        public bool AddOrUpdateValue(string key, double value)
-        {
-            return Write(key, value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
-        public bool AddOrUpdateValue(string key, bool value)
-        {
-            return Write(key, value.ToString());
         }
         #endregion
 

@@ -8,17 +8,11 @@ namespace Plugin.Settings.Abstractions
     {
         string GetValueOrDefault(string key, string defaultValue);
         int GetValueOrDefault(string key, int defaultValue);
-        long GetValueOrDefault(string key, long defaultValue);
-        double GetValueOrDefault(string key, double defaultValue);
-        bool GetValueOrDefault(string key, bool defaultValue);
 
         /// <summary>
         /// Stores the value; true when it changed.
         /// </summary>
         bool AddOrUpdateValue(string key, string value);
         bool AddOrUpdateValue(string key, int value);
-        bool AddOrUpdateValue(string key, long value);
-        bool AddOrUpdateValue(string key, double value);
-        bool AddOrUpdateValue(string key, bool value);
     }
 }

@@ -40,7 +40,6 @@ namespace Xamarin.Forms
         public Type DeclaringType { get; private set; }
         public object DefaultValue { get; private set; }
         public BindingMode DefaultBindingMode { get; private set; }
-        public bool IsReadOnly { get { return false; } }
 
         internal ValidateValueDelegate ValidateValue;
         internal BindingPropertyChangedDelegate PropertyChanged;

@@ -403,24 +403,8 @@ namespace Xamarin.Forms
 
     #region Web view
 
-    public abstract class WebViewSource : BindableObject
-    {
-        public static implicit operator WebViewSource(string url)
-        {
-            return new UrlWebViewSource { Url = url };
-        }
-    }
-
-    public class UrlWebViewSource : WebViewSource
-    {
-        public string Url { get; set; }
-    }
-
     public class WebView : View
     {
-        public static readonly BindableProperty SourceProperty = BindableProperty.Create("Source", typeof(WebViewSource), typeof(WebView), null);
-
-        public WebViewSource Source { get { return (WebViewSource)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
     }
 
     #endregion

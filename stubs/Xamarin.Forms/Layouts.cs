@@ -317,13 +317,9 @@ namespace Xamarin.Forms
         public static readonly BindableProperty DirectionProperty = BindableProperty.Create("Direction", typeof(FlexDirection), typeof(FlexLayout), FlexDirection.Row);
         public static readonly BindableProperty JustifyContentProperty = BindableProperty.Create("JustifyContent", typeof(FlexJustify), typeof(FlexLayout), FlexJustify.Start);
         public static readonly BindableProperty AlignItemsProperty = BindableProperty.Create("AlignItems", typeof(FlexAlignItems), typeof(FlexLayout), FlexAlignItems.Stretch);
-        public static readonly BindableProperty AlignContentProperty = BindableProperty.Create("AlignContent", typeof(FlexAlignContent), typeof(FlexLayout), FlexAlignContent.Stretch);
-        public static readonly BindableProperty WrapProperty = BindableProperty.Create("Wrap", typeof(FlexWrap), typeof(FlexLayout), FlexWrap.NoWrap);
         public static readonly BindableProperty GrowProperty = BindableProperty.CreateAttached("Grow", typeof(float), typeof(FlexLayout), 0f);
         public static readonly BindableProperty ShrinkProperty = BindableProperty.CreateAttached("Shrink", typeof(float), typeof(FlexLayout), 1f);
         public static readonly BindableProperty BasisProperty = BindableProperty.CreateAttached("Basis", typeof(FlexBasis), typeof(FlexLayout), FlexBasis.Auto);
-        public static readonly BindableProperty AlignSelfProperty = BindableProperty.CreateAttached("AlignSelf", typeof(FlexAlignSelf), typeof(FlexLayout), FlexAlignSelf.Auto);
-        public static readonly BindableProperty OrderProperty = BindableProperty.CreateAttached("Order", typeof(int), typeof(FlexLayout), 0);
 
         public FlexDirection Direction
         {
@@ -343,28 +339,12 @@ namespace Xamarin.Forms
             set { SetValue(AlignItemsProperty, value); }
         }
 
-        public FlexAlignContent AlignContent
-        {
-            get { return (FlexAlignContent)GetValue(AlignContentProperty); }
-            set { SetValue(AlignContentProperty, value); }
-        }
-
-        public FlexWrap Wrap
-        {
-            get { return (FlexWrap)GetValue(WrapProperty); }
-            set { SetValue(WrapProperty, value); }
-        }
-
         public static float GetGrow(BindableObject bindable) { return (float)bindable.GetValue(GrowProperty); }
         public static void SetGrow(BindableObject bindable, float value) { bindable.SetValue(GrowProperty, value); }
         public static float GetShrink(BindableObject bindable) { return (float)bindable.GetValue(ShrinkProperty); }
         public static void SetShrink(BindableObject bindable, float value) { bindable.SetValue(ShrinkProperty, value); }
         public static FlexBasis GetBasis(BindableObject bindable) { return (FlexBasis)bindable.GetValue(BasisProperty); }
         public static void SetBasis(BindableObject bindable, FlexBasis value) { bindable.SetValue(BasisProperty, value); }
-        public static FlexAlignSelf GetAlignSelf(BindableObject bindable) { return (FlexAlignSelf)bindable.GetValue(AlignSelfProperty); }
-        public static void SetAlignSelf(BindableObject bindable, FlexAlignSelf value) { bindable.SetValue(AlignSelfProperty, value); }
-        public static int GetOrder(BindableObject bindable) { return (int)bindable.GetValue(OrderProperty); }
-        public static void SetOrder(BindableObject bindable, int value) { bindable.SetValue(OrderProperty, value); }
     }
 
     public class AbsoluteLayout : Layout<View>

@@ -52,7 +52,14 @@ namespace Xamarin.Forms
             }
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Never raised: nothing in the app changes a command's can-execute state (no ChangeCanExecute).
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
 
         public bool CanExecute(object parameter)
         {
@@ -62,11 +69,6 @@ namespace Xamarin.Forms
         public void Execute(object parameter)
         {
             _execute(parameter);
-        }
-
-        public void ChangeCanExecute()
-        {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -341,24 +343,8 @@ namespace Xamarin.Forms
         {
             switch (size)
             {
-                case NamedSize.Micro:
-                    return 10;
-                case NamedSize.Small:
-                    return 14;
                 case NamedSize.Medium:
                     return 17;
-                case NamedSize.Large:
-                    return 22;
-                case NamedSize.Body:
-                    return 16;
-                case NamedSize.Header:
-                    return 96;
-                case NamedSize.Title:
-                    return 24;
-                case NamedSize.Subtitle:
-                    return 16;
-                case NamedSize.Caption:
-                    return 12;
                 default:
                     return 14;
             }

@@ -380,9 +380,6 @@ namespace Xamarin.Forms
         public static readonly LayoutOptions Center = new LayoutOptions(LayoutAlignment.Center, false);
         public static readonly LayoutOptions End = new LayoutOptions(LayoutAlignment.End, false);
         public static readonly LayoutOptions Fill = new LayoutOptions(LayoutAlignment.Fill, false);
-        public static readonly LayoutOptions StartAndExpand = new LayoutOptions(LayoutAlignment.Start, true);
-        public static readonly LayoutOptions CenterAndExpand = new LayoutOptions(LayoutAlignment.Center, true);
-        public static readonly LayoutOptions EndAndExpand = new LayoutOptions(LayoutAlignment.End, true);
         public static readonly LayoutOptions FillAndExpand = new LayoutOptions(LayoutAlignment.Fill, true);
 
         public LayoutOptions(LayoutAlignment alignment, bool expands)
@@ -439,39 +436,26 @@ namespace Xamarin.Forms
         NoWrap,
         WordWrap,
         CharacterWrap,
-        HeadTruncation,
-        TailTruncation,
-        MiddleTruncation
+        TailTruncation
     }
 
     [Flags]
     public enum TextDecorations
     {
         None = 0,
-        Underline = 1,
-        Strikethrough = 2
+        Underline = 1
     }
 
     [Flags]
     public enum FontAttributes
     {
         None = 0,
-        Bold = 1,
-        Italic = 2
+        Bold = 1
     }
 
     public enum NamedSize
     {
-        Default,
-        Micro,
-        Small,
-        Medium,
-        Large,
-        Body,
-        Header,
-        Title,
-        Subtitle,
-        Caption
+        Medium
     }
 
     public enum StackOrientation
@@ -488,14 +472,6 @@ namespace Xamarin.Forms
         Neither
     }
 
-    public enum ScrollToPosition
-    {
-        MakeVisible,
-        Start,
-        Center,
-        End
-    }
-
     public enum ReturnType
     {
         Default,
@@ -509,7 +485,6 @@ namespace Xamarin.Forms
     public enum Aspect
     {
         AspectFit,
-        AspectFill,
         Fill
     }
 
@@ -558,44 +533,11 @@ namespace Xamarin.Forms
         End
     }
 
-    public enum FlexAlignContent
-    {
-        Stretch,
-        Center,
-        Start,
-        End,
-        SpaceBetween,
-        SpaceAround,
-        SpaceEvenly
-    }
-
-    public enum FlexAlignSelf
-    {
-        Auto,
-        Stretch,
-        Center,
-        Start,
-        End
-    }
-
-    public enum FlexWrap
-    {
-        NoWrap,
-        Wrap,
-        Reverse
-    }
-
     [Flags]
     public enum AbsoluteLayoutFlags
     {
         None = 0,
-        XProportional = 1,
-        YProportional = 2,
-        WidthProportional = 4,
-        HeightProportional = 8,
-        PositionProportional = 3,
-        SizeProportional = 12,
-        All = -1
+        PositionProportional = 3
     }
 
     #endregion

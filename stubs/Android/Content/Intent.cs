@@ -8,10 +8,6 @@ namespace Android.Content
     /// </summary>
     public class Intent
     {
-        #region Constants
-        public const string CategoryDefault = "android.intent.category.DEFAULT";
-        #endregion
-
         #region Fields
         readonly Dictionary<string, string> dicExtras = new Dictionary<string, string>();
         #endregion

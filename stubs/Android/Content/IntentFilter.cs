@@ -1,16 +1,15 @@
-// Stand-in for Mono.Android (not available here): Android.Content.IntentFilter (actions and categories).
+// Stand-in for Mono.Android (not available here): Android.Content.IntentFilter (actions).
 using System.Collections.Generic;
 
 namespace Android.Content
 {
     /// <summary>
-    /// The intents a receiver wants: their actions (and categories).
+    /// The intents a receiver wants: their actions.
     /// </summary>
     public class IntentFilter
     {
         #region Fields
         readonly List<string> lstActions = new List<string>();
-        readonly List<string> lstCategories = new List<string>();
         #endregion
 
         #region Constructors
@@ -30,19 +29,9 @@ namespace Android.Content
             lstActions.Add(action);
         }
 
-        public void AddCategory(string category)
-        {
-            lstCategories.Add(category);
-        }
-
         public bool HasAction(string action)
         {
             return lstActions.Contains(action);
-        }
-
-        public bool HasCategory(string category)
-        {
-            return lstCategories.Contains(category);
         }
         #endregion
     }
