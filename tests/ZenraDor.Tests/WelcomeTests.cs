@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Xunit;
 
 namespace ZenraDor.Tests
@@ -189,7 +190,7 @@ namespace ZenraDor.Tests
             shop.WaitFor("Faire le réglage de l'article");
             shop.Pocket.Answer("Faire le réglage de l'article");
             // the page shows the previous wizard under the loading until the item's wizard arrives
-            System.Threading.SpinWait.SpinUntil(() => shop.Pocket.IsLoading, Shop.Timeout);
+            SpinWait.SpinUntil(() => shop.Pocket.IsLoading, Shop.Timeout);
             shop.WaitFor("button btn1: (1) 10-13 kg");
             shop.Pocket.Type("tbxRegMan", "6.5");
             shop.WaitFor("310104 | Head Kore 87 | SKI | 160 | 6½");
