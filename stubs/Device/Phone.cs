@@ -165,7 +165,7 @@ namespace ZenraDor.Device
         }
 
         /// <summary>
-        /// Types into an entry found by x:Name (else by its text or placeholder): sets its Text, then Completed.
+        /// Types into an entry found by x:Name (else by its text or placeholder): focuses it, sets its Text, then Completed.
         /// </summary>
         public void Type(string sEntry, string sText)
         {
@@ -173,6 +173,7 @@ namespace ZenraDor.Device
             OnMain(() =>
             {
                 var entry = (InputView)Find(sEntry, e => e is InputView);
+                entry.Focus();
                 entry.Text = sText;
                 (entry as Entry)?.SendCompleted();
             });
