@@ -13,8 +13,8 @@
 //   void Camera(string sCode, string sFormat = null)  the camera reads a code (ZXing format, EAN_13 by default)
 //   void Tap(string sTarget, string sRow = null)      a button, image button, check box or tappable element (x:Name, text or image),
 //                                                     in the list row given (index or text) if any
-//   void Type(string sEntry, string sText)            sets an entry's Text (by x:Name or placeholder), then Completed
-//   void Select(string sRow, string sList = null)     a list row by index or text
+//   void Type(string sEntry, string sText)            focuses an entry (by x:Name or placeholder), sets its Text, then Completed
+//   void Select(string sRow, string sList = null)     a list row by index or text, or an item of the picker named
 //   void Back()                                       the back button
 //   void Answer(string sAnswer)                       the open dialog: ok, cancel, a button, a choice, a text,
 //                                                     or "login password" for a login dialog

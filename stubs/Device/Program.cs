@@ -5,8 +5,8 @@
 //   camera <code> [format]          the camera reads the code (ZXing format, EAN_13 by default)
 //   tap <name, text or image> [in row <row>]
 //                                   a button, image button, check box or tappable element (in that list row)
-//   type <entry> <text>             types the text into the entry (x:Name or a word of its placeholder), then Completed
-//   select [<list name>] <row>      a list row, by index (from 0) or by text
+//   type <entry> <text>             focuses the entry, types the text into it (x:Name or a word of its placeholder), then Completed
+//   select [<list name>] <row>      a list row, by index (from 0) or by text, or an item of the picker named
 //   back                            the back button
 //   answer <answer>                 the open dialog: ok, cancel, a button, a choice, a text, or "login password"
 //   (empty line)                    shows the screen again
