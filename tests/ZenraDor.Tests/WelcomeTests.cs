@@ -438,6 +438,34 @@ namespace ZenraDor.Tests
         }
 
         [Fact]
+        public void Setting_LastStepExchangeFailed_TheStepIsTakenAgain()
+        {
+            using var shop = Shop.Open();
+            shop.Connect();
+            shop.Pocket.Tap("btnOutputControl");
+            shop.WaitFor("== OutputControl");
+            shop.Pocket.Keys("310103");
+            shop.WaitFor("button btn1: (1) 10-13 kg");
+            shop.Pocket.Tap("btn1");
+            shop.WaitFor("Taille du skieur");
+            shop.Pocket.Tap("btn1");
+            shop.WaitFor("Âge du skieur");
+            shop.Pocket.Tap("btn2");
+            shop.WaitFor("Longueur de semelle");
+            shop.Pocket.Tap("btn7");
+            shop.WaitFor("Type de skieur");
+
+            shop.Server.Stop();
+            shop.Pocket.Tap("btnDebutant");
+            shop.WaitFor("alert \"Exception levée\"");
+            shop.Pocket.Answer("OK");
+            shop.Pocket.Tap("btnDebutant");
+
+            Assert.StartsWith("== wReglages", shop.WaitFor("alert \"Exception levée\""));
+            Assert.Empty(shop.Pocket.Errors);
+        }
+
+        [Fact]
         public void Forecast_UnknownItem_ShowsEllevikError()
         {
             using var shop = Shop.Open();

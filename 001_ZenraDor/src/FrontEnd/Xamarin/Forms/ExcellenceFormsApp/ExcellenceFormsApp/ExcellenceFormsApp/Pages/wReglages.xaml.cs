@@ -8,6 +8,7 @@ using ZenraDor.ViewModels;
 using Sockets.Plugin;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -93,6 +94,7 @@ namespace ZenraDor.Pages
         }
         private void ResetPausingEvent()
         {
+            pausingEvent?.Dispose();
             pausingEvent = null;
             pausingEvent = new ManualResetEvent(false);
         }
@@ -457,7 +459,7 @@ namespace ZenraDor.Pages
                 Task.Factory.StartNew(EchangeTcp);
                 return;
             }
-            wizards.Add(iWizard, iCode);
+            wizards[iWizard] = iCode;
             iTypeEchange = 2;
             Task.Factory.StartNew(EchangeTcp);
         }
@@ -530,7 +532,7 @@ namespace ZenraDor.Pages
             {
                 tbxRegMan.Text = tbxRegMan.Text.Replace('.', ',');
                 double dblReglageManuel;
-                if (Double.TryParse(tbxRegMan.Text, out dblReglageManuel))
+                if (Double.TryParse(tbxRegMan.Text, NumberStyles.Float, new NumberFormatInfo { NumberDecimalSeparator = "," }, out dblReglageManuel))
                 {
                     iTypeEchange = 3;
                     Reglage = tbxRegMan.Text;
