@@ -313,13 +313,16 @@ namespace ZenraDor.ViewModels
 
                 if (setCity && !string.IsNullOrEmpty(CustomerData.City) && CustomerData.DisplayCityList)
                 {
-                    SelectedCity = Cities.FirstOrDefault(c => c.Name.Equals(CustomerData.City));
-
-                    if (SelectedCity == null)
+                    Device.BeginInvokeOnMainThread(() =>
                     {
-                        CityPicker.IsVisible = false;
-                        CityEntry.IsVisible = true;
-                    }
+                        SelectedCity = Cities?.FirstOrDefault(c => c.Name.Equals(CustomerData.City));
+
+                        if (SelectedCity == null)
+                        {
+                            CityPicker.IsVisible = false;
+                            CityEntry.IsVisible = true;
+                        }
+                    });
                 }
             }
             else if (Cities != null && Cities.Any())
