@@ -52,11 +52,11 @@ namespace ZenraDor.Entities.CustomerDetails
         {
             get
             {
-                string firstnameLocal = Firstname.Trim();
+                string firstnameLocal = (Firstname ?? string.Empty).Trim();
 
                 if (firstnameLocal.Length > 10)
                 {
-                    firstnameLocal = Firstname.Remove(10) + ".";
+                    firstnameLocal = firstnameLocal.Remove(10) + ".";
                 }
                 return firstnameLocal + " " + Lastname;
             }
