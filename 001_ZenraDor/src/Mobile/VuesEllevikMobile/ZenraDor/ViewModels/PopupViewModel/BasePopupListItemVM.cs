@@ -55,7 +55,7 @@ namespace ZenraDor.ViewModels.PopupViewModel
 
         protected virtual void AddItemInList(BaseModel itemToAdd)
         {
-            AddItemInListAt(itemToAdd, 1);
+            AddItemInListAt(itemToAdd, 0);
         }
 
         protected virtual void AddItemInListAt(BaseModel itemToAdd, int iPos)
