@@ -185,7 +185,7 @@ namespace ZenraDor.Platform.Common
                 {
                     if (!getMessage.HasError)
                     {
-                        this.isSalerAsso = true;
+                        this.IsSalerAsso = true;
                         bResult = true;
                         sMsg = getMessage.Message;
                     }
@@ -235,7 +235,7 @@ namespace ZenraDor.Platform.Common
                     {
                         if (getMessage.ResultCode == 1)
                         {
-                            this.isSalerAsso = true;
+                            this.IsSalerAsso = true;
                         }
                         sMsg = getMessage.Message;
                     }
