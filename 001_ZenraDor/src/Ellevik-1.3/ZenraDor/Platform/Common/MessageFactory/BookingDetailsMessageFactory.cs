@@ -117,11 +117,11 @@ namespace ZenraDor.Platform.Common.MessageFactory
         {
             Dictionary<string, string> SkimanXmlTags = new Dictionary<string, string>
             {
-                {"&amp;", "&"},
                 {"&acute;", "'"},
                 {"&quot;", "\""},
                 {"&lt;", "<"},
-                {"&gt;", ">"}
+                {"&gt;", ">"},
+                {"&amp;", "&"}
             };
             // Remplacement sur les item
             foreach (BookingDetailsItem item in bookingDetails.BookingItems)
