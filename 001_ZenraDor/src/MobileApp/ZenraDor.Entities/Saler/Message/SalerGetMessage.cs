@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using ZenraDor.Entities.Common;
@@ -17,6 +18,10 @@ namespace ZenraDor.Entities.Saler.Message
         {
             get; set;
         }
+
+        [XmlArray("Lst")]
+        [XmlArrayItem("Saler")]
+        public List<SalerEntity> lSalers { get; set; }
 
         #endregion
     }

@@ -141,6 +141,7 @@ namespace ZenraDor.Platform.Common
                     if (!getMessage.HasError)
                     {
                         bResult = true;
+                        listSalers = getMessage.lSalers;
                         sMsg = getMessage.Message;
                     }
                     else if (getMessage.ReturnedError.HasErrorMessage)
