@@ -68,6 +68,22 @@ namespace ZenraDor.Tests
         }
 
         [Fact]
+        public void PageOpenedAgain_NoItemSelected_LocationScanAsksForOne()
+        {
+            using var shop = OpenBookingLocation();
+            shop.Pocket.Keys("2000001042045");
+            shop.WaitFor("[1] CASQUE/S (green)");
+            shop.Pocket.Tap("btnCancelBack");
+            shop.WaitFor("== MainMenu1");
+            shop.Pocket.Tap("btnBookingLocation");
+            shop.WaitFor("[0] Code résa article | Localisation");
+
+            shop.Pocket.Keys("2010000000069");
+
+            shop.WaitFor("toast (red): Veuillez séléctionner un article de résa avant la localisation");
+        }
+
+        [Fact]
         public void TapOnARow_SelectsIt_NotTheHeader()
         {
             using var shop = OpenBookingLocation();

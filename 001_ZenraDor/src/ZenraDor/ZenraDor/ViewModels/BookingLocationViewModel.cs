@@ -243,6 +243,7 @@ namespace ZenraDor.ViewModels
             }
             else
                 BookLocModelCollection = new ObservableCollection<BookingLocationModel>();
+            blmSelectedItm = null;
 
             header = new BookingLocationModel();
             header.IsVisible = true;
