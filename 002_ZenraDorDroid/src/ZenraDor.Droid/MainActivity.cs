@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using Acr.UserDialogs;
 using Android.App;
@@ -16,8 +17,9 @@ namespace ZenraDor.Droid
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
         bool bSpec;
-        int iArrayStr = -1;
+        List<int> lstArrayStr = new List<int>();
         StringBuilder inputStack;
+        ScanReceiver filter;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -40,13 +42,19 @@ namespace ZenraDor.Droid
         void InitializeScanReceiver()
         {
             //Intialize the Method to Get Input Data from the Scanner
-            var filter = new ScanReceiver();
+            filter = new ScanReceiver();
             filter.ScanDataReceivedEvent += (s, scanData) =>
                 MessagingCenter.Send<string>(scanData, "PhysicalKeyboard");
 
             //Register our ScanReciever , For More Intents Add on IntentFilter
             var intentFilter = filter.ProfilIntentFilter;
             Android.App.Application.Context.RegisterReceiver(filter, intentFilter);
+        }
+
+        protected override void OnDestroy()
+        {
+            Android.App.Application.Context.UnregisterReceiver(filter);
+            base.OnDestroy();
         }
 
         public override bool OnKeyUp([GeneratedEnum] Keycode keyCode, KeyEvent keyEvent)
@@ -89,7 +97,7 @@ namespace ZenraDor.Droid
                 {
                     bSpec = false;
                     inputStack.Append((char)keyEvent.UnicodeChar);
-                    iArrayStr = inputStack.Length - 1;
+                    lstArrayStr.Add(inputStack.Length - 1);
                 }
 
                 result = true;
@@ -116,12 +124,8 @@ namespace ZenraDor.Droid
 
             if (inputStack != null && inputStack.Length > 0)
             {
-                inputStack = new StringBuilder(inputStack.ToString().Trim());
-                inputStack.Replace( "\r", "");
-                inputStack.Replace( "\n", "");
-
                 // Replace the code that cause exception
-                if (iArrayStr != -1)
+                foreach (int iArrayStr in lstArrayStr)
                 {
                     if (inputStack[iArrayStr] == '1')
                     {
@@ -133,6 +137,10 @@ namespace ZenraDor.Droid
                     }
                 }
 
+                inputStack = new StringBuilder(inputStack.ToString().Trim());
+                inputStack.Replace( "\r", "");
+                inputStack.Replace( "\n", "");
+
                 status = true;
             }
 
@@ -142,7 +150,7 @@ namespace ZenraDor.Droid
         void ResetScanData()
         {
             inputStack.Clear();
-            iArrayStr = -1;
+            lstArrayStr.Clear();
             bSpec = false;
         }
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)

@@ -76,7 +76,15 @@ namespace Android.App
             if (IsFinishing)
                 return;
             IsFinishing = true;
+            OnDestroy();
             Finished?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Called when the activity is destroyed, once it has finished.
+        /// </summary>
+        protected virtual void OnDestroy()
+        {
         }
         #endregion
 

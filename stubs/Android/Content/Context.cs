@@ -56,6 +56,17 @@ namespace Android.Content
         }
 
         /// <summary>
+        /// Unregisters a receiver registered by this context.
+        /// </summary>
+        public void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (lstReceivers)
+            {
+                lstReceivers.RemoveAll(r => r.receiver == receiver && r.context == this);
+            }
+        }
+
+        /// <summary>
         /// Delivers the intent, on the calling thread, to every receiver whose filter has its action.
         /// </summary>
         public void SendBroadcast(Intent intent)
