@@ -189,13 +189,14 @@ namespace ZenraDor.ViewModels
                         //desactivate the input field
                         this.OnScanModeChanged();
                     }
+                    string sItemCode = this.ItemCode;
                     switch(this.Mode)
                     {
                         case WaitingLineMode.In:
-                            Task.Factory.StartNew(() => Checkin());
+                            Task.Factory.StartNew(() => Checkin(sItemCode));
                             break;
                         case WaitingLineMode.Out:
-                            Task.Factory.StartNew(() => KickOut());
+                            Task.Factory.StartNew(() => KickOut(sItemCode));
                             break;
                         default:
                             break;
@@ -304,12 +305,12 @@ namespace ZenraDor.ViewModels
         }
 
 
-        private void KickOut()
+        private void KickOut(string sItemCode)
         {
             // Preparing and sending MSG
             UserDialogs.Instance.ShowLoading("Sortie en cours...");
 
-            string userCode = FormatScannedInput(this.ItemCode);
+            string userCode = FormatScannedInput(sItemCode);
             WaitingLineMessageFactory lineWaitingFact = new WaitingLineMessageFactory();
 
             WaitingLineEntity returnedItem = lineWaitingFact.RemoveUserInLine(userCode);
@@ -344,12 +345,12 @@ namespace ZenraDor.ViewModels
             UserDialogs.Instance.HideLoading();
         }
 
-        private void Checkin()
+        private void Checkin(string sItemCode)
         {
             // Preparing and sending MSG
             UserDialogs.Instance.ShowLoading("Ajout en cours...");
 
-            string userCode = FormatScannedInput(this.ItemCode);
+            string userCode = FormatScannedInput(sItemCode);
             WaitingLineMessageFactory lineWaitingFact = new WaitingLineMessageFactory();
 
             WaitingLineEntity returnedItem = lineWaitingFact.AddUserInLine(userCode);
