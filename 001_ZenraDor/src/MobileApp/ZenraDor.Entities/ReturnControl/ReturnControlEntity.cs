@@ -265,6 +265,8 @@ namespace ZenraDor.Entities.ReturnControl
                 {
                     postIt = value;
                     OnPropertyChanged("PostIt");
+                    OnPropertyChanged("IsPostItVisible");
+                    OnPropertyChanged("ActionMargin");
                 }
             }
         }
@@ -421,6 +423,9 @@ namespace ZenraDor.Entities.ReturnControl
                 {
                     isItmPaidVisible = value;
                     OnPropertyChanged("IsItmPaidVisible");
+                    OnPropertyChanged("PostItMargin");
+                    OnPropertyChanged("PostItScale");
+                    OnPropertyChanged("ActionMargin");
                 }
             }
         }

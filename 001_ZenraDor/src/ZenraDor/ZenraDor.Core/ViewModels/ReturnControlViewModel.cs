@@ -659,7 +659,7 @@ namespace ZenraDor.ViewModels
         private void UnkeepTrackReturnedItm(ReturnControlEntity entityToUnkeepTrack)
         {
             if (entityToUnkeepTrack != null
-                && PreviousReturnedItem != null)
+                && PreviousReturnedItem == entityToUnkeepTrack.Item)
             {
                 PreviousReturnedItem = null;
             }
