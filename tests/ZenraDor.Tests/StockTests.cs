@@ -100,5 +100,19 @@ namespace ZenraDor.Tests
             var sScreen = shop.WaitUntil(s => s.Contains("toast (orange): Aucun article ne correspond au code barre 3601234999999") && !s.Contains("loading:"), "the message, search ended");
             Assert.DoesNotContain("Aucun produit trouvé.", sScreen);
         }
+
+        [Fact]
+        public void ScanWhileASearchRuns_IsIgnored_TheSearchShowsItsProductAloneWithEachShopOnce()
+        {
+            using var shop = OpenStock();
+
+            shop.Pocket.Intent("3601234000049");
+            shop.Pocket.Intent("3601234000216");
+
+            var sScreen = shop.WaitFor("toast (green): VST-ZIP-H - Veste Zip homme");
+            Assert.Contains("label lblCodeBarre: 3601234000049", sScreen);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(sScreen, "label: VT1 Val Thorens Centre"));
+            Assert.DoesNotContain("PNT-EXP", sScreen);
+        }
     }
 }

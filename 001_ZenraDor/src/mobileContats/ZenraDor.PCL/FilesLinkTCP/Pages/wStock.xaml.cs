@@ -42,6 +42,7 @@ namespace ZenraDor.Pages
 		string sActionCousin = "Même marque/modèle";
 		string sActionStck = "Recherche stock";
 		string sActionRunning = string.Empty;
+		Task tEchange = Task.CompletedTask;
 
 		public wStock(ZenraDor.Controllers.INavigationMediator navigationManager)
 		{
@@ -65,7 +66,7 @@ namespace ZenraDor.Pages
 
 			MessagingCenter.Subscribe<string>(this, "PhysicalKeyboard", (str) =>
 			{
-				if (!bScanSaisie)
+				if (!bScanSaisie && tEchange.IsCompleted)
 				{
 					HideBtnProdSameBrandModel(false);
 					this.sActionRunning = sActionStck;
@@ -77,7 +78,7 @@ namespace ZenraDor.Pages
 					lsPrams[0] = "ean";
 					lsPrams[1] = codeBarre;
 
-					Task.Factory.StartNew(EchangeTcp);
+					tEchange = Task.Factory.StartNew(EchangeTcp).Unwrap();
 				}
 			});
 			codeHtml = cUtilitaireEllevik.SetHtmlDictionnary();
@@ -98,6 +99,7 @@ namespace ZenraDor.Pages
 		{
 			tbxCodeBarre.Completed += (sender, args) =>
 			{
+				if (!tEchange.IsCompleted) return;
 				HideBtnProdSameBrandModel(false);
 				ResetContents();
 				sCodeProduit = string.Empty;
@@ -111,7 +113,7 @@ namespace ZenraDor.Pages
 				lsPrams[0] = "ean";
 				lsPrams[1] = codeBarre;
 
-				Task.Factory.StartNew(EchangeTcp);
+				tEchange = Task.Factory.StartNew(EchangeTcp).Unwrap();
 			};
 			tbxCodeBarre.Focused += (sender, args) =>
 			{
@@ -321,6 +323,7 @@ namespace ZenraDor.Pages
 				Device.BeginInvokeOnMainThread(() =>
 				{
 					DisplayAlert("Problème de connexion", "Le poste ciblé ne donne aucune réponse.", "OK");
+					client.Dispose();
 					client = null;
 					client = new TcpSocketClient();
 
@@ -352,7 +355,13 @@ namespace ZenraDor.Pages
 				// On ferme la connexion au serveur.
 				if (bDo && bMsgFinaly)
 				{
-					await client.DisconnectAsync();
+					try
+					{
+						await client.DisconnectAsync();
+					}
+					catch (Exception)
+					{
+					}
 					if (this.Stock != null)
 					{
 						if (Stock.Magasins.Count > 0 && Stock.Produits.Count > 0)
@@ -829,6 +838,7 @@ namespace ZenraDor.Pages
 
 		private void BtnProdSameBrandModel_Clicked(Object obj, EventArgs args)
 		{
+			if (!tEchange.IsCompleted) return;
 			if (Stock != null && Stock.Produits != null && Stock.Produits.Count > 0)
 			{
 				lblCodeBarre.Text = sActionRunning = sActionCousin;
@@ -838,7 +848,7 @@ namespace ZenraDor.Pages
 				lsPrams[1] = Stock.Produits[0].Code;
 				sCodeProduit = Stock.Produits[0].Code;
 				ResetContents();
-				Task.Factory.StartNew(EchangeTcp);
+				tEchange = Task.Factory.StartNew(EchangeTcp).Unwrap();
 				HideBtnProdSameBrandModel(true);
 			}
 			else
@@ -854,6 +864,7 @@ namespace ZenraDor.Pages
 
 		private void BtnScannerCamera_Clicked(Object obj, EventArgs args)
 		{
+			if (!tEchange.IsCompleted) return;
 			if (scanPage == null)
 			{
 				scanPage = new ZXingScannerPage();
@@ -874,7 +885,7 @@ namespace ZenraDor.Pages
 						lsPrams[0] = "ean";
 						lsPrams[1] = codeBarre;
 
-						Task.Factory.StartNew(EchangeTcp);
+						tEchange = Task.Factory.StartNew(EchangeTcp).Unwrap();
 					});
 				};
 			}
