@@ -90,7 +90,7 @@ namespace ZenraDor.ViewModels
             base.BindCommands();
             SearchCmd = new Command(async () =>
             {
-                await Task.Run(() => this.SearchConnectionTask());
+                await this.SearchConnectionTask();
             });
             ConnectionSelectedCmd = new Command<ConnectionModel>(async (ConnectionModel connMod) =>
             {
@@ -197,8 +197,8 @@ namespace ZenraDor.ViewModels
 
         private Task BuildGetDbNameTask(string targetIp)
         {
-            return new Task(async () => {
-                (BaseEntity foundedEntity, string message) resultInfo = await this.EllevikConnManager.GetServerInfo(targetIp);
+            return new Task(() => {
+                (BaseEntity foundedEntity, string message) resultInfo = this.EllevikConnManager.GetServerInfo(targetIp).Result;
                 ConnectionEntity connectionInfo = resultInfo.foundedEntity as ConnectionEntity;
                 if (connectionInfo != null)
                 {

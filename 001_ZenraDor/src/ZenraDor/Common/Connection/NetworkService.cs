@@ -28,7 +28,7 @@ namespace ZenraDor.Platform.Common.Connection
             Task.Factory.StartNew(SendAsync);
             var receivedTask = Task.Factory.StartNew(ReceiveAsync);
             var remoteAddresses = await receivedTask;
-            return remoteAddresses.Result;
+            return await remoteAddresses;
         }
 
         private async Task<List<string>> ReceiveAsync()
