@@ -42,7 +42,8 @@ namespace ZenraDor.Platform.Common
             {
                 lock (EllevikConnection.threadLock)
                 {
-                    EllevikConnection.instance = new EllevikConnection();
+                    if (EllevikConnection.instance == null)
+                        EllevikConnection.instance = new EllevikConnection();
                 }
             }
             return EllevikConnection.instance;
