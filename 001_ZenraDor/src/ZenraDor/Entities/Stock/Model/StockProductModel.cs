@@ -18,7 +18,7 @@ namespace ZenraDor.Entities.Stock.Model
         {
             get
             {
-                return ProductDetailModelCollection.Count * 40;
+                return ProductDetailModelCollection != null ? ProductDetailModelCollection.Count * 40 : heightComputed;
             }
             set
             {
