@@ -414,6 +414,7 @@ namespace ZenraDor.ViewModels
             else
             {
                 BaseViewModel.DisplayErrorToaster("Impossible de trouver en BD la liste à supprimer", 3);
+                return;
             }
             ConfirmConfig confirmConf = new ConfirmConfig();
             confirmConf.SetMessage(msg);
@@ -587,9 +588,13 @@ namespace ZenraDor.ViewModels
                 }
                 UserDialogs.Instance.HideLoading();
             }
-            else
+            else if (listEntity != null)
             {
                 BaseViewModel.DisplayInfoToaster($"La liste {listEntity.Description} est déjà synchronisée avec ellevik", 3);
+            }
+            else
+            {
+                BaseViewModel.DisplayErrorToaster("Impossible de trouver en BD la liste à synchroniser", 3);
             }
         }
 
@@ -632,7 +637,7 @@ namespace ZenraDor.ViewModels
             foreach (StoredListModel model in this.StoredListModels.Where(l => !l.IsHeader && l.IsVisible).ToList())
             {
                 StoredListEntity listEntity = this.DbListManager.GetById(model.Id);
-                if (!listEntity.IsSynchronized)
+                if (listEntity != null && !listEntity.IsSynchronized)
                 {
                     listCollection.Add(listEntity);
                     itemCollection.AddRange(this.DbItemManager.GetAll(i => i.ParentId == model.Id));
