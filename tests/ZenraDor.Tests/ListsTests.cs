@@ -416,6 +416,21 @@ namespace ZenraDor.Tests
         }
 
         [Fact]
+        public void QuantityPrompt_TooLongANumberBeforeAScan_CountsTheScanAndSaysTheNumberIsTooLarge()
+        {
+            using var shop = OpenInventories();
+            OpenInventory(shop, "2501");
+            shop.Pocket.Keys("3760001020014");
+            shop.WaitFor("[1] GNT200 | 8 | 1");
+
+            shop.Pocket.Tap("1");
+            shop.WaitFor("dialog prompt: Changer la quantité inventoriéé de GNT200/8");
+            shop.Pocket.Answer("99999999999" + "3760001020014");
+
+            Assert.Contains("[1] GNT200 | 8 | 2", shop.WaitFor("toast (red): Attention le nombre est trop grand"));
+        }
+
+        [Fact]
         public void CountsSent_AreKeptByEllevik_ForTheNextDownload()
         {
             using var shop = OpenInventories();

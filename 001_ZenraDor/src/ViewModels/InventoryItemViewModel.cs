@@ -500,14 +500,15 @@ namespace ZenraDor.ViewModels
                                 {
                                     if (!string.IsNullOrEmpty(sFirstPart))
                                     {
-                                        if (InvItmEntity.Ean13 == sEanItemSecond)
+                                        if (InvItmEntity.Ean13 == sEanItemSecond && int.TryParse(sFirstPart, out int iFirstPart))
                                         {
-                                            sFirstPart = Convert.ToString(Convert.ToInt32(sFirstPart) + 1);
+                                            sFirstPart = Convert.ToString(iFirstPart + 1);
                                         }                                        
                                     }
 
                                     InputItemCode = sEanItemSecond;
                                     await CheckItemInBd(false);
+                                    InvItmEntity = DbItemManager.GetById(iIdItm);
                                     DisplayWarningToaster("Attention, vous avez scanné un code barre alors que vous étiez entrain de changer la quantité inventoriée.");
                                     snewQuantite = sFirstPart;
                                 }
@@ -1065,8 +1066,10 @@ namespace ZenraDor.ViewModels
                     {
                         DisplayErrorToaster("Erreur lors de l'enregistrement des éléments en BD !");
                     }
-
-                    bitemsSavedInBd = true;
+                    else
+                    {
+                        bitemsSavedInBd = true;
+                    }
                 }
                 else
                 {
@@ -1099,8 +1102,10 @@ namespace ZenraDor.ViewModels
                     {
                         DisplayErrorToaster("Erreur lors de la mise à jours des éléments en BD !");
                     }
-
-                    bitemsSavedInBd = true;
+                    else
+                    {
+                        bitemsSavedInBd = true;
+                    }
                 }
                 else
                 {
