@@ -103,15 +103,15 @@ namespace ZenraDor.ViewModels
                 }
             }); 
 
-            NavigateBackwardCmd = new Command(() => {
-                this.clientSelector.SetSelectedEntity(null);
+            NavigateBackwardCmd = new Command(async () => {
+                await this.clientSelector.SetSelectedEntity(null);
                 //avant toute chos on vide la collection
                 if (CollectionEntity != null)
                 {
                     CollectionEntity.Clear();
                 }
 
-                Navigator.NotifyNavigation(NavigationCommand.GoBack, this);
+                await Navigator.NotifyNavigation(NavigationCommand.GoBack, this);
             });
 
         }

@@ -44,12 +44,12 @@ namespace ZenraDor.Entities.Inventory
         public InventoryEntity(InventoryEntity invToCopy, bool validInv = true)
         {
             this.Id = invToCopy.Id;
-            this.EllevikId = invToCopy.Id;
+            this.EllevikId = invToCopy.EllevikId;
             this.Code = invToCopy.Code;
             this.RawDate = invToCopy.RawDate;
             this.CodeMag = invToCopy.CodeMag;
             this.ShopName = invToCopy.ShopName;
-            this.CurrentInventoryType = invToCopy.CurrentInventoryType;
+            this.CurrentInventoryTypeStr = invToCopy.CurrentInventoryTypeStr;
             this.NbrItems = invToCopy.NbrItems;
             this.ServerId = invToCopy.ServerId;
             this.IsLoaded = invToCopy.IsLoaded;

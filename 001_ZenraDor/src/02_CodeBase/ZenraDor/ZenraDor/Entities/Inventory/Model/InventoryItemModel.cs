@@ -107,6 +107,7 @@ namespace ZenraDor.Entities.Inventory.Model
 
                     this.codeInventaire = value;
                     this.OnPropertyChanged("CodeInventaire");
+                    this.OnPropertyChanged("IsActionVisible");
                 }
             }
         }
@@ -179,6 +180,7 @@ namespace ZenraDor.Entities.Inventory.Model
                 {
                     this.isHeader = value;
                     this.OnPropertyChanged("IsHeader");
+                    this.OnPropertyChanged("IsActionVisible");
                 }
             }
         }
