@@ -421,14 +421,7 @@ namespace ZenraDor.Tests
             shop.Pocket.Answer("OK");
 
             // 10-13 kg with a 331 mm sole: the table has no value
-            shop.Pocket.Tap("btn1");
-            shop.WaitFor("Taille du skieur");
-            shop.Pocket.Tap("btn1");
-            shop.WaitFor("Âge du skieur");
-            shop.Pocket.Tap("btn2");
-            shop.WaitFor("Longueur de semelle");
-            shop.Pocket.Tap("btn7");
-            shop.WaitFor("Type de skieur");
+            ToSkierType(shop);
             shop.Pocket.Tap("btnDebutant");
             shop.WaitFor("Il n'y a aucune correspondance pour ce réglage");
             shop.Pocket.Answer("Ok");
@@ -446,14 +439,7 @@ namespace ZenraDor.Tests
             shop.WaitFor("== OutputControl");
             shop.Pocket.Keys("310103");
             shop.WaitFor("button btn1: (1) 10-13 kg");
-            shop.Pocket.Tap("btn1");
-            shop.WaitFor("Taille du skieur");
-            shop.Pocket.Tap("btn1");
-            shop.WaitFor("Âge du skieur");
-            shop.Pocket.Tap("btn2");
-            shop.WaitFor("Longueur de semelle");
-            shop.Pocket.Tap("btn7");
-            shop.WaitFor("Type de skieur");
+            ToSkierType(shop);
 
             shop.Server.Stop();
             shop.Pocket.Tap("btnDebutant");
@@ -482,6 +468,21 @@ namespace ZenraDor.Tests
         #endregion
 
         #region Helpers
+
+        /// <summary>
+        /// Walks the setting wizard of 310103 (10-13 kg, 331 mm sole) to its last step.
+        /// </summary>
+        static void ToSkierType(Shop shop)
+        {
+            shop.Pocket.Tap("btn1");
+            shop.WaitFor("Taille du skieur");
+            shop.Pocket.Tap("btn1");
+            shop.WaitFor("Âge du skieur");
+            shop.Pocket.Tap("btn2");
+            shop.WaitFor("Longueur de semelle");
+            shop.Pocket.Tap("btn7");
+            shop.WaitFor("Type de skieur");
+        }
 
         /// <summary>
         /// The connected app on the welcome page.
