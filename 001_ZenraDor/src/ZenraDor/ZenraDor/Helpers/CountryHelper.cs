@@ -42,7 +42,7 @@ namespace ZenraDor.Helpers
         /// Retrouve un pays par son nom : nom exact, sinon premier pays dont le nom commence par la saisie
         /// </summary>
         /// <param name="sName">Le nom saisi</param>
-        /// <returns>Le pays, null si aucun ne correspond ou si la liste n'est pas chargée</returns>
+        /// <returns>Le pays, null si aucun ne correspond ou si la liste n'a pas pu être chargée</returns>
         public static CountryEntity GetCountry(string sName)
         {
             CountryEntity country = null;
@@ -50,6 +50,12 @@ namespace ZenraDor.Helpers
             if (!string.IsNullOrWhiteSpace(sName))
             {
                 string sSearched = sName.Trim();
+
+                // La liste est chargée maintenant si le chargement en arrière-plan n'a pas encore abouti
+                if (lstCountries.Count == 0)
+                {
+                    LoadCountries();
+                }
 
                 lock (threadLock)
                 {
