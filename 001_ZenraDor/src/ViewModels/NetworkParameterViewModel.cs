@@ -179,7 +179,15 @@ namespace ZenraDor.ViewModels
             UserDialogs.Instance.ShowLoading("Recherche en cours...");
 
             string error;
-            List<string> availableAddresses = await networkServiceInterface.FindAvailableConnectionAsync();
+            List<string> availableAddresses = new List<string>();
+            try
+            {
+                availableAddresses = await networkServiceInterface.FindAvailableConnectionAsync();
+            }
+            catch (Exception ex)
+            {
+                DisplayErrorToaster("Recherche impossible : " + ex.Message);
+            }
             UpdateConnectionList(availableAddresses);
 
             foreach (var ip in availableAddresses)

@@ -25,10 +25,12 @@ namespace ZenraDor.Platform.Common.Connection
 
         public async Task<List<string>> FindAvailableConnectionAsync()
         {
-            Task.Factory.StartNew(SendAsync);
+            var sendTask = Task.Factory.StartNew(SendAsync);
             var receivedTask = Task.Factory.StartNew(ReceiveAsync);
             var remoteAddresses = await receivedTask;
-            return await remoteAddresses;
+            var addresses = await remoteAddresses;
+            await await sendTask;
+            return addresses;
         }
 
         private async Task<List<string>> ReceiveAsync()
@@ -52,8 +54,14 @@ namespace ZenraDor.Platform.Common.Connection
                     }
                 }
             });
-            await receiver.StartListeningAsync(port);
-            ConnectionEvent.Set();
+            try
+            {
+                await receiver.StartListeningAsync(port);
+            }
+            finally
+            {
+                ConnectionEvent.Set();
+            }
             for (int i = 0; i < 30; i++)
             {
                 await Task.Delay(100);
