@@ -438,6 +438,11 @@ namespace ZenraDor.ViewModels
                     }
                 }
             }
+            else if (!messFactory.SendProcessOk)
+            {
+                tResult.Item1 = true;
+                tResult.Item2 = "Vérification FL ouverte : " + messFactory.ErrorMessage;
+            }
 
             UserDialogs.Instance.HideLoading();
 
