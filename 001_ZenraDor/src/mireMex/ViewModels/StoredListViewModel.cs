@@ -610,8 +610,11 @@ namespace ZenraDor.ViewModels
             string msg = string.Empty;
             if (this.SynchronizeDisplayedList(out int iSync, out msg))
             {
-                this.SynchronizeDeletedList(out int iDel, out msg);
-                if (iSync + iDel > 0)
+                if (!this.SynchronizeDeletedList(out int iDel, out msg))
+                {
+                    BaseViewModel.DisplayErrorToaster(msg, 3);
+                }
+                else if (iSync + iDel > 0)
                 {
                     BaseViewModel.DisplayInfoToaster("Synchronisation effectuée", 3);
                 }
