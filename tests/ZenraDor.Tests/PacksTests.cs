@@ -73,18 +73,18 @@ namespace ZenraDor.Tests
 
             // Two packs in turn: 3 items, then 2
             int iRows = 1;
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < 10; i++)
             {
                 shop.Pocket.Keys(i % 2 == 0 ? "SK1008" : "SK1007");
                 iRows += i % 2 == 0 ? 3 : 2;
                 shop.WaitFor("list ItemModelCollection: " + iRows + " rows");
             }
 
-            // The twelfth group pushes out the first one (3 items) from the bottom
+            // The eleventh group pushes out the first one (3 items) from the bottom
             shop.Pocket.Keys("SK1007");
             var sScreen = shop.WaitFor("list ItemModelCollection: " + (iRows + 2 - 3) + " rows");
-            Assert.Contains(Lines("  [26] SK1007 | Rossignol Nova 6 | 163 | SKI (#FFFFFF)",
-                                  "  [27] CH2004 | Salomon Shift 90 W | 24.5 | CHAUS | 285 (#FFFFFF)"), sScreen);
+            Assert.Contains(Lines("  [23] SK1007 | Rossignol Nova 6 | 163 | SKI (#FFFFFF)",
+                                  "  [24] CH2004 | Salomon Shift 90 W | 24.5 | CHAUS | 285 (#FFFFFF)"), sScreen);
         }
 
         [Fact]

@@ -145,9 +145,10 @@ namespace ZenraDor.ViewModels
             int iLstInsertIndex = 1;
 
             // on retire la dernière association en tête de liste
-            if (this.iNbrAssoInList > this.iMaxAssoInList)
+            if (this.iNbrAssoInList >= this.iMaxAssoInList)
             {
                 RemoveLastAssoFromList();
+                this.iNbrAssoInList--;
             }
 
             // modification des fonds du dernier groupe d'asso
