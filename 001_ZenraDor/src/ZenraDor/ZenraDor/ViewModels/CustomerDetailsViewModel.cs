@@ -522,7 +522,7 @@ namespace ZenraDor.ViewModels
             {
                 DisplayInfoToaster("Les données du client ont été sauvegardées");
 
-                AfterCustomerCreation(response.CustomerCode);
+                await AfterCustomerCreation(response.CustomerCode);
             }
             else
             {
@@ -553,7 +553,7 @@ namespace ZenraDor.ViewModels
                         BookingCode = response.BookingCode;
                         BookingType = BookingType.BookingEllevik;
 
-                        AfterCustomerCreation(response.CustomerCode);
+                        await AfterCustomerCreation(response.CustomerCode);
                     }
                     else if (response.HasError)
                     {
@@ -593,11 +593,11 @@ namespace ZenraDor.ViewModels
         /// <summary>
         /// Fonction appeller si le customerData à changé.
         /// </summary>
-        private void AfterCustomerCreation(string newCustomerCode)
+        private async Task AfterCustomerCreation(string newCustomerCode)
         {
             CustomerData.Code = newCustomerCode;
 
-            Navigator.NotifyNavigation(NavigationCommand.GoNext, this);
+            await Navigator.NotifyNavigation(NavigationCommand.GoNext, this);
         }
         #endregion
     }
