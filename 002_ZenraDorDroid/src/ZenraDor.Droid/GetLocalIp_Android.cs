@@ -5,14 +5,14 @@ using Android.Content;
 using Android.OS;
 using ZenraDor.Interfaces;
 
-[assembly: Xamarin.Forms.Dependency(typeof(ZenraDor.Droid.IGetLocalIp_Android))]
+[assembly: Xamarin.Forms.Dependency(typeof(ZenraDor.Droid.GetLocalIp_Android))]
 namespace ZenraDor.Droid
 {
-    public class IGetLocalIp_Android : IGetLocalIp
+    public class GetLocalIp_Android : IGetLocalIp
     {
         public string GetIp()
         {
-            var x = string.Empty;
+            var sIp = string.Empty;
             try
             {
                 var host = Dns.GetHostEntry(Dns.GetHostName());
@@ -20,13 +20,13 @@ namespace ZenraDor.Droid
                 {
                     if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                     {
-                        x = ip.ToString();
+                        sIp = ip.ToString();
                         break;
                     }
                 }
             }
             catch { }
-            return x;
+            return sIp;
         }
     }
 }
