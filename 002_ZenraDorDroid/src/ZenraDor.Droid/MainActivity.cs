@@ -16,10 +16,10 @@ namespace ZenraDor.Droid
     [Activity(Label = "Ellevik Mobile", Icon = "@drawable/ellevik_logo", Theme = "@style/MainTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
-        bool bSpec;
-        List<int> lstArrayStr = new List<int>();
+        bool bShift;
+        List<int> lstShiftedIndexes = new List<int>();
         StringBuilder inputStack;
-        ScanReceiver filter;
+        ScanReceiver scanReceiver;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -33,27 +33,27 @@ namespace ZenraDor.Droid
             global::Xamarin.Forms.Forms.Init(this, bundle);
             ZXing.Net.Mobile.Forms.Android.Platform.Init();
 
-            var App = new ZenraDor.App();
+            var app = new ZenraDor.App();
 
             InitializeScanReceiver();
-            LoadApplication(App);
+            LoadApplication(app);
         }
 
         void InitializeScanReceiver()
         {
             //Intialize the Method to Get Input Data from the Scanner
-            filter = new ScanReceiver();
-            filter.ScanDataReceivedEvent += (s, scanData) =>
+            scanReceiver = new ScanReceiver();
+            scanReceiver.ScanDataReceivedEvent += (s, scanData) =>
                 MessagingCenter.Send<string>(scanData, "PhysicalKeyboard");
 
             //Register our ScanReciever , For More Intents Add on IntentFilter
-            var intentFilter = filter.ProfilIntentFilter;
-            Android.App.Application.Context.RegisterReceiver(filter, intentFilter);
+            var intentFilter = scanReceiver.ProfilIntentFilter;
+            Android.App.Application.Context.RegisterReceiver(scanReceiver, intentFilter);
         }
 
         protected override void OnDestroy()
         {
-            Android.App.Application.Context.UnregisterReceiver(filter);
+            Android.App.Application.Context.UnregisterReceiver(scanReceiver);
             base.OnDestroy();
         }
 
@@ -80,7 +80,7 @@ namespace ZenraDor.Droid
 
             if (keyEvent.KeyCode == Keycode.ShiftLeft)
             {
-                bSpec = true;
+                bShift = true;
             }
             else if ((keyEvent.UnicodeChar != 0) &&
                      (keyEvent.KeyCode != Keycode.Enter) &&
@@ -89,15 +89,15 @@ namespace ZenraDor.Droid
                      (keyEvent.KeyCode != Keycode.VolumeDown) &&
                      (keyEvent.KeyCode != Keycode.VolumeUp))
             {
-                if (!bSpec)
+                if (!bShift)
                 {
                     inputStack.Append((char)keyEvent.UnicodeChar);
                 }
                 else
                 {
-                    bSpec = false;
+                    bShift = false;
                     inputStack.Append((char)keyEvent.UnicodeChar);
-                    lstArrayStr.Add(inputStack.Length - 1);
+                    lstShiftedIndexes.Add(inputStack.Length - 1);
                 }
 
                 result = true;
@@ -125,15 +125,15 @@ namespace ZenraDor.Droid
             if (inputStack != null && inputStack.Length > 0)
             {
                 // Replace the code that cause exception
-                foreach (int iArrayStr in lstArrayStr)
+                foreach (int iShiftedIndex in lstShiftedIndexes)
                 {
-                    if (inputStack[iArrayStr] == '1')
+                    if (inputStack[iShiftedIndex] == '1')
                     {
-                        inputStack.Replace('1', '!', iArrayStr, 1);
+                        inputStack.Replace('1', '!', iShiftedIndex, 1);
                     }
-                    else if (inputStack[iArrayStr] == '3')
+                    else if (inputStack[iShiftedIndex] == '3')
                     {
-                        inputStack.Replace('3', '#', iArrayStr, 1);
+                        inputStack.Replace('3', '#', iShiftedIndex, 1);
                     }
                 }
 
@@ -150,8 +150,8 @@ namespace ZenraDor.Droid
         void ResetScanData()
         {
             inputStack.Clear();
-            lstArrayStr.Clear();
-            bSpec = false;
+            lstShiftedIndexes.Clear();
+            bShift = false;
         }
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
