@@ -88,10 +88,10 @@ namespace ZenraDor.Platform.Common.MessageFactory
                 try
                 {
                     //on essai de rechargé le message même si on a une erreur
-                    ErrorEntity blErr1 = XmlConverter.Deserialize<ErrorEntity>(sRetourSerialise);
-                    if (blErr1 != null)
+                    ErrorEntity returnedError = XmlConverter.Deserialize<ErrorEntity>(sRetourSerialise);
+                    if (returnedError != null)
                     {
-                        ErrorMessage = blErr1.Message + " (" + blErr1.Code + ")";
+                        ErrorMessage = returnedError.Message + " (" + returnedError.Code + ")";
                     }
                 }
                 catch (Exception)
@@ -160,10 +160,10 @@ namespace ZenraDor.Platform.Common.MessageFactory
             {
                 if (arg.PropertyName == "AddrServeur")
                 {
-                    EllevikConnection skConn = sender as EllevikConnection;
-                    if (skConn != null)
+                    EllevikConnection ellevikConn = sender as EllevikConnection;
+                    if (ellevikConn != null)
                     {
-                        IpServerAdress = skConn.GetLastAddr();
+                        IpServerAdress = ellevikConn.GetLastAddr();
                     }
                 }
             }
