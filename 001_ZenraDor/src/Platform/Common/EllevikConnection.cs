@@ -608,40 +608,40 @@ namespace ZenraDor.Platform.Common
 
         public async Task<(enumAssoServeurState, List<MagasinEntity>, string sMsgReturned)> FindMagToAssociateWithAsync(string sServerIp)
         {
-            (List<MagasinEntity> Item1, string sMsg) tLMagsErrMsg = (null, string.Empty);
-            (enumAssoServeurState AssoState, string Item2) tBoolErrMsg = (enumAssoServeurState.Error, string.Empty);
+            (List<MagasinEntity> lMags, string sMsg) tLMagsErrMsg = (null, string.Empty);
+            (enumAssoServeurState AssoState, string sMsg) tAssoStateErrMsg = (enumAssoServeurState.Error, string.Empty);
 
             ServerInfo svServeurInfo = null;
 
             tLMagsErrMsg = await GetLstMagasinAsync(sServerIp);
 
-            if (tLMagsErrMsg.Item1 != null && tLMagsErrMsg.Item1.Count > 0)
+            if (tLMagsErrMsg.lMags != null && tLMagsErrMsg.lMags.Count > 0)
             {
-                if (tLMagsErrMsg.Item1.Count == 1)
+                if (tLMagsErrMsg.lMags.Count == 1)
                 {
                     svServeurInfo = new ServerInfo()
                     {
                         IpAddress = sServerIp,
-                        SelectedMagasin = tLMagsErrMsg.Item1.FirstOrDefault()
+                        SelectedMagasin = tLMagsErrMsg.lMags.FirstOrDefault()
                     };
 
-                    tBoolErrMsg = await SetAssociationToMagAsync(svServeurInfo);
+                    tAssoStateErrMsg = await SetAssociationToMagAsync(svServeurInfo);
 
-                    if (tBoolErrMsg.AssoState == enumAssoServeurState.Error)
+                    if (tAssoStateErrMsg.AssoState == enumAssoServeurState.Error)
                     {
                         // si erreur il ne faut retourner aucun magasin
-                        tLMagsErrMsg.Item1 = null;
+                        tLMagsErrMsg.lMags = null;
                     }
 
-                    tLMagsErrMsg.sMsg = tBoolErrMsg.Item2;
+                    tLMagsErrMsg.sMsg = tAssoStateErrMsg.sMsg;
                 }
                 else
                 {
-                    tBoolErrMsg.AssoState = enumAssoServeurState.Succes;
+                    tAssoStateErrMsg.AssoState = enumAssoServeurState.Succes;
                 }
             }
 
-            return (tBoolErrMsg.AssoState, tLMagsErrMsg.Item1, tLMagsErrMsg.sMsg);
+            return (tAssoStateErrMsg.AssoState, tLMagsErrMsg.lMags, tLMagsErrMsg.sMsg);
         }
 
         /// <summary>
