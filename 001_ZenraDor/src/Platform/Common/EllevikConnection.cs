@@ -408,7 +408,7 @@ namespace ZenraDor.Platform.Common
                         if (msgConnection.connInfos != null)
                         {
                             msgConnection.connInfos.ServerInformations.IpAddress = sDestination;
-                            beSiServeurInfo = msgConnection.connInfos as ConnectionEntity;
+                            beSiServeurInfo = msgConnection.connInfos;
                         }
                         else
                         {
