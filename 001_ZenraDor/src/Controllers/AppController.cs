@@ -867,11 +867,11 @@ namespace ZenraDor.Controllers
                 Device.BeginInvokeOnMainThread(async() =>
                 {
                     // Select the rent sheet to treat
-                    var pageLess = await DisplayListSelector<ListeEntitySelectorReturnControlViewModel>();
-                    if (pageLess != null)
+                    var cpListEntitySelectorReturnControl = await DisplayListSelector<ListeEntitySelectorReturnControlViewModel>();
+                    if (cpListEntitySelectorReturnControl != null)
                     {
-                        pageLess.ViewModel.ResetData();
-                        pageLess.ViewModel.SetClient(returnControlViewModel);
+                        cpListEntitySelectorReturnControl.ViewModel.ResetData();
+                        cpListEntitySelectorReturnControl.ViewModel.SetClient(returnControlViewModel);
                     }
                 }
                 );
@@ -1017,9 +1017,9 @@ namespace ZenraDor.Controllers
                 else if(!(cpNewPage.BindingContext is TViewModel))
                 {
                     // Instanciate the new view model and bind it
-                    TViewModel outputVM = (TViewModel)Activator.CreateInstance(typeof(TViewModel), new object[] { this, connManager });
+                    TViewModel viewModel = (TViewModel)Activator.CreateInstance(typeof(TViewModel), new object[] { this, connManager });
 
-                    cpNewPage.SetViewModel<TViewModel>(outputVM);
+                    cpNewPage.SetViewModel<TViewModel>(viewModel);
                 }
             }
 
