@@ -1149,16 +1149,16 @@ namespace ZenraDor.Controllers
             string sError = string.Empty;
             if (connManager.IsConnectionPossible(out sError, sLastAddr))
             {
-                var throwResult = (false, string.Empty);
+                var tSameServer = (false, string.Empty);
 
                 Acr.UserDialogs.UserDialogs.Instance.ShowLoading("Demande Id serveur ...");
-                throwResult = await connManager.IsSameServer(sLastAddr);
+                tSameServer = await connManager.IsSameServer(sLastAddr);
                 Acr.UserDialogs.UserDialogs.Instance.HideLoading();
 
-                if (string.IsNullOrEmpty(throwResult.Item2))
+                if (string.IsNullOrEmpty(tSameServer.Item2))
                 {
                     // Sameserver true
-                    if (throwResult.Item1)
+                    if (tSameServer.Item1)
                     {
                         if(string.IsNullOrEmpty(sLastNameMag))
                         {
@@ -1169,12 +1169,12 @@ namespace ZenraDor.Controllers
                         else
                         {
                             Acr.UserDialogs.UserDialogs.Instance.ShowLoading("Connexion en cours ...");
-                            var cpRes = await connManager.TryConnectionToAsync(sLastAddr);
+                            var tConnection = await connManager.TryConnectionToAsync(sLastAddr);
                             Acr.UserDialogs.UserDialogs.Instance.HideLoading();
 
-                            if (!cpRes.Item1)
+                            if (!tConnection.isConnectionOk)
                             {
-                                BaseViewModel.DisplayErrorToaster(cpRes.Item2, 3);
+                                BaseViewModel.DisplayErrorToaster(tConnection.sMsgReturned, 3);
                             }
                         }
                     }
@@ -1191,7 +1191,7 @@ namespace ZenraDor.Controllers
                 }
                 else
                 {
-                    BaseViewModel.DisplayErrorToaster(throwResult.Item2, 3);
+                    BaseViewModel.DisplayErrorToaster(tSameServer.Item2, 3);
                 }
             }
             else
