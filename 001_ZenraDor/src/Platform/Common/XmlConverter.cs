@@ -82,8 +82,7 @@ namespace ZenraDor.Platform.Common
 
         public static string Serialize(BasicPostMessage messageEntity)
         {
-            string XmlizedString = cUtilitaireEllevik.MessageXML(messageEntity.Root, messageEntity.ActionName, messageEntity.Parameters);
-            return XmlizedString;
+            return cUtilitaireEllevik.MessageXML(messageEntity.Root, messageEntity.ActionName, messageEntity.Parameters);
         }
     }
 }

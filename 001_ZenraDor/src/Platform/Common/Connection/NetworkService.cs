@@ -91,8 +91,7 @@ namespace ZenraDor.Platform.Common.Connection
         private string GetDeviceIp()
         {
             var deviceIpService = DependencyService.Get<IGetLocalIp>();
-            var deviceIp = deviceIpService.GetIp();
-            return deviceIp;
+            return deviceIpService.GetIp();
         }
 
         public bool CheckDeviceIp()

@@ -72,14 +72,12 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
         private SalerPostMessage BuildMessageParameter(string msgAction, string sCode = null, string sPwd = null)
         {
-            SalerPostMessage postMessageObj = new SalerPostMessage()
+            return new SalerPostMessage()
             {
                 ActionName = msgAction,
                 sCode = sCode,
                 sPassWrd = sPwd
             };
-
-            return postMessageObj;
         }
     }
 }
