@@ -36,7 +36,7 @@ namespace ZenraDor.Platform.Common.Connection
         private async Task<List<string>> ReceiveAsync()
         {
             var receiver = new UdpSocketReceiver();
-            var port = Convert.ToInt32(7307);
+            var port = 7307;
             var remoteAddresses = new List<string>();
             receiver.MessageReceived += ((sender, args) =>
             {
@@ -75,7 +75,7 @@ namespace ZenraDor.Platform.Common.Connection
             var broadCastAddress = GetBroadcastAddress();
             if (!string.IsNullOrEmpty(broadCastAddress))
             {
-                var port = Convert.ToInt32(7306);
+                var port = 7306;
                 MessageId = Convert.ToString(new Random().NextDouble() * 10000);
                 byte[] data = new byte[MessageId.Length];
                 for (int i = 0; i < MessageId.Length; i++)

@@ -55,7 +55,7 @@ namespace ZenraDor.Platform.Common.Manager
                     {
                         sMess = blMessToCheck.Message ?? "";
                     }
-                    iRetour = Convert.ToInt32(blMessToCheck.ResultCode);
+                    iRetour = blMessToCheck.ResultCode;
                 }
             }
             else
