@@ -83,9 +83,9 @@ namespace ZenraDor.Platform.Common
             if (this.mMessFact.SendProcessOk)
             {
                 iCodeResult = this.ChekMessageConformity(getMessage, out sMsg);
-                if (iCodeResult >= 10)
+                if (iCodeResult >= (int)ReturnCodeEnum.AllOk)
                 {
-                    if (iCodeResult == 10 && getMessage.lPostes != null && getMessage.lPostes.Count > 1)
+                    if (iCodeResult == (int)ReturnCodeEnum.AllOk && getMessage.lPostes != null && getMessage.lPostes.Count > 1)
                     {
                         // On converti la list postes dans la list d'Entities
                         List<BaseEntity> poste_entity = new List<BaseEntity>();
