@@ -88,14 +88,14 @@ namespace ZenraDor.Platform.Common
                     if (iCodeResult == (int)ReturnCodeEnum.AllOk && getMessage.lPostes != null && getMessage.lPostes.Count > 1)
                     {
                         // On converti la list postes dans la list d'Entities
-                        List<BaseEntity> poste_entity = new List<BaseEntity>();
+                        List<BaseEntity> lPosteEntities = new List<BaseEntity>();
                         foreach (PosteEntity pst in getMessage.lPostes)
                         {
                             pst.NameEntity = pst.Code + " : " + pst.Label;
-                            poste_entity.Add(pst);
+                            lPosteEntities.Add(pst);
                         }
 
-                        this.SetCollectionEntity(poste_entity);
+                        this.SetCollectionEntity(lPosteEntities);
                         ePstState = enumPosteState.Liste;
                     }
                     else if (iCodeResult == 11)
