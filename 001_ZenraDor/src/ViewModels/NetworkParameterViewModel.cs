@@ -135,7 +135,7 @@ namespace ZenraDor.ViewModels
                             {
                                 await UserDialogs.Instance.AlertAsync(resultFunc.message);
                             }
-                            await Navigator.NotifyNavigation(NavigationCommand.GoBack, (BaseViewModel)this);
+                            await Navigator.NotifyNavigation(NavigationCommand.GoBack, this);
                         }
                         else if (resultFunc.lMag.Count > 1)
                         {
@@ -171,7 +171,7 @@ namespace ZenraDor.ViewModels
                 lBaseEntity.Add(item);
             }
             this.SetCollectionEntity(lBaseEntity);
-            await Navigator.NotifyNavigation(NavigationCommand.ListEntitySelector, (BaseViewModel)this);
+            await Navigator.NotifyNavigation(NavigationCommand.ListEntitySelector, this);
         }
 
         private async Task SearchConnectionTask()
@@ -390,12 +390,12 @@ namespace ZenraDor.ViewModels
                     if (resultFunc.associationState == enumAssoServeurState.Succes)
                     {
                         DisplayInfoToaster("L'appareil est connecté " + EllevikConnManager.GetInfo());
-                        await Navigator.NotifyNavigation(NavigationCommand.GoBack, (BaseViewModel)this);
+                        await Navigator.NotifyNavigation(NavigationCommand.GoBack, this);
                     }
                     else if (resultFunc.associationState == enumAssoServeurState.PstNotAllowed)
                     {
                         await UserDialogs.Instance.AlertAsync(resultFunc.errorMsg);
-                        await Navigator.NotifyNavigation(NavigationCommand.GoBack, (BaseViewModel)this);
+                        await Navigator.NotifyNavigation(NavigationCommand.GoBack, this);
                     }
                     else if (resultFunc.associationState == enumAssoServeurState.Error)
                     {
