@@ -233,7 +233,7 @@ namespace ZenraDor.ViewModels
                 ItemModelCollection.Insert(iPos, itemToAdd);
             else
             {
-                DisplayErrorToaster("Impossible d'ajouter l'élément à la liste", 3);
+                DisplayErrorToaster("Impossible d'ajouter l'élément à la liste", ErrorToaster.LENGTH_SHORT);
             }
         }
 
@@ -247,7 +247,7 @@ namespace ZenraDor.ViewModels
                 ItemModelCollection.Add(itemToAdd);
             else
             {
-                DisplayErrorToaster("Impossible d'ajouter l'élément à la liste", 3);
+                DisplayErrorToaster("Impossible d'ajouter l'élément à la liste", ErrorToaster.LENGTH_SHORT);
             }
         }
 
@@ -269,7 +269,7 @@ namespace ZenraDor.ViewModels
                 ItemModelCollection.Remove(itemToRemove);
             else
             {
-                DisplayErrorToaster("Impossible d'enlever l'élément de la liste", 3);
+                DisplayErrorToaster("Impossible d'enlever l'élément de la liste", ErrorToaster.LENGTH_SHORT);
             }
         }
 

@@ -355,7 +355,7 @@ namespace ZenraDor.ViewModels
             }
             else
             {
-                DisplayErrorToaster("Impossible de gérér l'évenement du model d'inventaire car les arguments sont null", 3);
+                DisplayErrorToaster("Impossible de gérér l'évenement du model d'inventaire car les arguments sont null", ErrorToaster.LENGTH_SHORT);
             }
         }
         #endregion // event handler
@@ -366,7 +366,7 @@ namespace ZenraDor.ViewModels
         /// </summary>
         /// <param name="toasterText">string corresponding to text to display in the toaster</param>
         /// <param name="toasterDuration">duration of the toaster in seconds</param>
-        public static void DisplayWarningToaster(string toasterText, int toasterDuration = 3)
+        public static void DisplayWarningToaster(string toasterText, int toasterDuration = ErrorToaster.LENGTH_SHORT)
         {
             System.Drawing.Color backgrdColor = System.Drawing.Color.FromArgb(255, 153, 51);
             DisplayToaster(toasterText, backgrdColor, toasterDuration);
@@ -377,7 +377,7 @@ namespace ZenraDor.ViewModels
         /// </summary>
         /// <param name="toasterText">string corresponding to text to display in the toaster</param>
         /// <param name="toasterDuration">duration of the toaster in seconds</param>
-        public static void DisplayInfoToaster(string toasterText, int toasterDuration = 3)
+        public static void DisplayInfoToaster(string toasterText, int toasterDuration = ErrorToaster.LENGTH_SHORT)
         {
             System.Drawing.Color backgrdColor = System.Drawing.Color.FromArgb(0, 204, 102);
             DisplayToaster(toasterText, backgrdColor, toasterDuration);
@@ -388,7 +388,7 @@ namespace ZenraDor.ViewModels
         /// </summary>
         /// <param name="toasterText">string corresponding to text to display in the toaster</param>
         /// <param name="toasterDuration">duration of the toaster in seconds</param>
-        public static void DisplayErrorToaster(string toasterText, int toasterDuration = 3)
+        public static void DisplayErrorToaster(string toasterText, int toasterDuration = ErrorToaster.LENGTH_SHORT)
         {
             System.Drawing.Color backgrdColor = System.Drawing.Color.FromArgb(255, 77, 77);
             DisplayToaster(toasterText, backgrdColor, toasterDuration);

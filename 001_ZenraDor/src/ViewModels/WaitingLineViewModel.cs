@@ -339,7 +339,7 @@ namespace ZenraDor.ViewModels
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Erreur durant la sortie de la file d'attente" + (string.IsNullOrEmpty(lineWaitingFact.ErrorMessage) == true ? "" : ": " + lineWaitingFact.ErrorMessage), 3);
+                BaseViewModel.DisplayErrorToaster("Erreur durant la sortie de la file d'attente" + (string.IsNullOrEmpty(lineWaitingFact.ErrorMessage) == true ? "" : ": " + lineWaitingFact.ErrorMessage), ErrorToaster.LENGTH_SHORT);
             }
 
             UserDialogs.Instance.HideLoading();
@@ -393,7 +393,7 @@ namespace ZenraDor.ViewModels
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Erreur durant l'ajout en file d'attente" + (string.IsNullOrEmpty(lineWaitingFact.ErrorMessage) == true ? "" : ": " + lineWaitingFact.ErrorMessage), 3);
+                BaseViewModel.DisplayErrorToaster("Erreur durant l'ajout en file d'attente" + (string.IsNullOrEmpty(lineWaitingFact.ErrorMessage) == true ? "" : ": " + lineWaitingFact.ErrorMessage), ErrorToaster.LENGTH_SHORT);
             }
 
             UserDialogs.Instance.HideLoading();

@@ -66,7 +66,7 @@ namespace ZenraDor.ViewModels.PopupViewModel
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Impossible d'ajouter l'élément à la liste", 3);
+                BaseViewModel.DisplayErrorToaster("Impossible d'ajouter l'élément à la liste", ErrorToaster.LENGTH_SHORT);
             }
         }
 
@@ -78,7 +78,7 @@ namespace ZenraDor.ViewModels.PopupViewModel
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Impossible d'ajouter l'élément à la liste", 3);
+                BaseViewModel.DisplayErrorToaster("Impossible d'ajouter l'élément à la liste", ErrorToaster.LENGTH_SHORT);
             }
         }
 
@@ -94,7 +94,7 @@ namespace ZenraDor.ViewModels.PopupViewModel
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Impossible d'enlever l'élément de la liste", 3);
+                BaseViewModel.DisplayErrorToaster("Impossible d'enlever l'élément de la liste", ErrorToaster.LENGTH_SHORT);
             }
         }
 
