@@ -319,7 +319,7 @@ namespace ZenraDor.ViewModels
                     {
                         sMess = blMessToCheck.Message ?? "";
                     }
-                    iResult = System.Convert.ToInt32(blMessToCheck.ResultCode);
+                    iResult = blMessToCheck.ResultCode;
                 }
             }
             return iResult;
