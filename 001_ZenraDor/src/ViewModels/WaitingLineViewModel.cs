@@ -441,7 +441,7 @@ namespace ZenraDor.ViewModels
 
         private WaitingLineEntity GetHeader()
         {
-            WaitingLineEntity newHeader =  new WaitingLineEntity()
+            return new WaitingLineEntity()
             {
                 UserShortNumber = "N°",
                 Name = "Client",
@@ -450,8 +450,6 @@ namespace ZenraDor.ViewModels
                 BackgroundColor = Color.FromHex("D9D9D9"),
                 IsHeader = true
             };
-
-            return newHeader;
         }
 
         #endregion
