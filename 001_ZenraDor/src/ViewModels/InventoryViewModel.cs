@@ -494,7 +494,7 @@ namespace ZenraDor.ViewModels
         private async void OnInventorySelected(InventoryModel imInvTapped)
         {
             bool bIsInDb              = false;
-            bool bUserConfirauleLoad  = true;
+            bool bUserConfirmedLoad   = true;
             string sConfirmationMsg   = string.Empty;
             string sTitlePopUp        = "ATTENTION Temps de chargement long";
             string sOk                = "Continuer";
@@ -519,11 +519,11 @@ namespace ZenraDor.ViewModels
 
                 if (!imInvTapped.IsLoaded)
                 {
-                    bUserConfirauleLoad = await UserDialogs.Instance.ConfirmAsync(sConfirmationMsg, sTitlePopUp, sOk, sCancel);
+                    bUserConfirmedLoad = await UserDialogs.Instance.ConfirmAsync(sConfirmationMsg, sTitlePopUp, sOk, sCancel);
                 }
 
                 //Si l'utilisateur a accepté on sauvegard en local et on charge les éléments
-                if (bUserConfirauleLoad)
+                if (bUserConfirmedLoad)
                 {
                     if (!bIsInDb)
                     {
@@ -785,14 +785,14 @@ namespace ZenraDor.ViewModels
         private UserChoises ShowInventoryPopUpMenu()
         {
             string sResult            = null;
-            string sDWLCtlgTitle      = "Supprimer cet inventaire";
+            string sDeleteTitle       = "Supprimer cet inventaire";
             UserChoises appUserChoise = UserChoises.Unknown;
 
-            sResult = UserDialogs.Instance.ActionSheetAsync("Choisissez une action", "Retour", null, null, sDWLCtlgTitle).Result;
+            sResult = UserDialogs.Instance.ActionSheetAsync("Choisissez une action", "Retour", null, null, sDeleteTitle).Result;
 
             if (!String.IsNullOrEmpty(sResult))
             {
-                if (sResult == sDWLCtlgTitle)
+                if (sResult == sDeleteTitle)
                 {
                     appUserChoise = UserChoises.Delete;
                 }
