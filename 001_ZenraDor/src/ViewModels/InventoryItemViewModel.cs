@@ -360,14 +360,14 @@ namespace ZenraDor.ViewModels
 
                 if (!SelectedInventory.IsSynchronized)
                 {
-                    if (!((IConnectionService)connHelper).IsConnected())
+                    if (!connHelper.IsConnected())
                     {
                         UserDialogs.Instance.ShowLoading("Connexion en cours...");
                         connResult = await connHelper.TryConnectionToPreviousAsync();
                         UserDialogs.Instance.HideLoading();
                     }
 
-                    if (((IConnectionService)connHelper).IsConnected())
+                    if (connHelper.IsConnected())
                     {
                         UserDialogs.Instance.ShowLoading("Synchro en cours...");
                         if (await Task.Factory.StartNew<bool>(SynchronizeInventory))

@@ -311,14 +311,14 @@ namespace ZenraDor.ViewModels
             List<InventoryEntity> ellevikInvCollection    = new List<InventoryEntity>();
 
             //Si hors connexion on test si il y a une connexion déjà sauvegardé à utiliser
-            if (!((IConnectionService)connHelper).IsConnected())
+            if (!connHelper.IsConnected())
             {
                 UserDialogs.Instance.ShowLoading("Connexion en cours...");
                 (_, sErrorMsg) = await connHelper.TryConnectionToPreviousAsync();
                 UserDialogs.Instance.HideLoading();
             }
 
-            if(((IConnectionService)connHelper).IsConnected())
+            if(connHelper.IsConnected())
             {
                 UserDialogs.Instance.ShowLoading("Chargement en cours...");
                 //On récupére les inventaires de la base de données locale en asynchrone
