@@ -472,7 +472,7 @@ namespace ZenraDor.ViewModels
 
             QuantiteItemCmd = new Command<int>(async (int iIdItm)  => 
                 {
-                    int    iItmPreviousQt   = 0;
+                    int    iItmNewQt        = 0;
                     int    iItmDiffence     = 0;
                     int    lengthInv        = 0;
                     int    iLenthCut        = 0;
@@ -520,12 +520,12 @@ namespace ZenraDor.ViewModels
                                 {
                                     if(snewQuantite.Length <= 5)
                                     {
-                                        iItmPreviousQt = Convert.ToInt32(snewQuantite);
-                                        if(iItmPreviousQt >= 0)
+                                        iItmNewQt = Convert.ToInt32(snewQuantite);
+                                        if(iItmNewQt >= 0)
                                         {
-                                            iItmDiffence = iItmPreviousQt - InvItmEntity.TotalNumber;
+                                            iItmDiffence = iItmNewQt - InvItmEntity.TotalNumber;
 
-                                            InvItmEntity.TotalNumber = iItmPreviousQt;
+                                            InvItmEntity.TotalNumber = iItmNewQt;
 
                                             if (UpdateItemInDb(InvItmEntity))
                                             {
@@ -1417,12 +1417,12 @@ namespace ZenraDor.ViewModels
         /// <param name="selectedEntity">Entité sélectionnée</param>
         public async Task SetSelectedEntity(BaseEntity selectedEntity)
         {
-            InventoryItemEntity selectedEAN13 = null;
+            InventoryItemEntity selectedItem = null;
 
             if (selectedEntity != null)
             {
-                selectedEAN13   = (selectedEntity as InventoryItemEntity);
-                this.InputItemCode = selectedEAN13.Ean13;
+                selectedItem    = (selectedEntity as InventoryItemEntity);
+                this.InputItemCode = selectedItem.Ean13;
 
                 //On recheck pour enregistrer en BD 
                 await CheckItemInBd();
