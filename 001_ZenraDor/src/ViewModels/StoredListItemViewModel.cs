@@ -201,7 +201,7 @@ namespace ZenraDor.ViewModels
 
     private StoredListItemModel GetCollectionHeader()
     {
-      StoredListItemModel headerModel = new StoredListItemModel()
+      return new StoredListItemModel()
       {
         Id = -1,
         Ean13 = "Code barre",
@@ -210,8 +210,6 @@ namespace ZenraDor.ViewModels
         IsHeader = true,
         CurrentState = StoredListItemState.Unknown
       };
-
-      return headerModel;
     }
 
     private void InitItemCollection()
