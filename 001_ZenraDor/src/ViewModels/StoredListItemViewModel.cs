@@ -405,19 +405,19 @@ namespace ZenraDor.ViewModels
       AddItemInList(itemEntity);
     }
 
-    private void AddItemInList(StoredListItemEntity newListEntity)
+    private void AddItemInList(StoredListItemEntity newItemEntity)
     {
-      StoredListItemModel oldModel = (from i in this.ItemModels where String.Compare(i.Ean13, newListEntity.Ean13) == 0 select i).FirstOrDefault();
+      StoredListItemModel oldModel = (from i in this.ItemModels where String.Compare(i.Ean13, newItemEntity.Ean13) == 0 select i).FirstOrDefault();
 
       // Si c'est un update de total, on supprime l'ancien model et on recrée le nouveau
       if (oldModel != null)
       {
-        oldModel.TotalNumber = newListEntity.TotalNumber.ToString();
+        oldModel.TotalNumber = newItemEntity.TotalNumber.ToString();
         this.ItemModels.Remove(oldModel);
       }
       else
       {
-        oldModel = new StoredListItemModel(newListEntity);
+        oldModel = new StoredListItemModel(newItemEntity);
       }
 
       // On associe le nouveau model à sa place dans la liste visuelle
