@@ -115,21 +115,21 @@ namespace ZenraDor.Entities.StoredList
         {
             get
             {
-                StoredListType storedListModel = StoredListType.Unknown;
+                StoredListType listType = StoredListType.Unknown;
                 if (String.IsNullOrEmpty(ItemTypeChar))
                 {
-                    storedListModel = StoredListType.Unknown;
+                    listType = StoredListType.Unknown;
                 }
                 else if (ItemTypeChar.CompareTo("V") == 0)
                 {
-                    storedListModel = StoredListType.Sale;
+                    listType = StoredListType.Sale;
                 }
                 else if (ItemTypeChar.CompareTo("L") == 0)
                 {
-                    storedListModel = StoredListType.Rent;
+                    listType = StoredListType.Rent;
                 }
 
-                return storedListModel;
+                return listType;
             }
             set
             {
