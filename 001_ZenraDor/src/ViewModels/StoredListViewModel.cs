@@ -316,7 +316,7 @@ namespace ZenraDor.ViewModels
 
                     this.SelectedListId = iId;
 
-                    userAnswer = await Task.Factory.StartNew(() => this.ShowInventoryPopUpMenu());
+                    userAnswer = await Task.Factory.StartNew(() => this.ShowListPopUpMenu());
 
                     switch (userAnswer)
                     {
@@ -718,7 +718,7 @@ namespace ZenraDor.ViewModels
             });
         }
 
-        private UserChoises ShowInventoryPopUpMenu()
+        private UserChoises ShowListPopUpMenu()
         {
             UserChoises userAnswer = UserChoises.Unknown;
             string action = null;
