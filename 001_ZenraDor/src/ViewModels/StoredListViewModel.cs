@@ -468,16 +468,16 @@ namespace ZenraDor.ViewModels
 
         private bool IsTypeMatchingCheckboxType(StoredListType listType)
         {
-            bool isAdded = false;
+            bool isMatching = false;
             if (this.IsRentChecked && listType == StoredListType.Inventory)
             {
-                isAdded = true;
+                isMatching = true;
             }
             else if (this.IsSaleChecked && listType == StoredListType.Sale)
             {
-                isAdded = true;
+                isMatching = true;
             }
-            return isAdded;
+            return isMatching;
         }
 
         private void FilterListCollection(bool verbose)
