@@ -316,7 +316,7 @@ namespace ZenraDor.ViewModels
 
                     this.SelectedListId = iId;
 
-                    userAnswer = await Task.Factory.StartNew(() => this.ShowInventoryPopUpMenu());
+                    userAnswer = await Task.Factory.StartNew(() => this.ShowListPopUpMenu());
 
                     switch (userAnswer)
                     {
@@ -468,16 +468,16 @@ namespace ZenraDor.ViewModels
 
         private bool IsTypeMatchingCheckboxType(StoredListType listType)
         {
-            bool isAdded = false;
+            bool isMatching = false;
             if (this.IsRentChecked && listType == StoredListType.Inventory)
             {
-                isAdded = true;
+                isMatching = true;
             }
             else if (this.IsSaleChecked && listType == StoredListType.Sale)
             {
-                isAdded = true;
+                isMatching = true;
             }
-            return isAdded;
+            return isMatching;
         }
 
         private void FilterListCollection(bool verbose)
@@ -718,7 +718,7 @@ namespace ZenraDor.ViewModels
             });
         }
 
-        private UserChoises ShowInventoryPopUpMenu()
+        private UserChoises ShowListPopUpMenu()
         {
             UserChoises userAnswer = UserChoises.Unknown;
             string action = null;
