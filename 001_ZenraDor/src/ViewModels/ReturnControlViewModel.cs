@@ -183,19 +183,19 @@ namespace ZenraDor.ViewModels
                                                     await ReturnItemProcess(sCode);
                                                 });
 
-            ShowDetailsToUserCmd = new Command<ReturnControlEntity>(execute: async (ReturnControlEntity outputItemEntity) =>
+            ShowDetailsToUserCmd = new Command<ReturnControlEntity>(execute: async (ReturnControlEntity returnedItemEntity) =>
                                                                     {
                                                                         string sMessage = "";
 
-                                                                        if (!String.IsNullOrEmpty(outputItemEntity.Comment))
+                                                                        if (!String.IsNullOrEmpty(returnedItemEntity.Comment))
                                                                         {
-                                                                            sMessage += "Commentaire sur l'aticle :\n" + outputItemEntity.Comment + "\n\n";
+                                                                            sMessage += "Commentaire sur l'aticle :\n" + returnedItemEntity.Comment + "\n\n";
                                                                         }
 
-                                                                        if(outputItemEntity.LstItmNotReturned != null && outputItemEntity.LstItmNotReturned.Count > 0)
+                                                                        if(returnedItemEntity.LstItmNotReturned != null && returnedItemEntity.LstItmNotReturned.Count > 0)
                                                                         {
                                                                             sMessage += "Articles non retournés : \n";
-                                                                            foreach (ReturnControlItmNotReturned itmNotReturned in outputItemEntity.LstItmNotReturned)
+                                                                            foreach (ReturnControlItmNotReturned itmNotReturned in returnedItemEntity.LstItmNotReturned)
                                                                             {
                                                                                 if(String.IsNullOrEmpty(itmNotReturned.Prenom))
                                                                                 {
@@ -212,11 +212,11 @@ namespace ZenraDor.ViewModels
                                                                         await DisplayMessageToUser("Détails", sMessage);
 
                                                                     },
-                                                                    canExecute: (ReturnControlEntity outputItemEntity) =>
+                                                                    canExecute: (ReturnControlEntity returnedItemEntity) =>
                                                                     {
-                                                                        return (outputItemEntity != null
-                                                                                && (!String.IsNullOrEmpty(outputItemEntity.Comment) ||
-                                                                                   (outputItemEntity.LstItmNotReturned != null && outputItemEntity.LstItmNotReturned.Count > 0))
+                                                                        return (returnedItemEntity != null
+                                                                                && (!String.IsNullOrEmpty(returnedItemEntity.Comment) ||
+                                                                                   (returnedItemEntity.LstItmNotReturned != null && returnedItemEntity.LstItmNotReturned.Count > 0))
                                                                                 );
                                                                     }
                                                                     );
@@ -275,13 +275,13 @@ namespace ZenraDor.ViewModels
             };
         }
 
-        private async Task ShowCommentToUser(ReturnControlEntity outputItemEntity)
+        private async Task ShowCommentToUser(ReturnControlEntity returnedItemEntity)
 		{
-            if (!String.IsNullOrEmpty(outputItemEntity.Comment))
+            if (!String.IsNullOrEmpty(returnedItemEntity.Comment))
             {
                 AlertConfig ackConf = new AlertConfig();
                 ackConf.Title = "Commentaire sur l'article";
-                ackConf.Message = outputItemEntity.Comment;
+                ackConf.Message = returnedItemEntity.Comment;
                 ackConf.OkText = "OK";
                 await UserDialogs.Instance.AlertAsync(ackConf);
             }
@@ -543,13 +543,13 @@ namespace ZenraDor.ViewModels
             }
         }
 
-        private async Task AddReturnItemInList(ReturnControlEntity outputItem)
+        private async Task AddReturnItemInList(ReturnControlEntity returnedItem)
         {
-            Task taskComment = ShowCommentToUser(outputItem);
-            int iLeft = Convert.ToInt32(outputItem.RentedItemCount) - Convert.ToInt32(outputItem.ReturnedItemCount);
-            outputItem.LeftItemCount = iLeft.ToString();
-            UpdateItemBackground(outputItem);
-            ReturnedItemList.Insert(1, outputItem);
+            Task taskComment = ShowCommentToUser(returnedItem);
+            int iLeft = Convert.ToInt32(returnedItem.RentedItemCount) - Convert.ToInt32(returnedItem.ReturnedItemCount);
+            returnedItem.LeftItemCount = iLeft.ToString();
+            UpdateItemBackground(returnedItem);
+            ReturnedItemList.Insert(1, returnedItem);
             await taskComment;
         }
 
