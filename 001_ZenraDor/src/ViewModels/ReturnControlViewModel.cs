@@ -307,7 +307,7 @@ namespace ZenraDor.ViewModels
 
         private async Task ShowItempPopUpMenu()
         {
-            string selectServiceTypeResult = null;
+            string sUserChoice = null;
             string sCancelReturned = "Annuler le retour de l'article";
             string sDisplayDetails = "Afficher détails";
             string sDisplayPostIt = "Afficher le Post it de la FL";
@@ -318,7 +318,7 @@ namespace ZenraDor.ViewModels
             if (!String.IsNullOrEmpty(SelectedItem.PostIt))
             { buttonActionList.Add(sDisplayPostIt); }
 
-            selectServiceTypeResult = await UserDialogs.Instance.ActionSheetAsync(
+            sUserChoice = await UserDialogs.Instance.ActionSheetAsync(
                                                                                   title: "Choisissez une action",
                                                                                   cancel: "Retour",
                                                                                   destructive: null,
@@ -326,20 +326,20 @@ namespace ZenraDor.ViewModels
                                                                                   buttons: buttonActionList.ToArray()
                                                                                   );
 
-            if (!string.IsNullOrEmpty(selectServiceTypeResult))
+            if (!string.IsNullOrEmpty(sUserChoice))
             {
-                if (selectServiceTypeResult == sCancelReturned)
+                if (sUserChoice == sCancelReturned)
                 {
                     AskUserForDelete();
                 }
-                else if (selectServiceTypeResult == sDisplayDetails)
+                else if (sUserChoice == sDisplayDetails)
                 {
                     await Task.Run(() =>
                     {
                         ShowDetailsToUserCmd.Execute(SelectedItem);
                     });
                 }
-                else if (selectServiceTypeResult == sDisplayPostIt)
+                else if (sUserChoice == sDisplayPostIt)
                 {
 					await DisplayMessageToUser("Post It", SelectedItem.PostIt);
                 }
