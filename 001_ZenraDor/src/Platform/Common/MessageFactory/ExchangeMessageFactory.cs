@@ -21,7 +21,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
         private ExchangePostMessage BuildMessageParameter(string action, string IncomingItemCode = null, string OutcomingItemCode = null, string SheetCode = null, string SheetIndex = null)
         {
-            ExchangePostMessage parameterObject = new ExchangePostMessage
+            return new ExchangePostMessage
             {
                 ActionName = action,
 
@@ -30,8 +30,6 @@ namespace ZenraDor.Platform.Common.MessageFactory
                 SheetCode = SheetCode,
                 SheetIndex = SheetIndex
             };
-
-            return parameterObject;
         }
     }
 }

@@ -107,9 +107,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
 
 
-            OutputControlEntity blRetour = SendMessage(msg);
-
-            return blRetour;
+            return SendMessage(msg);
         }
 
         /// <summary>
@@ -126,9 +124,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
 
 
-            OutputControlEntity blRetour = SendMessage(msg);
-
-            return blRetour;
+            return SendMessage(msg);
         }
 
         /// <summary>
@@ -151,9 +147,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
 
 
-            OutputControlEntity blRetour = SendMessage(msg);
-
-            return blRetour;
+            return SendMessage(msg);
         }
 
         private BasicPostMessage BuildMessageParameter(string skimanSheetCode, string msgFlag = "PoiSor", string msgAction = "")

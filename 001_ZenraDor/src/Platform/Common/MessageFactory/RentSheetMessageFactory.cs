@@ -30,13 +30,11 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
         private RentSheetPostMessage BuildMessageParameter(string action, string sRentSheetCode = null)
         {
-            RentSheetPostMessage postJsonMessageObj = new RentSheetPostMessage
+            return new RentSheetPostMessage
             {
                 ActionName = action,
                 sCode = sRentSheetCode
             };
-
-            return postJsonMessageObj;
         }
     }
 }
