@@ -357,16 +357,16 @@ namespace ZenraDor.Entities.ReturnControl
         {
             get
             {
-                double xMarginValue = 0;
-                double yMarginValue = 0;
+                double leftMarginValue = 0;
+                double rightMarginValue = 0;
 
                 if (IsHeader)
                 {
-                    xMarginValue = -20;
-                    yMarginValue = 2;
+                    leftMarginValue = -20;
+                    rightMarginValue = 2;
                 }
 
-                return new Thickness(xMarginValue, 0, yMarginValue, 0);
+                return new Thickness(leftMarginValue, 0, rightMarginValue, 0);
             }
         }
 
@@ -375,20 +375,20 @@ namespace ZenraDor.Entities.ReturnControl
         {
             get
             {
-                double xMarginValue = 0;
-                double yMarginValue = 0;
+                double rightMarginValue = 0;
+                double leftMarginValue = 0;
 
                 if (IsHeader)
                 {
-                    xMarginValue = -15;
-                    yMarginValue = 2;
+                    rightMarginValue = -15;
+                    leftMarginValue = 2;
                 }
                 else
                 {
-                    xMarginValue = -5;
-                    yMarginValue = 5;
+                    rightMarginValue = -5;
+                    leftMarginValue = 5;
                 }
-                return new Thickness(yMarginValue, 0, xMarginValue, 0);
+                return new Thickness(leftMarginValue, 0, rightMarginValue, 0);
             }
         }
 
@@ -444,21 +444,21 @@ namespace ZenraDor.Entities.ReturnControl
         {
             get
             {
-                double xMarginValue = 0;
-                double yMarginValue = 0;
+                double leftMarginValue = 0;
+                double rightMarginValue = 0;
 
                 if (IsItmPaidVisible)
                 {
-                    xMarginValue = 0;
-                    yMarginValue = -10;
+                    leftMarginValue = 0;
+                    rightMarginValue = -10;
                 }
                 else
                 {
-                    xMarginValue = 0;
-                    yMarginValue = -64;
+                    leftMarginValue = 0;
+                    rightMarginValue = -64;
                 }
 
-                return new Thickness(xMarginValue, 0, yMarginValue, 0);
+                return new Thickness(leftMarginValue, 0, rightMarginValue, 0);
             }
         }
 
@@ -486,18 +486,18 @@ namespace ZenraDor.Entities.ReturnControl
         {
             get
             {
-                double yMarginValue = 0;
+                double rightMarginValue = 0;
                 if (!IsItmPaidVisible)
                 {
-                    yMarginValue -= 54;
+                    rightMarginValue -= 54;
                 }
 
                 if (!IsPostItVisible)
                 {
-                    yMarginValue -= 54;
+                    rightMarginValue -= 54;
                 }
 
-                return new Thickness(0, 0, yMarginValue, 0);
+                return new Thickness(0, 0, rightMarginValue, 0);
             }
         }
 
