@@ -193,27 +193,27 @@ namespace ZenraDor.ViewModels
                             {
                                 IsExtendResearchPossible = false;
                             }
-                            DisplayInfoToaster(sMessage, 3);
+                            DisplayInfoToaster(sMessage, ErrorToaster.LENGTH_SHORT);
                         }
                         else
                         {
-                            DisplayWarningToaster(sMessage, 3);
+                            DisplayWarningToaster(sMessage, ErrorToaster.LENGTH_SHORT);
                         }
                     }
                     else
                     {
-                        DisplayErrorToaster(sMessage, 3);
+                        DisplayErrorToaster(sMessage, ErrorToaster.LENGTH_SHORT);
                     }
                 }
                 else
                 {
                     if (!string.IsNullOrEmpty(factory.ErrorMessage))
                     {
-                        DisplayErrorToaster(factory.ErrorMessage, 3);
+                        DisplayErrorToaster(factory.ErrorMessage, ErrorToaster.LENGTH_SHORT);
                     }
                     else
                     {
-                        DisplayErrorToaster("Erreur durant la recherche des réservations", 3);
+                        DisplayErrorToaster("Erreur durant la recherche des réservations", ErrorToaster.LENGTH_SHORT);
                     }
                 }
 
@@ -272,27 +272,27 @@ namespace ZenraDor.ViewModels
                         if (iCodeConformity >= 10)
                         {
                             UpdateBookingList(bMsg.Bookings);
-                            DisplayInfoToaster(sMsg, 3);
+                            DisplayInfoToaster(sMsg, ErrorToaster.LENGTH_SHORT);
                         }
                         else
                         {
-                            DisplayWarningToaster(sMsg, 3);
+                            DisplayWarningToaster(sMsg, ErrorToaster.LENGTH_SHORT);
                         }
                     }
                     else
                     {
-                        DisplayErrorToaster(sMsg, 3);
+                        DisplayErrorToaster(sMsg, ErrorToaster.LENGTH_SHORT);
                     }
                 }
                 else
                 {
                     if (!string.IsNullOrEmpty(factory.ErrorMessage))
                     {
-                        DisplayErrorToaster(factory.ErrorMessage, 3);
+                        DisplayErrorToaster(factory.ErrorMessage, ErrorToaster.LENGTH_SHORT);
                     }
                     else
                     {
-                        DisplayErrorToaster("Erreur durant la recherche des réservations", 3);
+                        DisplayErrorToaster("Erreur durant la recherche des réservations", ErrorToaster.LENGTH_SHORT);
                     }
                 }
 
@@ -431,23 +431,23 @@ namespace ZenraDor.ViewModels
                         }
                         if (!string.IsNullOrEmpty(sWarningMsg))
                         {
-                            DisplayWarningToaster(sWarningMsg, 5);
+                            DisplayWarningToaster(sWarningMsg, ErrorToaster.LENGTH_LONG);
                         }
                         bResult = true;
                     }
                     else
                     {
-                        DisplayWarningToaster(tMethodCheck.Item2, 3);
+                        DisplayWarningToaster(tMethodCheck.Item2, ErrorToaster.LENGTH_SHORT);
                     }
                 }
                 else
                 {
-                    DisplayErrorToaster(tMethodCheck.Item2, 3);
+                    DisplayErrorToaster(tMethodCheck.Item2, ErrorToaster.LENGTH_SHORT);
                 }
             }
             else
             {
-                DisplayInfoToaster("Abandon de la réservartion", 3);
+                DisplayInfoToaster("Abandon de la réservartion", ErrorToaster.LENGTH_SHORT);
             }
             return bResult;
         }
