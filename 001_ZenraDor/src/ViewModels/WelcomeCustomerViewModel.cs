@@ -167,18 +167,18 @@ namespace ZenraDor.ViewModels
 
                 if (factory.SendProcessOk)
                 {
-                    int iIndexMsgConform = -1;
+                    int iCodeConformity = -1;
                     string sMessage = string.Empty;
-                    iIndexMsgConform = ChekMessageConformity(bMsg, out sMessage);
-                    if (iIndexMsgConform >= 0)
+                    iCodeConformity = ChekMessageConformity(bMsg, out sMessage);
+                    if (iCodeConformity >= 0)
                     {
                         if (bMsg.Bookings.Count > 0)
                         {
                             UpdateBookingList(bMsg.Bookings);
                         }
-                        if (iIndexMsgConform >= 10)
+                        if (iCodeConformity >= 10)
                         {
-                            if (iIndexMsgConform == 10)
+                            if (iCodeConformity == 10)
                             {
                                 if (string.IsNullOrEmpty(InputItemCode))
                                 {
