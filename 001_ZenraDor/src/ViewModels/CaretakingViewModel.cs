@@ -51,7 +51,7 @@ namespace ZenraDor.ViewModels
                         iResCode = ChekMessageConformity(resLoad.receivedMessage, out sMess);
                         if (iResCode >= 0)
                         {
-                            if (iResCode == 10)
+                            if (iResCode == (int)ReturnCodeEnum.AllOk)
                             {
                                 CaretakingModel ctModel = new CaretakingModel(resLoad.receivedMessage.CaretakingEntity);
                                 if (ctModel != null)

@@ -4,6 +4,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using ZenraDor.Controllers;
 using ZenraDor.Entities.Common;
+using ZenraDor.Helpers;
 using ZenraDor.Platform.Common.MessageFactory;
 using ZenraDor.Entities.PassFeet.Entity;
 using ZenraDor.Entities.PassFeet.Model;
@@ -56,7 +57,7 @@ namespace ZenraDor.ViewModels
                     iChkResult = ChekMessageConformity(msgLoadResult.msgAnswer, out sErrorMsg);
                     if (iChkResult >= 0)
                     {
-                        if (iChkResult == 10)
+                        if (iChkResult == (int)ReturnCodeEnum.AllOk)
                         {
                             if (msgLoadResult.msgAnswer.listDatas != null && msgLoadResult.msgAnswer.listDatas.Count > 0)
                             {

@@ -178,7 +178,7 @@ namespace ZenraDor.ViewModels
                         }
                         if (iCodeConformity >= 10)
                         {
-                            if (iCodeConformity == 10)
+                            if (iCodeConformity == (int)ReturnCodeEnum.AllOk)
                             {
                                 if (string.IsNullOrEmpty(InputItemCode))
                                 {
