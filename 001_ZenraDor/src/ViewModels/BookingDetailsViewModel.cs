@@ -304,7 +304,7 @@ namespace ZenraDor.ViewModels
                     && BookingDetails.BookingItems.Count > 0)
                 {
                     int nbItemMissing = BookingDetails.BookingItems.Count(b => !b.IsLinked); 
-                    bool isManualOuputControl = BookingDetails.BookingItems.Count(b=> b.IsExtra) == BookingDetails.BookingItems.Count - nbItemMissing; ;
+                    bool isManualOuputControl = BookingDetails.BookingItems.Count(b=> b.IsExtra) == BookingDetails.BookingItems.Count - nbItemMissing;
                     bool bUserConfimation = true;
                     var tupFollowingResultSent = new Tuple<bool, string>(true, string.Empty);
 
@@ -829,9 +829,7 @@ namespace ZenraDor.ViewModels
             {
                 SelectedItem.BackgroundColor = Color.White;
 
-                BookingDetailsItem selectedItem = SelectedItem;
-
-                int nextIndexItem = selectedItem.IndexNumber + 1;
+                int nextIndexItem = SelectedItem.IndexNumber + 1;
 
                 // Check if item exists
                 if (nextIndexItem <= BookingDetails.BookingItems.Count)
