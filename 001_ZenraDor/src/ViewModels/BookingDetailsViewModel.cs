@@ -364,9 +364,9 @@ namespace ZenraDor.ViewModels
 
             AddExtraItemCmd = new Command(async () =>
             {
-                var userDataValidation = new Tuple<OutputControlEntity, bool, string>(null, false, string.Empty);
+                var addedItemResult = new Tuple<OutputControlEntity, bool, string>(null, false, string.Empty);
                 PromptResult ptResult = null;
-                BookingDetailsItem lastBookingDetailsItem = null;
+                BookingDetailsItem firstBookingDetailsItem = null;
                 string customerName = string.Empty;
                 string customerSurname = string.Empty;
                 string errorMsg = string.Empty;
@@ -383,15 +383,15 @@ namespace ZenraDor.ViewModels
                     {
                         if (!string.IsNullOrEmpty(ptResult.Text))
                         {
-                            // Get last BookingItem for datas
+                            // Get first BookingItem for datas
                             if (BookingDetails.BookingItems != null)
                             {
                                 if (BookingDetails.BookingItems.Count > 0)
                                 {
-                                    lastBookingDetailsItem = BookingDetails.BookingItems.First();
+                                    firstBookingDetailsItem = BookingDetails.BookingItems.First();
 
-                                    customerName = lastBookingDetailsItem.CustomerName;
-                                    customerSurname = lastBookingDetailsItem.CustomerSurname;
+                                    customerName = firstBookingDetailsItem.CustomerName;
+                                    customerSurname = firstBookingDetailsItem.CustomerSurname;
                                     indexNumber = BookingDetails.BookingItems.Count + 1;
                                 }
                                 else
@@ -407,35 +407,35 @@ namespace ZenraDor.ViewModels
 
                             // Add extra item
                             UserDialogs.Instance.ShowLoading("Ajout du nouvel article");
-                            userDataValidation = await AddExtraItemOnSkimanSheet(ptResult.Text, customerSurname, sIndexForEmptyPtResa);
+                            addedItemResult = await AddExtraItemOnSkimanSheet(ptResult.Text, customerSurname, sIndexForEmptyPtResa);
                             UserDialogs.Instance.HideLoading();
 
-                            if (userDataValidation.Item2)
+                            if (addedItemResult.Item2)
                             {
-                                if (ChekMessageConformity(userDataValidation.Item1, out errorMsg) >= 0)
+                                if (ChekMessageConformity(addedItemResult.Item1, out errorMsg) >= 0)
                                 {
                                     BookingDetails.BookingItems.Add(new BookingDetailsItem()
                                     {
-                                        Content = $"{indexNumber}:{userDataValidation.Item1.ItemCategory}>{customerSurname} {customerName}",
+                                        Content = $"{indexNumber}:{addedItemResult.Item1.ItemCategory}>{customerSurname} {customerName}",
                                         IsLinked = true,
                                         IsExtra = true,
-                                        LinkedItemCode = userDataValidation.Item1.ItemCode
+                                        LinkedItemCode = addedItemResult.Item1.ItemCode
                                     });
 
-                                    if (userDataValidation.Item1.HasWarning)
+                                    if (addedItemResult.Item1.HasWarning)
                                     {
-                                        DisplayWarningToaster(userDataValidation.Item1.WarningMessage);
+                                        DisplayWarningToaster(addedItemResult.Item1.WarningMessage);
                                     }
                                     else
                                     {
-                                        DisplayInfoToaster($"Article {userDataValidation.Item1.ItemCode} ajouté");
+                                        DisplayInfoToaster($"Article {addedItemResult.Item1.ItemCode} ajouté");
 
                                     }
 
-                                    if(userDataValidation.Item1.IsCustomerSettingRequired)
+                                    if(addedItemResult.Item1.IsCustomerSettingRequired)
                                     {
                                         SelectedItem = BookingDetails.BookingItems.Last();
-                                        DisplayItemSetting(userDataValidation.Item1);
+                                        DisplayItemSetting(addedItemResult.Item1);
                                     }
                                 }
                                 else
@@ -445,7 +445,7 @@ namespace ZenraDor.ViewModels
                             }
                             else
                             {
-                                DisplayErrorToaster(userDataValidation.Item3);
+                                DisplayErrorToaster(addedItemResult.Item3);
                             }
                         }
                         else
