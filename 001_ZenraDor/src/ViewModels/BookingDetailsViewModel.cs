@@ -637,13 +637,13 @@ namespace ZenraDor.ViewModels
                         DisplayInfoToaster($"Article {returnedMess.ItemCode} associé à l'élèment {SelectedItem.ItemCategory}");
                         BookingDetails.SkimanSheetCode = returnedMess.SkimanSheetCode ?? BookingDetails.SkimanSheetCode;
 
-                        bool showLoading = false;
+                        bool itemSettingDisplayed = false;
                         if (returnedMess.IsSettingRequired.HasValue)
                         {
                             if (returnedMess.IsSettingRequired.Value == 1)
                             {
                                 UserDialogs.Instance.HideLoading();
-                                showLoading = true;
+                                itemSettingDisplayed = true;
                                 DisplayItemSetting(BookingDetails.SkimanSheetCode, returnedMess.SkimanSheetIndiceNumber, returnedMess.ItemCode, returnedMess.Parameters);
                             }
                         }
@@ -652,7 +652,7 @@ namespace ZenraDor.ViewModels
                         SelectedItem.LinkedItemCode = returnedMess.ItemCode;
                         InputItemCode = string.Empty;
 
-                        if(!showLoading)
+                        if(!itemSettingDisplayed)
                         {
                             SelectNextBookingItem(true);
                         }
@@ -897,7 +897,7 @@ namespace ZenraDor.ViewModels
                 sBtnValidLabel = "Effacer";
             }
 
-            ConfirmConfig confCig = new ConfirmConfig()
+            ConfirmConfig confirmConfig = new ConfirmConfig()
             {
                 Title = sTitle,
                 Message = sMessage,
@@ -945,7 +945,7 @@ namespace ZenraDor.ViewModels
                 }
             };
 
-            UserDialogs.Instance.Confirm(confCig);
+            UserDialogs.Instance.Confirm(confirmConfig);
         }
 
         private void DeleteItemDataFromList(BookingDetailsItem item)
