@@ -16,17 +16,17 @@ namespace ZenraDor.Entities.CustomerDetails
         {
         }
 
-        public CustomerEntity(CustomerEntity srcCountry)
+        public CustomerEntity(CustomerEntity srcCustomer)
         {
-            Code = srcCountry.Code;
-            Firstname = srcCountry.Firstname;
-            Lastname = srcCountry.Lastname;
-            Address = srcCountry.Address;
-            ZipCode = srcCountry.ZipCode;
-            Email = srcCountry.Email;
-            City = srcCountry.City;
-            Country = srcCountry.Country;
-            PhoneNumber = srcCountry.PhoneNumber;
+            Code = srcCustomer.Code;
+            Firstname = srcCustomer.Firstname;
+            Lastname = srcCustomer.Lastname;
+            Address = srcCustomer.Address;
+            ZipCode = srcCustomer.ZipCode;
+            Email = srcCustomer.Email;
+            City = srcCustomer.City;
+            Country = srcCustomer.Country;
+            PhoneNumber = srcCustomer.PhoneNumber;
         }
 
         #region Properties
