@@ -157,7 +157,7 @@ namespace ZenraDor.ViewModels
                     if (BarcodeHelper.IsCodeEAN13Booking(ref sBarecode))
                     {
                         UserDialogs.Instance.ShowLoading("Chargement ...");
-                        iResIndex = IsItmInList(sBarecode);
+                        iResIndex = IndexOfItmInList(sBarecode);
                         if (iResIndex < 0)
                         {
                             BookingLocationEntity bleNewBookLocEntity = new BookingLocationEntity();
@@ -423,7 +423,7 @@ namespace ZenraDor.ViewModels
             }
             return iIndex >= 0;
         }
-        private int IsItmInList(string sCodeBarre)
+        private int IndexOfItmInList(string sCodeBarre)
         {
             int iIndex = -1;
             foreach (var blmR in BookLocModelCollection)
