@@ -95,7 +95,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
         private BasicPostMessage BuildMessageParameter(string bookingCode, string skimanSheetCode, string msgFlag = "PoiRes", string msgAction = "")
         {
             // Skiman message format parameter
-            BasicPostMessage bpm = new BasicPostMessage
+            return new BasicPostMessage
             {
                 Root = msgFlag,
                 ActionName = msgAction,
@@ -107,7 +107,6 @@ namespace ZenraDor.Platform.Common.MessageFactory
                     skimanSheetCode
                 }
             };
-            return bpm;
         }
 
         /// <summary>

@@ -19,14 +19,12 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
         private BasicPostMessage BuildMessageParameter(string zipCode)
         {
-            BasicPostMessage _PostMessageObject = new BasicPostMessage()
+            return new BasicPostMessage()
             {
                 Root = "GetCities",
                 ActionName = string.Empty,
                 Parameters = new List<string>() { "zipCode", zipCode }
             };
-
-            return _PostMessageObject;
         }
     }
 }

@@ -20,14 +20,12 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
         private BasicPostMessage BuildMessageParameter()
         {
-            BasicPostMessage _PostMessageObject = new BasicPostMessage()
+            return new BasicPostMessage()
             {
                 Root = "GetCountries",
                 ActionName = string.Empty,
                 Parameters = new List<string>()
             };
-
-            return _PostMessageObject;
         }
     }
 }

@@ -21,13 +21,11 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
         private PassFeetPostMessage BuildMessageParameter(string sCode, string msgAction)
         {
-            PassFeetPostMessage postMessageObj = new PassFeetPostMessage()
+            return new PassFeetPostMessage()
             {
                 ActionName = msgAction,
                 Code = sCode
             };
-
-            return postMessageObj;
         }
     }
 }
