@@ -44,13 +44,11 @@ namespace ZenraDor.Platform.Common.MessageFactory
                 ActionName = sAction
             };
 
-            string patern = RegexHelper.EmailPatern;
-            string phone = RegexHelper.PhonePatern;
-            if (Regex.IsMatch(userInput, patern))
+            if (Regex.IsMatch(userInput, RegexHelper.EmailPatern))
             {
                 blMsg.email = userInput;
             }
-            else if (Regex.IsMatch(userInput, phone, RegexOptions.Multiline))
+            else if (Regex.IsMatch(userInput, RegexHelper.PhonePatern, RegexOptions.Multiline))
             {
                 blMsg.phone = userInput;
 
