@@ -114,7 +114,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
         /// </summary>
         public void DecodeBookingDetails(BookingDetails bookingDetails)
         {
-            Dictionary<string, string> SkimanXmlTags = new Dictionary<string, string>
+            Dictionary<string, string> skimanXmlTags = new Dictionary<string, string>
             {
                 {"&acute;", "'"},
                 {"&quot;", "\""},
@@ -125,12 +125,12 @@ namespace ZenraDor.Platform.Common.MessageFactory
             // Remplacement sur les item
             foreach (BookingDetailsItem item in bookingDetails.BookingItems)
             {
-                foreach (var superTags in SkimanXmlTags)
+                foreach (var tag in skimanXmlTags)
                 {
-                    item.Content = item.Content.Replace(superTags.Key, superTags.Value);
+                    item.Content = item.Content.Replace(tag.Key, tag.Value);
                     if (!string.IsNullOrEmpty(item.NameCateg))
                     {
-                        item.NameCateg = item.NameCateg.Replace(superTags.Key, superTags.Value);
+                        item.NameCateg = item.NameCateg.Replace(tag.Key, tag.Value);
                     }
                 }
             }
