@@ -42,7 +42,6 @@ namespace ZenraDor.ViewModels
             InputItemCodeComittedCmd = new Command<string>(async (sCodeInput) =>
             {
                 PassFeetModel model = null;
-                Color eBckgrdColor = Color.Black;
                 int iIndexColor = 0;
                 int iChkResult = 0;
                 string sErrorMsg = string.Empty;
