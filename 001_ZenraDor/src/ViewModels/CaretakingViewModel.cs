@@ -135,9 +135,9 @@ namespace ZenraDor.ViewModels
             },
             (eInput) => { return true; }); // always enabled press if keyboard return or scan code
 
-            ItemSelectedCmd = new Command<BaseModel>(async (SelectedModel) =>
+            ItemSelectedCmd = new Command<BaseModel>(async (selectedModel) =>
             {
-                CaretakingModel caretakingItem = SelectedModel as CaretakingModel;
+                CaretakingModel caretakingItem = selectedModel as CaretakingModel;
                 if (caretakingItem != null && !caretakingItem.IsHeader && caretakingItem.CtEntity != null
                     && caretakingItem.CtEntity.Item != null && caretakingItem.CtEntity.Customer != null && caretakingItem.CtEntity.Rentsheet != null)
                 {
