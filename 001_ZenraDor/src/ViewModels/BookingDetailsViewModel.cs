@@ -304,7 +304,7 @@ namespace ZenraDor.ViewModels
                     && BookingDetails.BookingItems.Count > 0)
                 {
                     int nbItemMissing = BookingDetails.BookingItems.Count(b => !b.IsLinked); 
-                    bool isManualOuputControl = BookingDetails.BookingItems.Count(b=> b.IsExtra) == BookingDetails.BookingItems.Count - nbItemMissing; ;
+                    bool isManualOuputControl = BookingDetails.BookingItems.Count(b=> b.IsExtra) == BookingDetails.BookingItems.Count - nbItemMissing;
                     bool bUserConfimation = true;
                     var tupFollowingResultSent = new Tuple<bool, string>(true, string.Empty);
 
@@ -364,9 +364,9 @@ namespace ZenraDor.ViewModels
 
             AddExtraItemCmd = new Command(async () =>
             {
-                var userDataValidation = new Tuple<OutputControlEntity, bool, string>(null, false, string.Empty);
+                var addedItemResult = new Tuple<OutputControlEntity, bool, string>(null, false, string.Empty);
                 PromptResult ptResult = null;
-                BookingDetailsItem lastBookingDetailsItem = null;
+                BookingDetailsItem firstBookingDetailsItem = null;
                 string customerName = string.Empty;
                 string customerSurname = string.Empty;
                 string errorMsg = string.Empty;
@@ -383,15 +383,15 @@ namespace ZenraDor.ViewModels
                     {
                         if (!string.IsNullOrEmpty(ptResult.Text))
                         {
-                            // Get last BookingItem for datas
+                            // Get first BookingItem for datas
                             if (BookingDetails.BookingItems != null)
                             {
                                 if (BookingDetails.BookingItems.Count > 0)
                                 {
-                                    lastBookingDetailsItem = BookingDetails.BookingItems.First();
+                                    firstBookingDetailsItem = BookingDetails.BookingItems.First();
 
-                                    customerName = lastBookingDetailsItem.CustomerName;
-                                    customerSurname = lastBookingDetailsItem.CustomerSurname;
+                                    customerName = firstBookingDetailsItem.CustomerName;
+                                    customerSurname = firstBookingDetailsItem.CustomerSurname;
                                     indexNumber = BookingDetails.BookingItems.Count + 1;
                                 }
                                 else
@@ -407,35 +407,35 @@ namespace ZenraDor.ViewModels
 
                             // Add extra item
                             UserDialogs.Instance.ShowLoading("Ajout du nouvel article");
-                            userDataValidation = await AddExtraItemOnSkimanSheet(ptResult.Text, customerSurname, sIndexForEmptyPtResa);
+                            addedItemResult = await AddExtraItemOnSkimanSheet(ptResult.Text, customerSurname, sIndexForEmptyPtResa);
                             UserDialogs.Instance.HideLoading();
 
-                            if (userDataValidation.Item2)
+                            if (addedItemResult.Item2)
                             {
-                                if (ChekMessageConformity(userDataValidation.Item1, out errorMsg) >= 0)
+                                if (ChekMessageConformity(addedItemResult.Item1, out errorMsg) >= 0)
                                 {
                                     BookingDetails.BookingItems.Add(new BookingDetailsItem()
                                     {
-                                        Content = $"{indexNumber}:{userDataValidation.Item1.ItemCategory}>{customerSurname} {customerName}",
+                                        Content = $"{indexNumber}:{addedItemResult.Item1.ItemCategory}>{customerSurname} {customerName}",
                                         IsLinked = true,
                                         IsExtra = true,
-                                        LinkedItemCode = userDataValidation.Item1.ItemCode
+                                        LinkedItemCode = addedItemResult.Item1.ItemCode
                                     });
 
-                                    if (userDataValidation.Item1.HasWarning)
+                                    if (addedItemResult.Item1.HasWarning)
                                     {
-                                        DisplayWarningToaster(userDataValidation.Item1.WarningMessage);
+                                        DisplayWarningToaster(addedItemResult.Item1.WarningMessage);
                                     }
                                     else
                                     {
-                                        DisplayInfoToaster($"Article {userDataValidation.Item1.ItemCode} ajouté");
+                                        DisplayInfoToaster($"Article {addedItemResult.Item1.ItemCode} ajouté");
 
                                     }
 
-                                    if(userDataValidation.Item1.IsCustomerSettingRequired)
+                                    if(addedItemResult.Item1.IsCustomerSettingRequired)
                                     {
                                         SelectedItem = BookingDetails.BookingItems.Last();
-                                        DisplayItemSetting(userDataValidation.Item1);
+                                        DisplayItemSetting(addedItemResult.Item1);
                                     }
                                 }
                                 else
@@ -445,7 +445,7 @@ namespace ZenraDor.ViewModels
                             }
                             else
                             {
-                                DisplayErrorToaster(userDataValidation.Item3);
+                                DisplayErrorToaster(addedItemResult.Item3);
                             }
                         }
                         else
@@ -637,13 +637,13 @@ namespace ZenraDor.ViewModels
                         DisplayInfoToaster($"Article {returnedMess.ItemCode} associé à l'élèment {SelectedItem.ItemCategory}");
                         BookingDetails.SkimanSheetCode = returnedMess.SkimanSheetCode ?? BookingDetails.SkimanSheetCode;
 
-                        bool showLoading = false;
+                        bool itemSettingDisplayed = false;
                         if (returnedMess.IsSettingRequired.HasValue)
                         {
                             if (returnedMess.IsSettingRequired.Value == 1)
                             {
                                 UserDialogs.Instance.HideLoading();
-                                showLoading = true;
+                                itemSettingDisplayed = true;
                                 DisplayItemSetting(BookingDetails.SkimanSheetCode, returnedMess.SkimanSheetIndiceNumber, returnedMess.ItemCode, returnedMess.Parameters);
                             }
                         }
@@ -652,7 +652,7 @@ namespace ZenraDor.ViewModels
                         SelectedItem.LinkedItemCode = returnedMess.ItemCode;
                         InputItemCode = string.Empty;
 
-                        if(!showLoading)
+                        if(!itemSettingDisplayed)
                         {
                             SelectNextBookingItem(true);
                         }
@@ -829,9 +829,7 @@ namespace ZenraDor.ViewModels
             {
                 SelectedItem.BackgroundColor = Color.White;
 
-                BookingDetailsItem selectedItem = SelectedItem;
-
-                int nextIndexItem = selectedItem.IndexNumber + 1;
+                int nextIndexItem = SelectedItem.IndexNumber + 1;
 
                 // Check if item exists
                 if (nextIndexItem <= BookingDetails.BookingItems.Count)
@@ -899,7 +897,7 @@ namespace ZenraDor.ViewModels
                 sBtnValidLabel = "Effacer";
             }
 
-            ConfirmConfig confCig = new ConfirmConfig()
+            ConfirmConfig confirmConfig = new ConfirmConfig()
             {
                 Title = sTitle,
                 Message = sMessage,
@@ -947,7 +945,7 @@ namespace ZenraDor.ViewModels
                 }
             };
 
-            UserDialogs.Instance.Confirm(confCig);
+            UserDialogs.Instance.Confirm(confirmConfig);
         }
 
         private void DeleteItemDataFromList(BookingDetailsItem item)

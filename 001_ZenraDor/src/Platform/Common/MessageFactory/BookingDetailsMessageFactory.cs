@@ -95,7 +95,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
         private BasicPostMessage BuildMessageParameter(string bookingCode, string skimanSheetCode, string msgFlag = "PoiRes", string msgAction = "")
         {
             // Skiman message format parameter
-            BasicPostMessage bpm = new BasicPostMessage
+            return new BasicPostMessage
             {
                 Root = msgFlag,
                 ActionName = msgAction,
@@ -107,7 +107,6 @@ namespace ZenraDor.Platform.Common.MessageFactory
                     skimanSheetCode
                 }
             };
-            return bpm;
         }
 
         /// <summary>
@@ -115,7 +114,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
         /// </summary>
         public void DecodeBookingDetails(BookingDetails bookingDetails)
         {
-            Dictionary<string, string> SkimanXmlTags = new Dictionary<string, string>
+            Dictionary<string, string> skimanXmlTags = new Dictionary<string, string>
             {
                 {"&acute;", "'"},
                 {"&quot;", "\""},
@@ -126,12 +125,12 @@ namespace ZenraDor.Platform.Common.MessageFactory
             // Remplacement sur les item
             foreach (BookingDetailsItem item in bookingDetails.BookingItems)
             {
-                foreach (var superTags in SkimanXmlTags)
+                foreach (var tag in skimanXmlTags)
                 {
-                    item.Content = item.Content.Replace(superTags.Key, superTags.Value);
+                    item.Content = item.Content.Replace(tag.Key, tag.Value);
                     if (!string.IsNullOrEmpty(item.NameCateg))
                     {
-                        item.NameCateg = item.NameCateg.Replace(superTags.Key, superTags.Value);
+                        item.NameCateg = item.NameCateg.Replace(tag.Key, tag.Value);
                     }
                 }
             }
