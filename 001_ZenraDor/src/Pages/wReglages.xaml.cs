@@ -305,9 +305,9 @@ namespace ZenraDor.Pages
                     DisplayAlert("Problème de connexion", "Le poste ciblé ne donne aucune réponse.", "OK");
                     client = null;
                     client = new TcpSocketClient();
-                    ((ManualResetEvent)pausingEvent).Set();
+                    pausingEvent.Set();
                 });
-                ((ManualResetEvent)pausingEvent).WaitOne();
+                pausingEvent.WaitOne();
                 ResetPausingEvent();
             }
             catch (Exception ex)
@@ -319,9 +319,9 @@ namespace ZenraDor.Pages
                         ex = ex.InnerException;
                     }
                     DisplayAlert("Exception levée", ex.Message, "OK");
-                    ((ManualResetEvent)pausingEvent).Set();
+                    pausingEvent.Set();
                 });
-                ((ManualResetEvent)pausingEvent).WaitOne();
+                pausingEvent.WaitOne();
                 ResetPausingEvent();
             }
             finally
