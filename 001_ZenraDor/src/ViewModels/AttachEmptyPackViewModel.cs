@@ -19,7 +19,7 @@ namespace ZenraDor.ViewModels
             ColorCodePosteDictionnary = new System.Collections.Generic.Dictionary<string, Color>();
         }
 
-        public AttachEmptyPackViewModel(INavigationMediator navigationManager, IConnectionHelper connHlp) : base(navigationManager, (IConnectionService)connHlp)
+        public AttachEmptyPackViewModel(INavigationMediator navigationManager, IConnectionHelper connHlp) : base(navigationManager, connHlp)
         {
             RentSheetCodeSelected = -1;
             ColorCodePosteDictionnary = new System.Collections.Generic.Dictionary<string, Color>();

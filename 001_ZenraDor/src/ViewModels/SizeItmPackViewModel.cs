@@ -26,7 +26,7 @@ namespace ZenraDor.ViewModels
             this.iNbrAssoInList = 0;
         }
 
-        public SizeItmPackViewModel(INavigationMediator navigationManager, IConnectionHelper connHlp) : base(navigationManager, (IConnectionService)connHlp)
+        public SizeItmPackViewModel(INavigationMediator navigationManager, IConnectionHelper connHlp) : base(navigationManager, connHlp)
         {
             this.AssociationIndex = 1;
             this.iNbrAssoInList = 0;
