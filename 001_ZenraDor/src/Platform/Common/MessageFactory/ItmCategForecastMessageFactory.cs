@@ -36,15 +36,13 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
         private ItmCategForecastPostMessage BuildMessageParameter(string msgAction, string sCode = null, string sSize = null, string sDate = null)
         {
-            ItmCategForecastPostMessage postMessageObj = new ItmCategForecastPostMessage()
+            return new ItmCategForecastPostMessage()
             {
                 ActionName = msgAction,
                 Code = sCode,
                 Size = sSize,
                 Date = sDate
             };
-
-            return postMessageObj;
         }
     }
 }

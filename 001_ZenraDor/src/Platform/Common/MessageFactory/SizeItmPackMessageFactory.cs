@@ -16,13 +16,11 @@ namespace ZenraDor.Platform.Common.MessageFactory
                                                                 string msgAction
                                                               )
         {
-            SizeItmPackPostMessage postMessageObj = new SizeItmPackPostMessage()
+            return new SizeItmPackPostMessage()
             {
                 ActionName = msgAction,
                 CodeItm = sCode
             };
-
-            return postMessageObj;
         }
     }
 }
