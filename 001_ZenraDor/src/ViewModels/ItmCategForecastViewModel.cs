@@ -222,10 +222,10 @@ namespace ZenraDor.ViewModels
 
                                             //on ouvre le popup
                                             iIndexItemSelcted = ItemModelCollection.IndexOf(itmModDetails);
-                                            bool bNextToEnable = (iIndexItemSelcted > 0) && (iIndexItemSelcted < ItemModelCollection.Count);
-                                            bool bPreviousToEnable = (iIndexItemSelcted >= 0) && (iIndexItemSelcted < (ItemModelCollection.Count - 1));
+                                            bool bPreviousToEnable = (iIndexItemSelcted > 0) && (iIndexItemSelcted < ItemModelCollection.Count);
+                                            bool bNextToEnable = (iIndexItemSelcted >= 0) && (iIndexItemSelcted < (ItemModelCollection.Count - 1));
 
-                                            ItmCategForecastDetailPopup ItemCategForecastDetailPopup = new ItmCategForecastDetailPopup(new ItemCategForecastDetailsPopupVM(tplMess.Item1.forecastDetailsMsg.listData, PreviousCmd, NextCmd, bNextToEnable, bPreviousToEnable) { Date = "Détails du " + itmModDetails.IcfEntity.Day });
+                                            ItmCategForecastDetailPopup ItemCategForecastDetailPopup = new ItmCategForecastDetailPopup(new ItemCategForecastDetailsPopupVM(tplMess.Item1.forecastDetailsMsg.listData, PreviousCmd, NextCmd, bPreviousToEnable, bNextToEnable) { Date = "Détails du " + itmModDetails.IcfEntity.Day });
                                             await PopupNavigation.Instance.PushAsync(ItemCategForecastDetailPopup, true);
 
                                             //on affiche éventuellement le message général de réussite
