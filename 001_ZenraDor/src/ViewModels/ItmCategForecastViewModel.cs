@@ -118,7 +118,7 @@ namespace ZenraDor.ViewModels
                 int iCheckResult = 0;
                 String sMsg;
                 ItmCategForecastModel itmModel = null;
-                (ItmCategForecastGetMessage, bool IsOk, String sMsgResult) tplMess = (null, false, string.Empty);
+                (ItmCategForecastGetMessage itmResult, bool IsOk, String sMsgResult) tplMess = (null, false, string.Empty);
 
                 ResetData();
                 this.Title = sCodeInput;
@@ -130,22 +130,22 @@ namespace ZenraDor.ViewModels
 
                 if (tplMess.IsOk)
                 {
-                    iCheckResult = ChekMessageConformity(tplMess.Item1, out sMsg);
+                    iCheckResult = ChekMessageConformity(tplMess.itmResult, out sMsg);
 
                     if (iCheckResult >= 0)
                     {
                         if (iCheckResult == (int)ReturnCodeEnum.AllOk)
                         {
-                            if (tplMess.Item1.forecastMsg != null)
+                            if (tplMess.itmResult.forecastMsg != null)
                             {
-                                sCurrentCategCode = tplMess.Item1.forecastMsg.sCateg;
-                                sCurrentSize = tplMess.Item1.forecastMsg.sSize;
+                                sCurrentCategCode = tplMess.itmResult.forecastMsg.sCateg;
+                                sCurrentSize = tplMess.itmResult.forecastMsg.sSize;
 
-                                TxtLabelHeader = "Planning 30jrs catégorie " + tplMess.Item1.forecastMsg.sCateg + " et taille " + tplMess.Item1.forecastMsg.sSize;
+                                TxtLabelHeader = "Planning 30jrs catégorie " + tplMess.itmResult.forecastMsg.sCateg + " et taille " + tplMess.itmResult.forecastMsg.sSize;
                                 //on alimente les donnée
-                                if ((tplMess.Item1.forecastMsg.listData != null) && (tplMess.Item1.forecastMsg.listData.Count > 0))
+                                if ((tplMess.itmResult.forecastMsg.listData != null) && (tplMess.itmResult.forecastMsg.listData.Count > 0))
                                 {
-                                    foreach (ItmCategForecastEntity evt in tplMess.Item1.forecastMsg.listData)
+                                    foreach (ItmCategForecastEntity evt in tplMess.itmResult.forecastMsg.listData)
                                     {
                                         itmModel = new ItmCategForecastModel();
                                         itmModel.IcfEntity = evt;
@@ -192,7 +192,7 @@ namespace ZenraDor.ViewModels
 
             ItemSelectedCmd = new Command<BaseModel>(async (SelectedItem) => {
                 int iCheckResult = 0;
-                (ItmCategForecastGetMessage, bool IsOk, String sMsgResult) tplMess = (null, false, string.Empty);
+                (ItmCategForecastGetMessage itmResult, bool IsOk, String sMsgResult) tplMess = (null, false, string.Empty);
                 String sMsgResult = string.Empty;
 
                 ItmCategForecastModel itmModDetails = SelectedItem as ItmCategForecastModel;
@@ -208,16 +208,16 @@ namespace ZenraDor.ViewModels
 
                         if (tplMess.IsOk)
                         {
-                            iCheckResult = ChekMessageConformity(tplMess.Item1, out sMsgResult);
+                            iCheckResult = ChekMessageConformity(tplMess.itmResult, out sMsgResult);
 
                             if (iCheckResult >= 0)
                             {
                                 if (iCheckResult == (int)ReturnCodeEnum.AllOk)
                                 {
-                                    if (tplMess.Item1.forecastDetailsMsg != null)
+                                    if (tplMess.itmResult.forecastDetailsMsg != null)
                                     {
                                         //on alimente les donnée
-                                        if ((tplMess.Item1.forecastDetailsMsg.listData != null) && (tplMess.Item1.forecastDetailsMsg.listData.Count > 0))
+                                        if ((tplMess.itmResult.forecastDetailsMsg.listData != null) && (tplMess.itmResult.forecastDetailsMsg.listData.Count > 0))
                                         {
 
                                             //on ouvre le popup
@@ -225,7 +225,7 @@ namespace ZenraDor.ViewModels
                                             bool bPreviousToEnable = (iIndexItemSelcted > 0) && (iIndexItemSelcted < ItemModelCollection.Count);
                                             bool bNextToEnable = (iIndexItemSelcted >= 0) && (iIndexItemSelcted < (ItemModelCollection.Count - 1));
 
-                                            ItmCategForecastDetailPopup ItemCategForecastDetailPopup = new ItmCategForecastDetailPopup(new ItemCategForecastDetailsPopupVM(tplMess.Item1.forecastDetailsMsg.listData, PreviousCmd, NextCmd, bPreviousToEnable, bNextToEnable) { Date = "Détails du " + itmModDetails.IcfEntity.Day });
+                                            ItmCategForecastDetailPopup ItemCategForecastDetailPopup = new ItmCategForecastDetailPopup(new ItemCategForecastDetailsPopupVM(tplMess.itmResult.forecastDetailsMsg.listData, PreviousCmd, NextCmd, bPreviousToEnable, bNextToEnable) { Date = "Détails du " + itmModDetails.IcfEntity.Day });
                                             await PopupNavigation.Instance.PushAsync(ItemCategForecastDetailPopup, true);
 
                                             //on affiche éventuellement le message général de réussite
