@@ -197,16 +197,16 @@ namespace ZenraDor.ViewModels
             
             ItemSelectedCmd = new Command<BaseModel>((BaseModel SelectedItem) =>
             {
-                AttachEmptyPackDetailModel itmSelected = null;
+                AttachEmptyPackDetailModel itmModel = null;
 
-                itmSelected = SelectedItem as AttachEmptyPackDetailModel;
+                itmModel = SelectedItem as AttachEmptyPackDetailModel;
 
                 if (modelSelected != null)
                 {
                     modelSelected.BackgroundColor = cPeerLineColor;
                 }
 
-                SelectItm(itmSelected);
+                SelectItm(itmModel);
             }, (BaseModel SelectedItem) =>
             {
                 bool bResult = false;
