@@ -150,7 +150,7 @@ namespace ZenraDor.ViewModels
         public async System.Threading.Tasks.Task<bool> InitFunctionnalityAsync()
         {
             bool bResult = false;
-            string dpMessage = "";
+            string sMessage = "";
 
             Platform.Common.MessageFactory.AttachEmptyPackMessageFactory messFact = new Platform.Common.MessageFactory.AttachEmptyPackMessageFactory();
             UserDialogs.Instance.ShowLoading("Initialisation");
@@ -162,7 +162,7 @@ namespace ZenraDor.ViewModels
             if(messFact.SendProcessOk)
             {
                 //chech the conformity of the entity
-                if(ChekMessageConformity(trInitMess, out dpMessage) < 0)
+                if(ChekMessageConformity(trInitMess, out sMessage) < 0)
                 {
                     DisplayErrorToaster("ATTENTION ! Ellevik n'a pas pu initialiser la fonctionnalité", 3);
                 }
@@ -222,7 +222,7 @@ namespace ZenraDor.ViewModels
          */
         private async System.Threading.Tasks.Task<(Entities.AttachEmptyPack.Message.AttachEmptyPackGetMessage attachInitMess, bool bMessageProcesOk, string sMsg)> LoadItemData()
         {
-            bool bMessProckOk = true;
+            bool bMessProcessOk = true;
             string sMsg = string.Empty;
             Platform.Common.MessageFactory.AttachEmptyPackMessageFactory messFact = new Platform.Common.MessageFactory.AttachEmptyPackMessageFactory();
             var attachInitMess = await System.Threading.Tasks.Task.Run(() =>
@@ -230,7 +230,7 @@ namespace ZenraDor.ViewModels
                 return messFact.GetFlWithEmptyPacks();
             });
             //if there is an error during procces, let the user know it
-            if(!(bMessProckOk = messFact.SendProcessOk))
+            if(!(bMessProcessOk = messFact.SendProcessOk))
             {
                 attachInitMess = null;
                 if (!string.IsNullOrEmpty(messFact.ErrorMessage))
@@ -242,7 +242,7 @@ namespace ZenraDor.ViewModels
                     sMsg = "Erreur durant le chargement des fiches de locations";
                 }
             }
-            return (attachInitMess, bMessProckOk, sMsg);
+            return (attachInitMess, bMessProcessOk, sMsg);
         }
 
         private void SetColourDictionnary(System.Collections.Generic.List<string> lstKey)
