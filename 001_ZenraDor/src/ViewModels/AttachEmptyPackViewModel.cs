@@ -60,7 +60,7 @@ namespace ZenraDor.ViewModels
                     int iCodeErr = ChekMessageConformity(mess.attachInitMess, out string errMess);
                     if(iCodeErr >= 0)
                     {
-                        if(iCodeErr == 10)
+                        if(iCodeErr == (int)Helpers.MessageFactoryHelpers.RentSheetMessageResultCode.RentSheetMessageResultCode_Ok)
                         {
                             if(mess.attachInitMess.lstCodePoste != null && mess.attachInitMess.lstCodePoste.Count > 0)
                             {
