@@ -82,14 +82,12 @@ namespace ZenraDor.Platform.Common.MessageFactory
                 invToSynch = new List<InvItmToSyncEntity>();
             }
 
-            InventoryItemPostMessage postMessageObj = new InventoryItemPostMessage()
+            return new InventoryItemPostMessage()
             {
                 ActionName = msgAction,
                 CodeParent = parentCode,
                 ItemCollection = invToSynch
             };
-
-            return postMessageObj;
         }
     }
 }

@@ -14,12 +14,10 @@ namespace ZenraDor.Platform.Common.MessageFactory
 
         private InventoryPostMessage BuildMessageParameter(string msgAction = "")
         {
-            InventoryPostMessage postMessageObj = new InventoryPostMessage()
+            return new InventoryPostMessage()
             {
                 ActionName = msgAction
             };
-
-            return postMessageObj;
         }
 
     }
