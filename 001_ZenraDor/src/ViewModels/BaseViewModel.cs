@@ -271,7 +271,7 @@ namespace ZenraDor.ViewModels
         /// </summary>
         protected virtual void UpdtTopBarPoste()
         {
-            ToolBarPoste = connService.GetInfo2();
+            ToolBarPoste = connService.GetPosteInfo();
         }
         
         /**

@@ -135,7 +135,7 @@ namespace ZenraDor.Platform.Common
             return sInfo;
         }
 
-        public string GetInfo2()
+        public string GetPosteInfo()
         {
             string sInfo = string.Empty;
 

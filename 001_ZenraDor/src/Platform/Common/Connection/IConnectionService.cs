@@ -21,6 +21,6 @@ namespace ZenraDor.Platform.Common.Connection
         /// <summary>
         /// Poste associé à l'appareil ("Poste code : libellé"), vide si aucun
         /// </summary>
-        string GetInfo2();
+        string GetPosteInfo();
     }
 }
