@@ -347,7 +347,7 @@ namespace ZenraDor.Controllers
                     }
                     else
                     {
-                        BaseViewModel.DisplayErrorToaster("Impossible de lancer la fenêtre de sélection, l'appelant n'hérite pas de la bonne interface", 3);
+                        BaseViewModel.DisplayErrorToaster("Impossible de lancer la fenêtre de sélection, l'appelant n'hérite pas de la bonne interface", ErrorToaster.LENGTH_SHORT);
                     }
                     break;
 
@@ -374,12 +374,12 @@ namespace ZenraDor.Controllers
                         }
                         else
                         {
-                            BaseViewModel.DisplayErrorToaster("Impossible de changer de magasin puisqu'il n'y en a qu'un seul de disponible", 3);
+                            BaseViewModel.DisplayErrorToaster("Impossible de changer de magasin puisqu'il n'y en a qu'un seul de disponible", ErrorToaster.LENGTH_SHORT);
                         }
                     }
                     else
                     {
-                        BaseViewModel.DisplayErrorToaster(sErrorMag, 3);
+                        BaseViewModel.DisplayErrorToaster(sErrorMag, ErrorToaster.LENGTH_SHORT);
                     }
                     break;
 
@@ -489,7 +489,7 @@ namespace ZenraDor.Controllers
 
                     if (resultOfSalRes == 1)
                     {
-                        BaseViewModel.DisplayInfoToaster(sErrorMessageRes, 3);
+                        BaseViewModel.DisplayInfoToaster(sErrorMessageRes, ErrorToaster.LENGTH_SHORT);
                     }
                     else if (resultOfSalRes == 0)
                     {
@@ -555,29 +555,29 @@ namespace ZenraDor.Controllers
                         else if (_Resp == enumPosteState.Associated)
                         {
                             // Tell if it's well associated
-                            BaseViewModel.DisplayInfoToaster(_sMsg, 3);
+                            BaseViewModel.DisplayInfoToaster(_sMsg, ErrorToaster.LENGTH_SHORT);
                         }
                         else if (_Resp == enumPosteState.Warning)
                         {
                             // Tell if it's well associated
-                            BaseViewModel.DisplayWarningToaster(_sMsg, 3);
+                            BaseViewModel.DisplayWarningToaster(_sMsg, ErrorToaster.LENGTH_SHORT);
                         }
                         else
                         {
                             if (!string.IsNullOrEmpty(_sMsg))
                             {
                                 // Display an error
-                                BaseViewModel.DisplayErrorToaster(_sMsg, 3);
+                                BaseViewModel.DisplayErrorToaster(_sMsg, ErrorToaster.LENGTH_SHORT);
                             }
                             else
                             {
-                                BaseViewModel.DisplayErrorToaster("Une erreur s'est produite lors la recupération des postes disponnibles", 3);
+                                BaseViewModel.DisplayErrorToaster("Une erreur s'est produite lors la recupération des postes disponnibles", ErrorToaster.LENGTH_SHORT);
                             }
                         }
                     }
                     else
                     {
-                        BaseViewModel.DisplayErrorToaster("Veuillez vous conneceter à un serveur", 3);
+                        BaseViewModel.DisplayErrorToaster("Veuillez vous conneceter à un serveur", ErrorToaster.LENGTH_SHORT);
                     }
                     break;
 
@@ -608,7 +608,7 @@ namespace ZenraDor.Controllers
                                 }
                                 else
                                 {
-                                    BaseViewModel.DisplayErrorToaster("Impossible d'afficher le planning sur 30jrs pour la même catégorie d'article car il y a des données manquantes", 3);
+                                    BaseViewModel.DisplayErrorToaster("Impossible d'afficher le planning sur 30jrs pour la même catégorie d'article car il y a des données manquantes", ErrorToaster.LENGTH_SHORT);
                                 }
                             }
                         }                        
@@ -857,7 +857,7 @@ namespace ZenraDor.Controllers
                 }
                 else
                 {
-                    BaseViewModel.DisplayErrorToaster("Impossible d'afficher la résa car le code résa est vide !", 3);
+                    BaseViewModel.DisplayErrorToaster("Impossible d'afficher la résa car le code résa est vide !", ErrorToaster.LENGTH_SHORT);
                 }
             }
             else if (sender is ReturnControlViewModel)
@@ -1174,14 +1174,14 @@ namespace ZenraDor.Controllers
 
                             if (!tConnection.isConnectionOk)
                             {
-                                BaseViewModel.DisplayErrorToaster(tConnection.sMsgReturned, 3);
+                                BaseViewModel.DisplayErrorToaster(tConnection.sMsgReturned, ErrorToaster.LENGTH_SHORT);
                             }
                         }
                     }
                     // Sameserver false
                     else
                     {
-                        BaseViewModel.DisplayWarningToaster("Attention ! Vous n'êtes plus sur le même serveur !", 3);
+                        BaseViewModel.DisplayWarningToaster("Attention ! Vous n'êtes plus sur le même serveur !", ErrorToaster.LENGTH_SHORT);
 
                         // Try associate an available shop
                         Acr.UserDialogs.UserDialogs.Instance.ShowLoading("Connexion en cours ...");
@@ -1191,12 +1191,12 @@ namespace ZenraDor.Controllers
                 }
                 else
                 {
-                    BaseViewModel.DisplayErrorToaster(tSameServer.Item2, 3);
+                    BaseViewModel.DisplayErrorToaster(tSameServer.Item2, ErrorToaster.LENGTH_SHORT);
                 }
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster(sError, 3);
+                BaseViewModel.DisplayErrorToaster(sError, ErrorToaster.LENGTH_SHORT);
             }
         }
 
@@ -1214,7 +1214,7 @@ namespace ZenraDor.Controllers
                 {
                     if (magRes.Item1 == enumAssoServeurState.Succes)
                     {
-                        BaseViewModel.DisplayInfoToaster("L'appareil est connecté. " + connManager.GetInfo(), 3);
+                        BaseViewModel.DisplayInfoToaster("L'appareil est connecté. " + connManager.GetInfo(), ErrorToaster.LENGTH_SHORT);
                     }
                     else if (magRes.Item1 == enumAssoServeurState.PstNotAllowed)
                     {
@@ -1230,12 +1230,12 @@ namespace ZenraDor.Controllers
                 // 0 mag 
                 else if (magRes.Item2.Count == 0)
                 {
-                    BaseViewModel.DisplayErrorToaster(@"Ellevik n'a renvoyé aucun magasin de connexion !", 3);
+                    BaseViewModel.DisplayErrorToaster(@"Ellevik n'a renvoyé aucun magasin de connexion !", ErrorToaster.LENGTH_SHORT);
                 }
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster(magRes.Item3, 3);
+                BaseViewModel.DisplayErrorToaster(magRes.Item3, ErrorToaster.LENGTH_SHORT);
             }
         }
 
@@ -1274,7 +1274,7 @@ namespace ZenraDor.Controllers
             if (!tBoolString.bSuccess)
             {
                 Device.BeginInvokeOnMainThread(() =>
-                    BaseViewModel.DisplayErrorToaster(tBoolString.sMessage, 3));
+                    BaseViewModel.DisplayErrorToaster(tBoolString.sMessage, ErrorToaster.LENGTH_SHORT));
 
                 bResult = false;
             }
@@ -1341,7 +1341,7 @@ namespace ZenraDor.Controllers
 
                     if (result.Item1 == enumAssoServeurState.Succes)
                     {
-                        BaseViewModel.DisplayInfoToaster("L'appareil est connecté " + connManager.GetInfo(), 3);
+                        BaseViewModel.DisplayInfoToaster("L'appareil est connecté " + connManager.GetInfo(), ErrorToaster.LENGTH_SHORT);
                     }
                     // Error
                     else if (result.Item1 == enumAssoServeurState.PstNotAllowed)
@@ -1357,12 +1357,12 @@ namespace ZenraDor.Controllers
                                 + @" avec le Pocket";
                         }
 
-                        BaseViewModel.DisplayErrorToaster(result.Item2, 3);
+                        BaseViewModel.DisplayErrorToaster(result.Item2, ErrorToaster.LENGTH_SHORT);
                     }
                 }
                 else
                 {
-                    BaseViewModel.DisplayErrorToaster("Impossible de convertir l'objet séléctionné", 3);
+                    BaseViewModel.DisplayErrorToaster("Impossible de convertir l'objet séléctionné", ErrorToaster.LENGTH_SHORT);
                 }
             }
         }
@@ -1388,7 +1388,7 @@ namespace ZenraDor.Controllers
                     bRes = true;
 
                     // Info
-                    BaseViewModel.DisplayInfoToaster(resFind.Item3, 3);
+                    BaseViewModel.DisplayInfoToaster(resFind.Item3, ErrorToaster.LENGTH_SHORT);
                 }
                 else if (resFind.Item1 == 2)
                 {
@@ -1415,7 +1415,7 @@ namespace ZenraDor.Controllers
             }
             else // -1
             {
-                BaseViewModel.DisplayErrorToaster(resFind.Item3, 3);
+                BaseViewModel.DisplayErrorToaster(resFind.Item3, ErrorToaster.LENGTH_SHORT);
             }
 
             return bRes;
@@ -1440,16 +1440,16 @@ namespace ZenraDor.Controllers
 
                 if (bResult = bRes)
                 {
-                    BaseViewModel.DisplayInfoToaster(sRes, 3);
+                    BaseViewModel.DisplayInfoToaster(sRes, ErrorToaster.LENGTH_SHORT);
                 }
                 else
                 {
-                    BaseViewModel.DisplayErrorToaster(sRes, 3);
+                    BaseViewModel.DisplayErrorToaster(sRes, ErrorToaster.LENGTH_SHORT);
                 }
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Identification vendeur annulé !", 3);
+                BaseViewModel.DisplayErrorToaster("Identification vendeur annulé !", ErrorToaster.LENGTH_SHORT);
             }
 
             return bResult;

@@ -302,7 +302,7 @@ namespace ZenraDor.Pages
 					{
 						Device.BeginInvokeOnMainThread(() =>
 						{
-							BaseViewModel.DisplayWarningToaster(cUtilitaireEllevik.RecuperationContenuXML(strRetMsg, "msg"), 3);
+							BaseViewModel.DisplayWarningToaster(cUtilitaireEllevik.RecuperationContenuXML(strRetMsg, "msg"), ErrorToaster.LENGTH_SHORT);
 
 							pausingEvent.Set();
 						});
@@ -341,7 +341,7 @@ namespace ZenraDor.Pages
 					while (ex.InnerException != null)
 						ex = ex.InnerException;
 
-					BaseViewModel.DisplayErrorToaster(ex.Message, 3);
+					BaseViewModel.DisplayErrorToaster(ex.Message, ErrorToaster.LENGTH_SHORT);
 
 					pausingEvent.Set();
 				});
@@ -370,7 +370,7 @@ namespace ZenraDor.Pages
 							{
 								if (this.eAction == eActionStckVnt.GetStock)
 								{
-									BaseViewModel.DisplayInfoToaster(Stock.Produits[0].Code + " - " + Stock.Produits[0].Libelle, 3);
+									BaseViewModel.DisplayInfoToaster(Stock.Produits[0].Code + " - " + Stock.Produits[0].Libelle, ErrorToaster.LENGTH_SHORT);
 									SetView((s1, s2) =>
 									{
 										return s1 == s2;
@@ -378,7 +378,7 @@ namespace ZenraDor.Pages
 								}
 								else if (this.eAction == eActionStckVnt.GetCousin)
 								{
-									BaseViewModel.DisplayInfoToaster($"{Stock.Produits.Count} produits", 3);
+									BaseViewModel.DisplayInfoToaster($"{Stock.Produits.Count} produits", ErrorToaster.LENGTH_SHORT);
 									this.SetView((s1, s2) =>
 									{
 										return false;
@@ -386,7 +386,7 @@ namespace ZenraDor.Pages
 								}
 								else
 								{
-									BaseViewModel.DisplayErrorToaster("Action inconnu, impossible de gérer l'affichage", 3);
+									BaseViewModel.DisplayErrorToaster("Action inconnu, impossible de gérer l'affichage", ErrorToaster.LENGTH_SHORT);
 								}
 
 								pausingEvent.Set();
@@ -398,7 +398,7 @@ namespace ZenraDor.Pages
 						{
 							Device.BeginInvokeOnMainThread(() =>
 							{
-								BaseViewModel.DisplayWarningToaster("Aucun produit trouvé.", 3);
+								BaseViewModel.DisplayWarningToaster("Aucun produit trouvé.", ErrorToaster.LENGTH_SHORT);
 
 								pausingEvent.Set();
 							});
@@ -853,7 +853,7 @@ namespace ZenraDor.Pages
 			}
 			else
 			{
-				BaseViewModel.DisplayErrorToaster("Aucun produit, recherche impossible", 3);
+				BaseViewModel.DisplayErrorToaster("Aucun produit, recherche impossible", ErrorToaster.LENGTH_SHORT);
 			}
 		}
 

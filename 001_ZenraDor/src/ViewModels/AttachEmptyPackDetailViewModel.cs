@@ -160,7 +160,7 @@ namespace ZenraDor.ViewModels
 
                                                                                    if (iErrorCode == (int)MessageFactoryHelpers.RentSheetMessageResultCode.RentSheetMessageResultCode_Ok)
                                                                                    {
-                                                                                       DisplayInfoToaster(sMsg, 3);
+                                                                                       DisplayInfoToaster(sMsg, ErrorToaster.LENGTH_SHORT);
                                                                                    }
                                                                                    else
                                                                                    {
@@ -170,12 +170,12 @@ namespace ZenraDor.ViewModels
                                                                                }
                                                                                else
                                                                                {
-                                                                                   DisplayErrorToaster(sMessage, 3);
+                                                                                   DisplayErrorToaster(sMessage, ErrorToaster.LENGTH_SHORT);
                                                                                }
                                                                            }
                                                                            else
                                                                            {
-                                                                               DisplayErrorToaster(sMessage, 3);
+                                                                               DisplayErrorToaster(sMessage, ErrorToaster.LENGTH_SHORT);
                                                                            }
 
                                                                        }
@@ -183,12 +183,12 @@ namespace ZenraDor.ViewModels
                                                                    }
                                                                    else
                                                                    {
-                                                                       DisplayWarningToaster("Veuillez séléctionner un élément du pack à associer avec un article", 3);
+                                                                       DisplayWarningToaster("Veuillez séléctionner un élément du pack à associer avec un article", ErrorToaster.LENGTH_SHORT);
                                                                    }
                                                                }
                                                                else
                                                                {
-                                                                   DisplayErrorToaster(sCheckMessage, 5);
+                                                                   DisplayErrorToaster(sCheckMessage, ErrorToaster.LENGTH_LONG);
                                                                }
                                                            }, (string arg) =>
                                                            {
@@ -219,7 +219,7 @@ namespace ZenraDor.ViewModels
                     bResult = !itmModel.Entity.IsAssoDone;
 
                     if(itmModel.Entity.IsAssoDone) {
-                        DisplayWarningToaster("Elément déjà associé avec un article", 3);
+                        DisplayWarningToaster("Elément déjà associé avec un article", ErrorToaster.LENGTH_SHORT);
                     }
 
                 }
@@ -280,12 +280,12 @@ namespace ZenraDor.ViewModels
                     }
                     else
                     {
-                        DisplayWarningToaster(sMsg, 3);
+                        DisplayWarningToaster(sMsg, ErrorToaster.LENGTH_SHORT);
                     }
                 }
                 else
                 {
-                    DisplayErrorToaster(sMsg, 3);
+                    DisplayErrorToaster(sMsg, ErrorToaster.LENGTH_SHORT);
                 }
 
             }
@@ -299,7 +299,7 @@ namespace ZenraDor.ViewModels
 					sMsg = "Erreur durant le chargement des éléments de la fiche de location";
 				}
 
-                DisplayErrorToaster(sMsg, 3);
+                DisplayErrorToaster(sMsg, ErrorToaster.LENGTH_SHORT);
             }
 
             if (!bResult) {
@@ -512,7 +512,7 @@ namespace ZenraDor.ViewModels
                 }
                 else
                 {
-                    DisplayErrorToaster(sMsg, 3);
+                    DisplayErrorToaster(sMsg, ErrorToaster.LENGTH_SHORT);
                 }
             }
             else
@@ -526,7 +526,7 @@ namespace ZenraDor.ViewModels
                     sMsg = "Erreur durant la vérification de l'article";
                 }
 
-                DisplayErrorToaster(sMsg, 3);
+                DisplayErrorToaster(sMsg, ErrorToaster.LENGTH_SHORT);
 
             }
 

@@ -90,17 +90,17 @@ namespace ZenraDor.ViewModels
                         }
                         else
                         {
-                            DisplayWarningToaster(errMess, 3);
+                            DisplayWarningToaster(errMess, ErrorToaster.LENGTH_SHORT);
                         }
                     }
                     else
                     {
-                        DisplayErrorToaster(errMess, 3);
+                        DisplayErrorToaster(errMess, ErrorToaster.LENGTH_SHORT);
                     }
                 }
                 else
                 {
-                    DisplayErrorToaster(mess.sMsg, 3);
+                    DisplayErrorToaster(mess.sMsg, ErrorToaster.LENGTH_SHORT);
                 }
                 UserDialogs.Instance.HideLoading();
             });
@@ -164,7 +164,7 @@ namespace ZenraDor.ViewModels
                 //chech the conformity of the entity
                 if(ChekMessageConformity(trInitMess, out sMessage) < 0)
                 {
-                    DisplayErrorToaster("ATTENTION ! Ellevik n'a pas pu initialiser la fonctionnalité", 3);
+                    DisplayErrorToaster("ATTENTION ! Ellevik n'a pas pu initialiser la fonctionnalité", ErrorToaster.LENGTH_SHORT);
                 }
                 else
                 {
@@ -173,7 +173,7 @@ namespace ZenraDor.ViewModels
             }
             else
             {
-                DisplayErrorToaster("ATTENTION ! Ellevik n'a pas pu initialiser la fonctionnalité", 3);
+                DisplayErrorToaster("ATTENTION ! Ellevik n'a pas pu initialiser la fonctionnalité", ErrorToaster.LENGTH_SHORT);
             }
             UserDialogs.Instance.HideLoading();
             return bResult;

@@ -413,7 +413,7 @@ namespace ZenraDor.ViewModels
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Impossible de trouver en BD la liste à supprimer", 3);
+                BaseViewModel.DisplayErrorToaster("Impossible de trouver en BD la liste à supprimer", ErrorToaster.LENGTH_SHORT);
                 return;
             }
             ConfirmConfig confirmConf = new ConfirmConfig();
@@ -506,15 +506,15 @@ namespace ZenraDor.ViewModels
                 int count = this.StoredListModels.Count(l => !l.IsHeader);
                 if (count == 0)
                 {
-                    BaseViewModel.DisplayWarningToaster("Aucune liste correspondante aux filtres", 3);
+                    BaseViewModel.DisplayWarningToaster("Aucune liste correspondante aux filtres", ErrorToaster.LENGTH_SHORT);
                 }
                 else if (count == 1)
                 {
-                    BaseViewModel.DisplayInfoToaster("Une liste correspondante aux filtres", 3);
+                    BaseViewModel.DisplayInfoToaster("Une liste correspondante aux filtres", ErrorToaster.LENGTH_SHORT);
                 }
                 else
                 {
-                    BaseViewModel.DisplayInfoToaster(string.Format("{0} listes correspondantes aux filtres", count), 3);
+                    BaseViewModel.DisplayInfoToaster(string.Format("{0} listes correspondantes aux filtres", count), ErrorToaster.LENGTH_SHORT);
                 }
             }
         }
@@ -560,7 +560,7 @@ namespace ZenraDor.ViewModels
                 }
                 else
                 {
-                    BaseViewModel.DisplayErrorToaster("Une erreur s'est produite lors de la conversion de la liste séléctionné de entity vers model", 3);
+                    BaseViewModel.DisplayErrorToaster("Une erreur s'est produite lors de la conversion de la liste séléctionné de entity vers model", ErrorToaster.LENGTH_SHORT);
                 }
             }
         }
@@ -580,21 +580,21 @@ namespace ZenraDor.ViewModels
                 if (synchroInv.SendProcessOk)
                 {
                     this.UpdateListAfterSynchro(feedBack.ListCollection, feedBack.ItemCollection);
-                    BaseViewModel.DisplayInfoToaster($"Liste {listEntity.Description} synchronisée avec ellevik", 3);
+                    BaseViewModel.DisplayInfoToaster($"Liste {listEntity.Description} synchronisée avec ellevik", ErrorToaster.LENGTH_SHORT);
                 }
                 else
                 {
-                    BaseViewModel.DisplayErrorToaster(synchroInv.ErrorMessage, 3);
+                    BaseViewModel.DisplayErrorToaster(synchroInv.ErrorMessage, ErrorToaster.LENGTH_SHORT);
                 }
                 UserDialogs.Instance.HideLoading();
             }
             else if (listEntity != null)
             {
-                BaseViewModel.DisplayInfoToaster($"La liste {listEntity.Description} est déjà synchronisée avec ellevik", 3);
+                BaseViewModel.DisplayInfoToaster($"La liste {listEntity.Description} est déjà synchronisée avec ellevik", ErrorToaster.LENGTH_SHORT);
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Impossible de trouver en BD la liste à synchroniser", 3);
+                BaseViewModel.DisplayErrorToaster("Impossible de trouver en BD la liste à synchroniser", ErrorToaster.LENGTH_SHORT);
             }
         }
 
@@ -603,7 +603,7 @@ namespace ZenraDor.ViewModels
             UserDialogs.Instance.ShowLoading("Synchronisation en cours...", null);
             if (!this.connHelper.IsConnected())
             {
-                BaseViewModel.DisplayWarningToaster("Synchronisation impossible : l'appareil n'est pas connecté à un serveur ellevik", 3);
+                BaseViewModel.DisplayWarningToaster("Synchronisation impossible : l'appareil n'est pas connecté à un serveur ellevik", ErrorToaster.LENGTH_SHORT);
                 UserDialogs.Instance.HideLoading();
                 return;
             }
@@ -612,20 +612,20 @@ namespace ZenraDor.ViewModels
             {
                 if (!this.SynchronizeDeletedList(out int iDel, out msg))
                 {
-                    BaseViewModel.DisplayErrorToaster(msg, 3);
+                    BaseViewModel.DisplayErrorToaster(msg, ErrorToaster.LENGTH_SHORT);
                 }
                 else if (iSync + iDel > 0)
                 {
-                    BaseViewModel.DisplayInfoToaster("Synchronisation effectuée", 3);
+                    BaseViewModel.DisplayInfoToaster("Synchronisation effectuée", ErrorToaster.LENGTH_SHORT);
                 }
                 else
                 {
-                    BaseViewModel.DisplayWarningToaster("Aucune liste à synchroniser", 3);
+                    BaseViewModel.DisplayWarningToaster("Aucune liste à synchroniser", ErrorToaster.LENGTH_SHORT);
                 }
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster(msg, 3);
+                BaseViewModel.DisplayErrorToaster(msg, ErrorToaster.LENGTH_SHORT);
             }
             UserDialogs.Instance.HideLoading();
         }

@@ -786,7 +786,7 @@ namespace ZenraDor.Platform.Common
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Impossible de gérér l'évenement du gestionnaire de poste", 3);
+                BaseViewModel.DisplayErrorToaster("Impossible de gérér l'évenement du gestionnaire de poste", ErrorToaster.LENGTH_SHORT);
             }
         }
         #endregion

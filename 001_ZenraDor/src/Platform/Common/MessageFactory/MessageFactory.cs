@@ -169,7 +169,7 @@ namespace ZenraDor.Platform.Common.MessageFactory
             }
             else
             {
-                BaseViewModel.DisplayErrorToaster("Impossible de gérér l'évenement de gestionnaire de connexion", 3);
+                BaseViewModel.DisplayErrorToaster("Impossible de gérér l'évenement de gestionnaire de connexion", ErrorToaster.LENGTH_SHORT);
             }
         }
     }
