@@ -8,6 +8,7 @@ using ZenraDor.Controllers;
 using ZenraDor.Entities.Common;
 using ZenraDor.Entities.SizeItmPack;
 using ZenraDor.Entities.SizeItmPack.Model;
+using ZenraDor.Helpers;
 using ZenraDor.Platform.Common.MessageFactory;
 using ZenraDor.Entities.SizeItmPack.Message;
 using System.Linq;
@@ -76,7 +77,7 @@ namespace ZenraDor.ViewModels
                         iChkResult = ChekMessageConformity(msgLoadResult.msgAnswer, out sErrorMsg);
                         if (iChkResult >= 0)
                         {
-                            if (iChkResult == 10)
+                            if (iChkResult == (int)ReturnCodeEnum.AllOk)
                             {
                                 if (msgLoadResult.msgAnswer.listItms != null &&
                                     msgLoadResult.msgAnswer.listItms.Count > 0)

@@ -176,7 +176,7 @@ namespace ZenraDor.ViewModels
                         {
                             UpdateBookingList(bMsg.Bookings);
                         }
-                        if (iCodeConformity >= 10)
+                        if (iCodeConformity >= (int)ReturnCodeEnum.AllOk)
                         {
                             if (iCodeConformity == (int)ReturnCodeEnum.AllOk)
                             {
@@ -269,7 +269,7 @@ namespace ZenraDor.ViewModels
                     iCodeConformity = ChekMessageConformity(bMsg, out sMsg);
                     if (iCodeConformity >= 0)
                     {
-                        if (iCodeConformity >= 10)
+                        if (iCodeConformity >= (int)ReturnCodeEnum.AllOk)
                         {
                             UpdateBookingList(bMsg.Bookings);
                             DisplayInfoToaster(sMsg, ErrorToaster.LENGTH_SHORT);
@@ -412,7 +412,7 @@ namespace ZenraDor.ViewModels
 
                 if (tMethodCheck.Item1 >= 0)
                 {
-                    if (tMethodCheck.Item1 >= 10)
+                    if (tMethodCheck.Item1 >= (int)ReturnCodeEnum.AllOk)
                     {
                         if(tMethodCheck.Item1 == 11 && tMethodCheck.Item3 != null)
                         {
