@@ -24,7 +24,7 @@ namespace ZenraDor.ViewModels
 
         #region properties
 
-        int iRentSheetIndex;
+        int iRentSheetCode;
 
         int iPckSelectedIndice;
 
@@ -64,11 +64,11 @@ namespace ZenraDor.ViewModels
 
         #endregion Ctor
 
-        public void InitializeData(int iIndexRentSheetSelected, string sCustomerName, string sCustomerSurname)
+        public void InitializeData(int iRentSheetCodeSelected, string sCustomerName, string sCustomerSurname)
         {
             ResetData();
 
-            iRentSheetIndex = iIndexRentSheetSelected;
+            iRentSheetCode = iRentSheetCodeSelected;
             Customer = sCustomerName + " " + sCustomerSurname;
         }
 
@@ -116,7 +116,7 @@ namespace ZenraDor.ViewModels
                                                                    OnScanModeChanged();
                                                                }
 
-                                                               (bCheck, sCheckMessage) = await CheckRentSheetIsOpened(Convert.ToString(iRentSheetIndex));
+                                                               (bCheck, sCheckMessage) = await CheckRentSheetIsOpened(Convert.ToString(iRentSheetCode));
 
                                                                if (!bCheck)
                                                                {
@@ -245,7 +245,7 @@ namespace ZenraDor.ViewModels
 
             packMessage = await Task.Run(() =>
 			{
-				return messFact.LoadItemData(iRentSheetIndex);
+				return messFact.LoadItemData(iRentSheetCode);
             });
 
             UserDialogs.Instance.HideLoading();
@@ -336,7 +336,7 @@ namespace ZenraDor.ViewModels
 
             attachMessage = await Task.Run(() =>
                                            {
-                                               return messFact.AssoPackElemWithItm(iRentSheetIndex, itm.PackEntity.Indice, itm.PackEntity.CategoryCode,
+                                               return messFact.AssoPackElemWithItm(iRentSheetCode, itm.PackEntity.Indice, itm.PackEntity.CategoryCode,
                                                                                    sItmCode, itm.PackEntity.IndiceCodeCat, itm.CodeEtapeEnregistre);
                                            });
 
@@ -481,7 +481,7 @@ namespace ZenraDor.ViewModels
 
             attachMessage = await Task.Run(() =>
                                            {
-                                               return messFact.CheckItm(iRentSheetIndex, itm.PackEntity.CategoryCode, 
+                                               return messFact.CheckItm(iRentSheetCode, itm.PackEntity.CategoryCode, 
                                                                         sItmCode, itm.PackEntity.IndiceCodeCat, itm.PackEntity.Indice);
                                            });
 
