@@ -369,7 +369,7 @@ namespace ZenraDor.ViewModels
             string sTxtBtnOne = "Servir", sTxtBtnTwo = "Abandonner";
             bool bisConfirm = true;
             bool bStartingDateVisible = SelectedItem.iOverdated == 1;
-            bool bMagDisplay = !string.IsNullOrEmpty(SelectedItem.iFromDiffMag) && SelectedItem.iFromDiffMag == "1";
+            bool bMagDisplay = !string.IsNullOrEmpty(SelectedItem.sFromDiffMag) && SelectedItem.sFromDiffMag == "1";
             if (bStartingDateVisible || bMagDisplay)
             {
                 if (bStartingDateVisible && bMagDisplay)

@@ -73,7 +73,7 @@ namespace ZenraDor.Entities.WelcomeCustomer
         public string sIdMagRef { get; set; }
 
         [XmlElement("FromDifferentMag")]
-        public string iFromDiffMag { get; set; }
+        public string sFromDiffMag { get; set; }
 
         [XmlElement("CodeMag")]
         public string sCodeMag { get; set; }
